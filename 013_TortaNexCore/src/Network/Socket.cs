@@ -10,7 +10,7 @@ namespace TortaNex.Core.Network
     {
         private readonly System.Net.Sockets.Socket _socket;
 
-        public EndPoint RemoteEndPoint { get; }
+        public EndPoint RemoteEndPoint => _socket.RemoteEndPoint;
 
         public Socket(System.Net.Sockets.Socket socket)
         {

@@ -62,6 +62,21 @@ internal class HubConnection : IHubConnection
     }
     
 
+    public Task InvokeAsync(string methodName, CancellationToken cancellationToken = default)
+    {
+        return _hubConnection.InvokeCoreAsync(methodName, Array.Empty<object>(), cancellationToken);
+    }
+
+    public Task InvokeAsync(string methodName, object arg1, CancellationToken cancellationToken = default)
+    {
+        return _hubConnection.InvokeCoreAsync(methodName, new[] { arg1 }, cancellationToken);
+    }
+
+    public Task InvokeAsync(string methodName, object arg1, object arg2, CancellationToken cancellationToken = default)
+    {
+        return _hubConnection.InvokeCoreAsync(methodName, new[] { arg1, arg2 }, cancellationToken);
+    }
+
     public Task StopAsync(CancellationToken cancellationToken = default)
     {
         return _hubConnection.StopAsync(cancellationToken);
