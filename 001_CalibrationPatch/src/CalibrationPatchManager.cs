@@ -5,6 +5,7 @@ using Torbenia.G3Ls;
 using Torbenia.LineScan.LineView.Core;
 using G3LS_Plugin;
 using System.IO;
+using System.Configuration;
 
 namespace CalibrationPatch
 {
@@ -21,7 +22,8 @@ namespace CalibrationPatch
             {
                 ThrottleShotDetection = false,
                 SwingHandlerShotsAllowedRequired = false,
-                GameType = GameType.GSP,
+                GameType = GameType.Unknown,
+                HandlerEndpoint = ConfigurationManager.AppSettings["HandlerEndpoint"],
             };
 
             // Initialize runs in the constructor, so every later call assumes a ready plugin;
@@ -142,7 +144,7 @@ namespace CalibrationPatch
         /// </summary>
         public void CreateOtherBinFilesIfDoesNotExist()
         {
-            var backupPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Contoso Sports", @"G3LS", @"Calibration", @"FullCalBackup");
+            var backupPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"EltaZa", @"G3LS", @"Calibration", @"FullCalBackup");
             var preCalBinFilePath = Path.Combine(backupPath, "PreCalibrationBackup.bin");
             var manufacturingInfoBinFilePath = Path.Combine(backupPath, "ManufacturingInfobackup.bin");
             if (!File.Exists(preCalBinFilePath))

@@ -73,9 +73,9 @@ namespace Torbenia.G3Ls {
     /// <summary>Field number for the "cameraSelect" field.</summary>
     public const int CameraSelectFieldNumber = 2;
     /// <summary>
-    /// Off is the default and is treated as "not set" for serialization, hashing and merging.
+    /// Camera1 is the default and is treated as "not set" for serialization, hashing and merging.
     /// </summary>
-    private global::Torbenia.G3Ls.CameraSelection cameraSelect_ = global::Torbenia.G3Ls.CameraSelection.Off;
+    private global::Torbenia.G3Ls.CameraSelection cameraSelect_ = global::Torbenia.G3Ls.CameraSelection.Camera1;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
     public global::Torbenia.G3Ls.CameraSelection CameraSelect {
@@ -172,10 +172,10 @@ namespace Torbenia.G3Ls {
     /// <summary>Field number for the "dataGeneratorConfiguration" field.</summary>
     public const int DataGeneratorConfigurationFieldNumber = 18;
     /// <summary>
-    /// DgDisabled is the default and, like Off, is never written and never overrides a value on
+    /// DataIn is the default and, like Camera1, is never written and never overrides a value on
     /// merge.
     /// </summary>
-    private global::Torbenia.G3Ls.DataGeneratorConfiguration dataGeneratorConfiguration_ = global::Torbenia.G3Ls.DataGeneratorConfiguration.DgDisabled;
+    private global::Torbenia.G3Ls.DataGeneratorConfiguration dataGeneratorConfiguration_ = global::Torbenia.G3Ls.DataGeneratorConfiguration.DataIn;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
     public global::Torbenia.G3Ls.DataGeneratorConfiguration DataGeneratorConfiguration {
@@ -222,7 +222,7 @@ namespace Torbenia.G3Ls {
       // Fields at their default are left out of the hash, matching how they are left out of the
       // wire form; XOR means field order does not affect the result.
       int hash = 1;
-      if (CameraSelect != global::Torbenia.G3Ls.CameraSelection.Off) hash ^= CameraSelect.GetHashCode();
+      if (CameraSelect != global::Torbenia.G3Ls.CameraSelection.Camera1) hash ^= CameraSelect.GetHashCode();
       if (StartPixel != 0) hash ^= StartPixel.GetHashCode();
       if (StopPixel != 0) hash ^= StopPixel.GetHashCode();
       if (TriggerThreshold != 0) hash ^= TriggerThreshold.GetHashCode();
@@ -230,7 +230,7 @@ namespace Torbenia.G3Ls {
       if (ComparatorEnabled != false) hash ^= ComparatorEnabled.GetHashCode();
       if (EndOfLineInterruptEnabled != false) hash ^= EndOfLineInterruptEnabled.GetHashCode();
       if (TriggerInterruptEnabled != false) hash ^= TriggerInterruptEnabled.GetHashCode();
-      if (DataGeneratorConfiguration != global::Torbenia.G3Ls.DataGeneratorConfiguration.DgDisabled) hash ^= DataGeneratorConfiguration.GetHashCode();
+      if (DataGeneratorConfiguration != global::Torbenia.G3Ls.DataGeneratorConfiguration.DataIn) hash ^= DataGeneratorConfiguration.GetHashCode();
       if (_unknownFields != null) {
         hash ^= _unknownFields.GetHashCode();
       }
@@ -254,10 +254,10 @@ namespace Torbenia.G3Ls {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
     void pb::IBufferMessage.InternalWriteTo(ref pb::WriteContext output) {
-      // Each field is written only when it differs from its default (Off, 0, false, DgDisabled),
+      // Each field is written only when it differs from its default (Camera1, 0, false, DataIn),
       // so an all-default message serializes to zero bytes, and a reader cannot tell an explicit
       // default from an absent field.
-      if (CameraSelect != global::Torbenia.G3Ls.CameraSelection.Off) {
+      if (CameraSelect != global::Torbenia.G3Ls.CameraSelection.Camera1) {
         output.WriteRawTag(16);
         output.WriteEnum((int) CameraSelect);
       }
@@ -291,7 +291,7 @@ namespace Torbenia.G3Ls {
         output.WriteRawTag(128, 1);
         output.WriteBool(TriggerInterruptEnabled);
       }
-      if (DataGeneratorConfiguration != global::Torbenia.G3Ls.DataGeneratorConfiguration.DgDisabled) {
+      if (DataGeneratorConfiguration != global::Torbenia.G3Ls.DataGeneratorConfiguration.DataIn) {
         // Field 18 gives tag 18 << 3 = 144, again two varint bytes (0x90, 0x01); CalculateSize
         // counts 2 for it to match.
         output.WriteRawTag(144, 1);
@@ -309,7 +309,7 @@ namespace Torbenia.G3Ls {
       // because writers size buffers from this result; e.g. StartPixel = 300 adds 1 tag byte + 2
       // varint bytes = 3.
       int size = 0;
-      if (CameraSelect != global::Torbenia.G3Ls.CameraSelection.Off) {
+      if (CameraSelect != global::Torbenia.G3Ls.CameraSelection.Camera1) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) CameraSelect);
       }
       if (StartPixel != 0) {
@@ -334,7 +334,7 @@ namespace Torbenia.G3Ls {
       if (TriggerInterruptEnabled != false) {
         size += 2 + 1;
       }
-      if (DataGeneratorConfiguration != global::Torbenia.G3Ls.DataGeneratorConfiguration.DgDisabled) {
+      if (DataGeneratorConfiguration != global::Torbenia.G3Ls.DataGeneratorConfiguration.DataIn) {
         size += 2 + pb::CodedOutputStream.ComputeEnumSize((int) DataGeneratorConfiguration);
       }
       if (_unknownFields != null) {
@@ -350,9 +350,9 @@ namespace Torbenia.G3Ls {
       if (other == null) {
         return;
       }
-      // Merging copies only non-default values, so merging can never reset a field to Off, 0,
-      // false or DgDisabled; set the property directly to clear one.
-      if (other.CameraSelect != global::Torbenia.G3Ls.CameraSelection.Off) {
+      // Merging copies only non-default values, so merging can never reset a field to Camera1, 0,
+      // false or DataIn; set the property directly to clear one.
+      if (other.CameraSelect != global::Torbenia.G3Ls.CameraSelection.Camera1) {
         CameraSelect = other.CameraSelect;
       }
       if (other.StartPixel != 0) {
@@ -376,7 +376,7 @@ namespace Torbenia.G3Ls {
       if (other.TriggerInterruptEnabled != false) {
         TriggerInterruptEnabled = other.TriggerInterruptEnabled;
       }
-      if (other.DataGeneratorConfiguration != global::Torbenia.G3Ls.DataGeneratorConfiguration.DgDisabled) {
+      if (other.DataGeneratorConfiguration != global::Torbenia.G3Ls.DataGeneratorConfiguration.DataIn) {
         DataGeneratorConfiguration = other.DataGeneratorConfiguration;
       }
       // Unknown fields from both messages are combined, not replaced.

@@ -7,7 +7,7 @@ namespace Torbenia.G3Ls {
 
   /// <summary>
   /// Message whose fields are written in ascending field number and skipped when they hold their
-  /// default value (zero, None or a null Timestamp). A field set to its default therefore cannot be
+  /// default value (zero, Camera1 or a null Timestamp). A field set to its default therefore cannot be
   /// told apart from one never set.
   /// </summary>
   [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
@@ -221,7 +221,7 @@ namespace Torbenia.G3Ls {
       int hash = 1;
       // Default values are left out of the hash, which matches their being left out on the wire.
       if (timestamp_ != null) hash ^= Timestamp.GetHashCode();
-      if (CameraSelection != global::Torbenia.G3Ls.CameraSelection.None) hash ^= CameraSelection.GetHashCode();
+      if (CameraSelection != global::Torbenia.G3Ls.CameraSelection.Camera1) hash ^= CameraSelection.GetHashCode();
       if (FrameCount != 0) hash ^= FrameCount.GetHashCode();
       if (StartPixel != 0) hash ^= StartPixel.GetHashCode();
       if (StopPixel != 0) hash ^= StopPixel.GetHashCode();
@@ -255,7 +255,7 @@ namespace Torbenia.G3Ls {
         output.WriteRawTag(18);
         output.WriteMessage(Timestamp);
       }
-      if (CameraSelection != global::Torbenia.G3Ls.CameraSelection.None) {
+      if (CameraSelection != global::Torbenia.G3Ls.CameraSelection.Camera1) {
         output.WriteRawTag(32);
         output.WriteEnum((int) CameraSelection);
       }
@@ -308,7 +308,7 @@ namespace Torbenia.G3Ls {
         // The 1 is the tag byte. Every field numbered below 16 has a one-byte tag.
         size += 1 + pb::CodedOutputStream.ComputeMessageSize(Timestamp);
       }
-      if (CameraSelection != global::Torbenia.G3Ls.CameraSelection.None) {
+      if (CameraSelection != global::Torbenia.G3Ls.CameraSelection.Camera1) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) CameraSelection);
       }
       if (FrameCount != 0) {
@@ -362,7 +362,7 @@ namespace Torbenia.G3Ls {
       }
       // A default value in the source never overwrites a value already set here. Merging in a
       // message with ScanCount = 0 keeps the current ScanCount.
-      if (other.CameraSelection != global::Torbenia.G3Ls.CameraSelection.None) {
+      if (other.CameraSelection != global::Torbenia.G3Ls.CameraSelection.Camera1) {
         CameraSelection = other.CameraSelection;
       }
       if (other.FrameCount != 0) {

@@ -61,7 +61,7 @@ namespace Torbenia.G3Ls {
     /// Starts at the proto3 default (enum value 0) so that an unset field and a field parsed as 0
     /// look the same.
     /// </summary>
-    private global::Torbenia.G3Ls.CameraSelection cameraSelection_ = global::Torbenia.G3Ls.CameraSelection.CameraSelectionUnknown;
+    private global::Torbenia.G3Ls.CameraSelection cameraSelection_ = global::Torbenia.G3Ls.CameraSelection.Camera1;
     ///<summary>
     /// Selects which camera the data  refers to
     ///</summary>
@@ -153,7 +153,7 @@ namespace Torbenia.G3Ls {
       // Default values are left out of the hash, in the same way they are left out of
       // serialization. This keeps the hash consistent with Equals for messages that differ only in
       // whether a default was set.
-      if (CameraSelection != global::Torbenia.G3Ls.CameraSelection.CameraSelectionUnknown) hash ^= CameraSelection.GetHashCode();
+      if (CameraSelection != global::Torbenia.G3Ls.CameraSelection.Camera1) hash ^= CameraSelection.GetHashCode();
       if (baselineData_ != null) hash ^= BaselineData.GetHashCode();
       if (RawRingBufferLines.Length != 0) hash ^= RawRingBufferLines.GetHashCode();
       hash ^= metadata_.GetHashCode();
@@ -178,9 +178,9 @@ namespace Torbenia.G3Ls {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("protoc", null)]
     void pb::IBufferMessage.InternalWriteTo(ref pb::WriteContext output) {
-      // Proto3 omits fields at their default value, so CameraSelectionUnknown is never written. A
+      // Proto3 omits fields at their default value, so Camera1 is never written. A
       // reader therefore cannot tell "unknown" apart from "not sent".
-      if (CameraSelection != global::Torbenia.G3Ls.CameraSelection.CameraSelectionUnknown) {
+      if (CameraSelection != global::Torbenia.G3Ls.CameraSelection.Camera1) {
         // Tag 16 is field 2 with wire type 0 (varint): (2 << 3) | 0 = 16.
         output.WriteRawTag(16);
         output.WriteEnum((int) CameraSelection);
@@ -206,7 +206,7 @@ namespace Torbenia.G3Ls {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("protoc", null)]
     public int CalculateSize() {
       int size = 0;
-      if (CameraSelection != global::Torbenia.G3Ls.CameraSelection.CameraSelectionUnknown) {
+      if (CameraSelection != global::Torbenia.G3Ls.CameraSelection.Camera1) {
         // One byte covers the tag, because every field number below 16 needs a single-byte tag.
         // ComputeEnumSize adds the varint length of the value.
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) CameraSelection);
@@ -232,7 +232,7 @@ namespace Torbenia.G3Ls {
       if (other == null) {
         return;
       }
-      if (other.CameraSelection != global::Torbenia.G3Ls.CameraSelection.CameraSelectionUnknown) {
+      if (other.CameraSelection != global::Torbenia.G3Ls.CameraSelection.Camera1) {
         CameraSelection = other.CameraSelection;
       }
       // A sub-message present in both messages is merged field by field rather than replaced. A
@@ -348,10 +348,10 @@ namespace Torbenia.G3Ls {
     /// <summary>Field number for the "detailed_shot_result" field.</summary>
     public const int DetailedShotResultFieldNumber = 2;
     /// <summary>
-    /// Success is the zero value of DetailedShotResult. It is therefore the default, and it is
+    /// SuccessfulShot is the zero value of DetailedShotResult. It is therefore the default, and it is
     /// never written on the wire.
     /// </summary>
-    private global::Torbenia.G3Ls.DetailedShotResult detailedShotResult_ = global::Torbenia.G3Ls.DetailedShotResult.Success;
+    private global::Torbenia.G3Ls.DetailedShotResult detailedShotResult_ = global::Torbenia.G3Ls.DetailedShotResult.SuccessfulShot;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("protoc", null)]
     public global::Torbenia.G3Ls.DetailedShotResult DetailedShotResult {
@@ -400,7 +400,7 @@ namespace Torbenia.G3Ls {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("protoc", null)]
     public override int GetHashCode() {
       int hash = 1;
-      if (DetailedShotResult != global::Torbenia.G3Ls.DetailedShotResult.Success) hash ^= DetailedShotResult.GetHashCode();
+      if (DetailedShotResult != global::Torbenia.G3Ls.DetailedShotResult.SuccessfulShot) hash ^= DetailedShotResult.GetHashCode();
       hash ^= detailedCameraData_.GetHashCode();
       if (_unknownFields != null) {
         hash ^= _unknownFields.GetHashCode();
@@ -422,9 +422,9 @@ namespace Torbenia.G3Ls {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("protoc", null)]
     void pb::IBufferMessage.InternalWriteTo(ref pb::WriteContext output) {
-      // A successful shot serializes with no result field at all. Only non-Success codes take
+      // A successful shot serializes with no result field at all. Only non-SuccessfulShot codes take
       // bytes.
-      if (DetailedShotResult != global::Torbenia.G3Ls.DetailedShotResult.Success) {
+      if (DetailedShotResult != global::Torbenia.G3Ls.DetailedShotResult.SuccessfulShot) {
         output.WriteRawTag(16);
         output.WriteEnum((int) DetailedShotResult);
       }
@@ -438,7 +438,7 @@ namespace Torbenia.G3Ls {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("protoc", null)]
     public int CalculateSize() {
       int size = 0;
-      if (DetailedShotResult != global::Torbenia.G3Ls.DetailedShotResult.Success) {
+      if (DetailedShotResult != global::Torbenia.G3Ls.DetailedShotResult.SuccessfulShot) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) DetailedShotResult);
       }
       size += detailedCameraData_.CalculateSize(_repeated_detailedCameraData_codec);
@@ -454,9 +454,9 @@ namespace Torbenia.G3Ls {
       if (other == null) {
         return;
       }
-      // A Success result in other cannot overwrite a failure code already held here, because
-      // Success is the default and is skipped.
-      if (other.DetailedShotResult != global::Torbenia.G3Ls.DetailedShotResult.Success) {
+      // A SuccessfulShot result in other cannot overwrite a failure code already held here, because
+      // SuccessfulShot is the default and is skipped.
+      if (other.DetailedShotResult != global::Torbenia.G3Ls.DetailedShotResult.SuccessfulShot) {
         DetailedShotResult = other.DetailedShotResult;
       }
       // Camera records from other are appended after the existing ones. Duplicates are kept.

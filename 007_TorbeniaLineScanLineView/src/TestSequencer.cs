@@ -764,7 +764,7 @@ namespace Torbenia.LineScan.LineView
                     Type = FileTypeEnum.GoldenImage
                 };
 
-                fileUri.Uri.Add(_awsService.GetS3BucketRootUrl() + _testFriendlyName + "/" + Path.GetFileName(artifactFiles[aIdx]));
+                fileUri.Uri.Add(_awsService.GetS3BucketRootUrl() + HUB_FUNCTIONAL_S3_FOLDER_NAME + "/" + _testFriendlyName + "/" + Path.GetFileName(artifactFiles[aIdx]));
 
                 _g3lsReportService.EolReport.TestArtifacts.Add(fileUri);
 

@@ -359,7 +359,7 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
             set
             {
                 SetProperty(ref _looping, value);
-                _eventAggregator.GetEvent<ModuleLoopingRequestEvent>().Publish(new Tuple<G3lsHubGrpcClientService.ModuleRequestToLoop, bool>(G3lsHubGrpcClientService.ModuleRequestToLoop.PRE_CALIBRATION, value));
+                _eventAggregator.GetEvent<ModuleLoopingRequestEvent>().Publish(new Tuple<G3lsHubGrpcClientService.ModuleRequestToLoop, bool>(G3lsHubGrpcClientService.ModuleRequestToLoop.MODULE_PRE_CALIBRATION, value));
                 if (_looping)
                 {
                     var g3lsRawData = GetRawData();
@@ -1960,7 +1960,7 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
 
             if (_grpcService.Connected)
             {
-                _grpcService.SetTrackingMode(new SetTrackingModeRequest { TrackingMode = TrackingMode.SimulatorFreeview });
+                _grpcService.SetTrackingMode(new SetTrackingModeRequest { TrackingMode = TrackingMode.LineOfData });
             }
             //stop looping if already Looping 
             Looping = false;
@@ -1989,7 +1989,7 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
 
             if (_grpcService.Connected)
             {
-                _grpcService.SetTrackingMode(new SetTrackingModeRequest { TrackingMode = TrackingMode.SimulatorFreeview });
+                _grpcService.SetTrackingMode(new SetTrackingModeRequest { TrackingMode = TrackingMode.LineOfData });
             }
 
             //stop looping if already Looping 
@@ -2326,31 +2326,31 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
                 preCalData.CalibrationData.Camera3CalData = new CameraCalData();
                 preCalData.CalibrationData.Camera4CalData = new CameraCalData();
                 preCalData.CalibrationData.CalibrationDate = timestamp;
-                preCalData.CalibrationData.Plane1Settings.P1Height = (uint)SimulatorHeight;
-                preCalData.CalibrationData.Plane1Settings.P1Width = (uint)SimulatorWidth;
-                preCalData.CalibrationData.Plane3Settings.P3Height = (uint)ImageHeight;
-                preCalData.CalibrationData.Plane3Settings.P3Width = (uint)ImageWidth;
-                preCalData.CalibrationData.DistancesSettings.P1P2Distance = (uint)P1P2Distance;
-                preCalData.CalibrationData.DistancesSettings.P2P3Distance = (uint)P2P3Distance;
+                preCalData.CalibrationData.Plane1Settings.P1Height = SimulatorHeight;
+                preCalData.CalibrationData.Plane1Settings.P1Width = SimulatorWidth;
+                preCalData.CalibrationData.Plane3Settings.P3Height = ImageHeight;
+                preCalData.CalibrationData.Plane3Settings.P3Width = ImageWidth;
+                preCalData.CalibrationData.DistancesSettings.P1P2Distance = P1P2Distance;
+                preCalData.CalibrationData.DistancesSettings.P2P3Distance = P2P3Distance;
                 // The offsets written to the hub are the class constants, while the marker
                 // geometry uses the VLO/HLO values read from the ini.
                 preCalData.CalibrationData.CameraSettings.VLO = G3LS_VLO;
                 preCalData.CalibrationData.CameraSettings.HLO = G3LS_HLO;
-                preCalData.CalibrationData.CameraSettings.C1StartPixel = (uint)C1StartPixel;
-                preCalData.CalibrationData.CameraSettings.C1StopPixel = (uint)C1StopPixel;
-                preCalData.CalibrationData.CameraSettings.C2StartPixel = (uint)C2StartPixel;
-                preCalData.CalibrationData.CameraSettings.C2StopPixel = (uint)C2StopPixel;
-                preCalData.CalibrationData.CameraSettings.C3StartPixel = (uint)C3StartPixel;
-                preCalData.CalibrationData.CameraSettings.C3StopPixel = (uint)C3StopPixel;
-                preCalData.CalibrationData.CameraSettings.C4StartPixel = (uint)C4StartPixel;
-                preCalData.CalibrationData.CameraSettings.C4StopPixel = (uint)C4StopPixel;
+                preCalData.CalibrationData.CameraSettings.C1StartPixel = C1StartPixel;
+                preCalData.CalibrationData.CameraSettings.C1StopPixel = C1StopPixel;
+                preCalData.CalibrationData.CameraSettings.C2StartPixel = C2StartPixel;
+                preCalData.CalibrationData.CameraSettings.C2StopPixel = C2StopPixel;
+                preCalData.CalibrationData.CameraSettings.C3StartPixel = C3StartPixel;
+                preCalData.CalibrationData.CameraSettings.C3StopPixel = C3StopPixel;
+                preCalData.CalibrationData.CameraSettings.C4StartPixel = C4StartPixel;
+                preCalData.CalibrationData.CameraSettings.C4StopPixel = C4StopPixel;
                 // TriggerThreshold is filled from MinPixelLength. Threshold from the ini is not
                 // written.
-                preCalData.CalibrationData.CameraSettings.TriggerThreshold = (uint)MinPixelLength;
+                preCalData.CalibrationData.CameraSettings.TriggerThreshold = MinPixelLength;
                 preCalData.CalibrationData.CameraSettings.BaselineOffset = 20;
-                preCalData.CalibrationData.TimeoutSettings.SamePlaneTimeoutMilliseconds = (uint)PlaneTimeoutMs;
-                preCalData.CalibrationData.TimeoutSettings.FullShotTimeoutMilliseconds = (uint)EventTimeoutMs;
-                preCalData.CalibrationData.TimeoutSettings.CameraSyncInTicks = (uint)CameraSyncTicks;
+                preCalData.CalibrationData.TimeoutSettings.SamePlaneTimeoutMilliseconds = PlaneTimeoutMs;
+                preCalData.CalibrationData.TimeoutSettings.FullShotTimeoutMilliseconds = EventTimeoutMs;
+                preCalData.CalibrationData.TimeoutSettings.CameraSyncInTicks = CameraSyncTicks;
 
                 // CalPoints carry the pixels found by the last PerformPeakAnalysis and the angles
                 // from UpdateMarkerValues. Convert.ToUInt32 throws on a negative pixel.
@@ -2362,14 +2362,14 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
                 foreach (var item in _floor_markers_list)
                 {
                     Marker floorMarker = new Marker();
-                    floorMarker.Distance = (uint)item.Distance;
+                    floorMarker.Distance = item.Distance;
                     preCalData.FloorMarkers.Add(floorMarker);
                 }
 
                 foreach (var item in _wall_markers_list)
                 {
                     Marker wallMarker = new Marker();
-                    wallMarker.Distance = (uint)item.Height;
+                    wallMarker.Distance = item.Height;
                     preCalData.WallMarkers.Add(wallMarker);
                 }
 
@@ -3417,7 +3417,7 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
             // requests.
             if (_grpcService.Connected)
             {
-                _grpcService.SetTrackingMode(new SetTrackingModeRequest { TrackingMode = TrackingMode.SimulatorFreeview });
+                _grpcService.SetTrackingMode(new SetTrackingModeRequest { TrackingMode = TrackingMode.LineOfData });
             }
         }
 

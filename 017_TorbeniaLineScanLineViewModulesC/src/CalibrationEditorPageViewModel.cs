@@ -105,6 +105,8 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
             }
         }
 
+        public bool HubConnectedAndSimSettingsParsed => HubConnected;
+
         public IG3lsHubGrpcClients GrpcClientService => _grpcService as IG3lsHubGrpcClients;
 
 
@@ -1435,7 +1437,7 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
             }
             catch (Exception exc)
             {
-                Log.Record(LineViewLogLevel.Error, LineViewLogCategory.G3LS, "Calibration Editor - Failed to save to System Calibration to Hub: " + exc.Message);
+                Log.Record(LineViewLogLevel.Error, LineViewLogCategory.HUB, "Calibration Editor - Failed to save to System Calibration to Hub: " + exc.Message);
             }
             #endregion Save to hub
             #region Save to PC
@@ -1480,7 +1482,7 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
             }
             catch (Exception exc)
             {
-                Log.Record(LineViewLogLevel.Error, LineViewLogCategory.G3LS, "Calibration Editor - Failed to save System Calibration to PC: " + exc.Message);
+                Log.Record(LineViewLogLevel.Error, LineViewLogCategory.HUB, "Calibration Editor - Failed to save System Calibration to PC: " + exc.Message);
             }
             #endregion Save to PC
             #region Save to AWS
@@ -2031,14 +2033,14 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
             // is rebuilt from position when the data is loaded.
             foreach (var floorMarker in PreCalibrationFloorMarkers)
             {
-                var tempFloorMarker = new Marker();
+                var tempFloorMarker = new G3Ls.Marker();
                 tempFloorMarker.Distance = floorMarker.Distance;
                 savePreCalibrationDataRequest.PreCalibrationData.FloorMarkers.Add(tempFloorMarker);
             }
 
             foreach (var wallMarker in PreCalibrationWallMarkers)
             {
-                var tempWallMarker = new Marker();
+                var tempWallMarker = new G3Ls.Marker();
                 // A wall marker's Height is stored in the shared Marker.Distance field. The loader
                 // reads it back from Distance.
                 tempWallMarker.Distance = wallMarker.Height;
@@ -2076,7 +2078,7 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
             }
             catch(Exception exc)
             {
-                Log.Record(LineViewLogLevel.Error, LineViewLogCategory.G3LS, "Calibration Editor - Failed to save to Pre Calibration to Hub: " + exc.Message);
+                Log.Record(LineViewLogLevel.Error, LineViewLogCategory.HUB, "Calibration Editor - Failed to save to Pre Calibration to Hub: " + exc.Message);
             }
             #endregion Save to Hub
             #region Save To PC
@@ -2109,7 +2111,7 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
             }
             catch (Exception exc)
             {
-                Log.Record(LineViewLogLevel.Error, LineViewLogCategory.G3LS, "Calibration Editor - Failed to save Pre Calibration to PC: " + exc.Message);
+                Log.Record(LineViewLogLevel.Error, LineViewLogCategory.HUB, "Calibration Editor - Failed to save Pre Calibration to PC: " + exc.Message);
             }
             #endregion Save To PC
             #region Save to AWS
@@ -2319,10 +2321,12 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
         {
             var wallMarkerIndex = PreCalibrationWallMarkers.Count + 1;
             PreCalibrationWallMarkers.Add(new WallMarker_Int(wallMarkerIndex.ToString(), 0));
+            UpdatedPreDataGrid();
         }
         private void RemoveWallMarker()
         {
             PreCalibrationWallMarkers.RemoveAt(PreCalibrationWallMarkers.Count-1);
+            UpdatedPreDataGrid();
         }
 
         private void AddFloorMarker()

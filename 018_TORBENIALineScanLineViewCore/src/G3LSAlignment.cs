@@ -89,7 +89,7 @@ namespace Torbenia.LineScan.LineView.Core
         /// </summary>
         private void ReadIniParameters()
         {
-            string filePath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "BriteTix Golf\\G3LS");
+            string filePath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "EltaZa\\G3LS");
             if (!System.IO.Directory.Exists(filePath))
             {
                 System.IO.Directory.CreateDirectory(filePath);

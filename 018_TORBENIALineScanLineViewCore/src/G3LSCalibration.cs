@@ -1,6 +1,5 @@
 using Torbenia.G3Ls;
 using Torbenia.LineScan.LineView.Core.Events;
-using g3ls_managed;
 using Google.Protobuf.Collections;
 using IniParser;
 using IniParser.Model;
@@ -300,7 +299,7 @@ namespace Torbenia.LineScan.LineView.Core
         private void ReadLLCParameters()
         {
             // Create data directory
-            string strDirData = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Example Sports\G3LS");
+            string strDirData = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"EltaZa\G3LS");
             if (!Directory.Exists(strDirData))
             {
                 Directory.CreateDirectory(strDirData);

@@ -1,4 +1,4 @@
-using G3LSAlignment;
+using static Torbenia.LineScan.LineView.Core.G3LSAlignment;
 using IniParser;
 using IniParser.Exceptions;
 using IniParser.Model;
@@ -353,7 +353,7 @@ namespace Torbenia.LineScan.LineView.Core
         {
             // This settings file is shared per machine under ProgramData. The folder is created so
             // that the later WriteFile call can succeed.
-            string ProfileCompareINIPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Brightfield Sports\G3LS");
+            string ProfileCompareINIPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"EltaZa\G3LS");
             if (!Directory.Exists(ProfileCompareINIPath))
             {
                 Directory.CreateDirectory(ProfileCompareINIPath);
@@ -558,17 +558,17 @@ namespace Torbenia.LineScan.LineView.Core
                 return _Peaks;
             }
 
-            if (PeakScanRange.End == 0 || PeakScanRange.End > _LineIntArray.Length)
+            int ScanEnd = PeakScanRange.End;
+            if (ScanEnd == 0 || ScanEnd > _LineIntArray.Length)
             {
-                // This changes the shared PeakScanRange permanently, so a short line shrinks the
-                // range for every later camera and call.
-                PeakScanRange.End = _LineIntArray.Length;
+                // Only this scan is cut to the line; the shared PeakScanRange stays as set.
+                ScanEnd = _LineIntArray.Length;
             }
 
             int Length = _LineIntArray.Length;
             // The upper bound is Length - 2 so that index + 1 stays in range. A peak is reported
             // at index + 1, not at the loop index.
-            for (int CurrentPixelNumber = Math.Max(PeakScanRange.Start, 0); CurrentPixelNumber <= Math.Min(PeakScanRange.End, (Length - 2)); CurrentPixelNumber++)
+            for (int CurrentPixelNumber = Math.Max(PeakScanRange.Start, 0); CurrentPixelNumber <= Math.Min(ScanEnd, (Length - 2)); CurrentPixelNumber++)
             {
                 //check if there is a LocalMax:  y_x < y_x+1 | y_x+1 > y_x+2
                 if (_LineIntArray[CurrentPixelNumber + 1] > _LineIntArray[CurrentPixelNumber])
@@ -701,9 +701,8 @@ namespace Torbenia.LineScan.LineView.Core
             //flat/line calibration compare
             for (int i = SignalLevelScanRange.Start; i < SignalLevelScanRange.End; i++)
             {
-                // Indices past the end of the reference are skipped. The live series is indexed
-                // without a bounds check, so a shorter live line throws.
-                if (TargetCamera.ReferencePeaksPlot.Points.Count >= (i + 1))
+                // Indices past the end of the reference or of the live line are skipped.
+                if (TargetCamera.ReferencePeaksPlot.Points.Count >= (i + 1) && TestTempSeries.Points.Count >= (i + 1))
                 {
                     //first if on current index
                     if (Math.Abs(TestTempSeries.Points[i].Y - RefTempSeries.Points[i].Y) > SignalLevelTolerance)
@@ -712,7 +711,7 @@ namespace Torbenia.LineScan.LineView.Core
                         if (Math.Abs(TestTempSeries.Points[Math.Max(0, i - 1)].Y - RefTempSeries.Points[i].Y) > SignalLevelTolerance)
                         {
                             //if previous is out of tolerance, check next index
-                            if (Math.Abs(TestTempSeries.Points[Math.Min(1500, i + 1)].Y - RefTempSeries.Points[i].Y) > SignalLevelTolerance)
+                            if (Math.Abs(TestTempSeries.Points[Math.Min(TestTempSeries.Points.Count - 1, i + 1)].Y - RefTempSeries.Points[i].Y) > SignalLevelTolerance)
                             {
                                 //neither index match tolerance
                                 TargetCamera.FaultingPixelNumber = i;

@@ -8,7 +8,6 @@ using Prism.Mvvm;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Torbenia.G3Ls.GrpcApi;
 using System.Collections.Generic;
 using System.Windows;
 using System.Net.NetworkInformation;
@@ -218,7 +217,7 @@ namespace Torbenia.LineScan.LineView.Core
 			{
 				if (ENABLE_MOCK_MODE)
 				{
-					return HubStateEnum.HubstateStandby;
+					return HubStateEnum.StateStandby;
 				}
 				return _hubState;
 			}
@@ -227,27 +226,27 @@ namespace Torbenia.LineScan.LineView.Core
 				string strState = "Unknown";
 				switch (value)
 				{
-					case HubStateEnum.HubstateDetailedtracking:
+					case HubStateEnum.StateDetailedShotTracking:
 						strState = "Detailed Tracking";
 						DetailedShotTrackingActive = true;
 						break;
-					case HubStateEnum.HubstateStandby:
+					case HubStateEnum.StateStandby:
 						strState = "Standby";
 						DetailedShotTrackingActive = false;
 						break;
-					case HubStateEnum.HubstateBaseline:
+					case HubStateEnum.StateBaseline:
 						strState = "Baseline";
 						DetailedShotTrackingActive = false;
 						break;
-					case HubStateEnum.HubstateNormaltracking:
+					case HubStateEnum.StateNormalTracking:
 						strState = "Normal Tracking";
 						DetailedShotTrackingActive = false;
 						break;
-					case HubStateEnum.HubstatePlane1Tracking:
+					case HubStateEnum.StatePlane1Tracking:
 						strState = "Plane 1 Tracking";
 						DetailedShotTrackingActive = false;
 						break;
-					case HubStateEnum.HubstatePlane2Tracking:
+					case HubStateEnum.StatePlane2Tracking:
 						strState = "Plane 2 Tracking";
 						DetailedShotTrackingActive = false;
 						break;
@@ -270,7 +269,7 @@ namespace Torbenia.LineScan.LineView.Core
 			{
 				if (ENABLE_MOCK_MODE)
 				{
-					return TrackingStateEnum.Idle;
+					return TrackingStateEnum.StateTrackingNotTracking;
 				}
 				return _trackingState;
 			}
@@ -283,15 +282,15 @@ namespace Torbenia.LineScan.LineView.Core
 				Brush eventBrush = Brushes.Orange;
 				switch (value)
 				{
-					case TrackingStateEnum.Idle:
+					case TrackingStateEnum.StateTrackingNotTracking:
 						eventBrush = Brushes.IndianRed;
 						_ = HubStateString = "Not Tracking";
 						break;
-					case TrackingStateEnum.NormalTracking:
+					case TrackingStateEnum.StateTrackingStarted:
 						eventBrush = Brushes.LightGreen;
 						HubStateString = "Tracking";
 						break;
-					case TrackingStateEnum.ProcessingShot:
+					case TrackingStateEnum.StateTrackingShotProcessing:
 						eventBrush = Brushes.Yellow;
 						HubStateString = "Processing";
 						break;
@@ -310,7 +309,7 @@ namespace Torbenia.LineScan.LineView.Core
 				{
 					return true;
 				}
-				return this.HubState == HubStateEnum.HubstateStandby || this.HubState == HubStateEnum.HubstateNormaltracking;
+				return this.HubState == HubStateEnum.StateStandby || this.HubState == HubStateEnum.StateNormalTracking;
 			}
 		}
 
@@ -516,7 +515,7 @@ namespace Torbenia.LineScan.LineView.Core
 			{
 				ThrottleShotDetection = false,
 				SwingHandlerShotsAllowedRequired = false,
-				GameType = TortaNex.Core.Models.GameType.None,
+				GameType = TortaNex.Core.Models.GameType.Unknown,
 				DistanceFromTeeToScreenInInches = distanceFromTeeScreenInInches,
 				TrackingWidthInInches = trackingWidthInInches,
 				TrackingPlaneSpacingInInches = trackingPlaneSpacingInInches, 
@@ -556,11 +555,10 @@ namespace Torbenia.LineScan.LineView.Core
 
 			// This seeds the state text and the detailed-tracking flag before any hub event
 			// arrives.
-			this.HubState = HubStateEnum.HubstateStandby;
+			this.HubState = HubStateEnum.StateStandby;
 
 			this.HubInterface.HubStateEventReceived += HandleHubSystemStateChanged;
 			this.HubInterface.TrackingStateEventReceived += HandleTrackingStateChanged;
-			this.HubInterface.HubStateEventReceived += HandleHubSystemStateChanged;
 			this.StartMonitor();
 			// In mock mode the calibration is loaded at once, so CalibrationEventHandler
 			// subscribers get the mock data without waiting for a Ready transition.
@@ -689,14 +687,19 @@ namespace Torbenia.LineScan.LineView.Core
 							break;
 
 						// Entering Connected starts the heartbeat timer at once (due time 0) and
-						// starts one raw-data polling loop. The state then moves straight on to
-						// Ready, so this case runs once per successful connect.
+						// starts the raw-data polling loop unless the last one still runs. The
+						// state then moves straight on to Ready, so this case runs once per
+						// successful connect.
 						case ConnectionState.Connected:
 							this._heartbeatTimer = new Timer(new TimerCallback(Heartbeat), null, 0, HEARTBEAT_INTERVAL_MS);
-							Task.Run(() =>
+							if (!this._rawDataPolling)
 							{
-								this.ExecutePollForRawData();
-							});
+								this._rawDataPolling = true;
+								Task.Run(() =>
+								{
+									this.ExecutePollForRawData();
+								});
+							}
 							// This writes the backing field without taking the mutex. The
 							// NextState comparison below still sees the new value because it reads
 							// the same field.
@@ -783,10 +786,11 @@ namespace Torbenia.LineScan.LineView.Core
 		}
 
 		/// <summary>
-		/// This loop runs until the first exception from the hub call and then stops for good. Only
-		/// a later pass through the Connected state starts a new loop, and nothing ends a loop when
-		/// the state changes.
+		/// This loop runs until the first exception from the hub call and then stops for good. A
+		/// later pass through the Connected state starts a new loop only once this one has stopped;
+		/// a loop that outlives a reconnect goes on polling the reconnected hub.
 		/// </summary>
+		private bool _rawDataPolling;
 		private async void ExecutePollForRawData()
 		{
 			bool looping = true;
@@ -824,6 +828,7 @@ namespace Torbenia.LineScan.LineView.Core
 				// every RawDataPollRate ms.
 				await Task.Delay(this.RawDataPollRate);
 			}
+			this._rawDataPolling = false;
 		}
 
 		/// <summary>
@@ -877,7 +882,7 @@ namespace Torbenia.LineScan.LineView.Core
 		{
 			string matCalibrationUploadDir = Path.Combine(
 				Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
-				"Contoso Sim",
+				"EltaZa",
 				"G3LS",
 				"Calibration",
 				"MatCalUploadBackup"
@@ -1393,7 +1398,7 @@ namespace Torbenia.LineScan.LineView.Core
 			{
 				return new GetTrackingModeResponse
 				{
-					TrackingMode = TrackingMode.FourCameraPlane
+					TrackingMode = TrackingMode.NormalTracking
 				};
 			}
 
@@ -1420,7 +1425,7 @@ namespace Torbenia.LineScan.LineView.Core
 			{
 				return new GetCurrentHubSystemStateResponse
 				{
-					HubSystemState = HubStateEnum.HubstateStandby
+					HubSystemState = HubStateEnum.StateStandby
 				};
 			}
 
@@ -1651,7 +1656,7 @@ namespace Torbenia.LineScan.LineView.Core
 			{
 				return new GetHubLogLevelResponse
 				{
-					SyslogLevel = SysLogLevel.Info
+					SyslogLevel = SysLogLevel.Information
 				};
 			}
 

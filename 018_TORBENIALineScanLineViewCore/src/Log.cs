@@ -11,11 +11,19 @@ namespace Torbenia.LineScan.LineView.Core
         /// Values run from 0 in listed order (FATAL = 0, INFO = 4); inserting or reordering members
         /// changes their numeric values.
         /// </summary>
-        public enum LineViewLogLevel { FATAL, ERROR, WARNING, DEBUG, INFO };
+        public enum LineViewLogLevel { FATAL, ERROR, WARNING, DEBUG, INFO,
+            CRITICAL = FATAL, Critical = FATAL, Error = ERROR, WARN = WARNING, Warn = WARNING, Warning = WARNING, WRN = WARNING,
+            Debug = DEBUG, DBG = DEBUG, Trace = DEBUG, TRACE = DEBUG,
+            Info = INFO, Information = INFO, INFORMATION = INFO, Notification = INFO, NOTIFY = INFO, Base = INFO };
         /// <summary>
         /// The same rule applies: numeric values follow declaration order.
         /// </summary>
-        public enum LineViewLogCategory { GENERAL, LIFETIME, NAVIGATION, NETWORK, DATABASE, CLOUD, USERACCOUNT, SPROXY, CALIBRATION, SYSLOG };
+        public enum LineViewLogCategory { GENERAL, LIFETIME, NAVIGATION, NETWORK, DATABASE, CLOUD, USERACCOUNT, SPROXY, CALIBRATION, SYSLOG,
+            HMI, APPLICATION, Spec, INSTALLER, SYSTEM, Module, Internal, Hardware, OTHER, Exception, UI, File, Debug, Info,
+            General = GENERAL, GENRL = GENERAL, G = GENERAL, Lifetime = LIFETIME, Startup = LIFETIME, INIT = LIFETIME,
+            Calibration = CALIBRATION, Cal = CALIBRATION, Aws = CLOUD, AWS = CLOUD, CloudSubmit = CLOUD, Grpc = NETWORK,
+            USER = USERACCOUNT, Auth = USERACCOUNT, Application = APPLICATION, APP = APPLICATION, ApplicationMain = APPLICATION,
+            System = SYSTEM, GUI = UI, HUB = Hardware };
 
         public LineViewLogLevel LogLevel { get; set; }
         public LineViewLogCategory LogCategory { get; set; }
@@ -39,7 +47,7 @@ namespace Torbenia.LineScan.LineView.Core
         /// <param name="timestamp">Time of the log.</param>
         /// <param name="message">Log to record.</param>
         /// <param name="exception">Exception descriptor to record with this log.</param>
-        public Log(LineViewLogLevel level, LineViewLogCategory category, DateTime timestamp, string message, Exception exception)
+        public Log(LineViewLogLevel level, LineViewLogCategory category, DateTime timestamp, string message, Exception exception = null)
         {
             this.LogLevel = level;
             this.LogCategory = category;

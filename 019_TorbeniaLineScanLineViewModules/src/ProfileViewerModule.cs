@@ -2,7 +2,6 @@ using Torbenia.LineScan.LineView.Core.Services;
 using Torbenia.LineScan.LineView.Modules.ProfileViewer;
 using Prism.Ioc;
 using Prism.Modularity;
-using static Torbenia.LineScan.LineView.Core.Services.SubscribableHostApplication;
 
 namespace Torbenia.LineScan.LineView.Modules
 {

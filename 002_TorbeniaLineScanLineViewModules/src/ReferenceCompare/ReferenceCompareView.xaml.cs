@@ -47,7 +47,7 @@ namespace Torbenia.LineScan.LineView.Modules.ReferenceCompare
 
       if (e.Key == Key.R && (modifiers == CTRL))
       {
-        _viewModel.ShowDebugControls = !_viewModel.ShowDebugControls;
+        _viewModel.ShowReferences = !_viewModel.ShowReferences;
       }
 
       if (e.Key == Key.D && (modifiers == CTRL))

@@ -17,7 +17,7 @@ using Torbenia.LineScan.LineView.Modules.ReferenceCompare;
 using OxyPlot;
 using Torbenia.LineScan.LineView.Core.Services;
 using Torbenia.G3Ls;
-using Torbenia.LineScan.LineView.Core.G3lsHubGrpcClientService;
+using static Torbenia.LineScan.LineView.Core.G3lsHubGrpcClientService;
 using Google.Protobuf.WellKnownTypes;
 using G3LS_Plugin;
 using OxyPlot.Axes;
@@ -423,7 +423,7 @@ namespace Torbenia.LineScan.LineView.Modules.ReferenceCompare
                 // Other modules are told about every loop state change, including setting it to
                 // the same value again, because this publish runs whether or not the value
                 // changed.
-                _eventAggregator.GetEvent<ModuleLoopingRequestEvent>().Publish(new Tuple<ModuleRequestToLoop, bool>(ModuleRequestToLoop.ReferenceCompare, value));
+                _eventAggregator.GetEvent<ModuleLoopingRequestEvent>().Publish(new Tuple<ModuleRequestToLoop, bool>(ModuleRequestToLoop.MODULE_REFERENCE_COMPARE, value));
             }
         }
 
@@ -1313,12 +1313,12 @@ namespace Torbenia.LineScan.LineView.Modules.ReferenceCompare
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(FileFullPath));
             }
-            // If the lines are empty, new raw data is fetched, but point_count stays 0, so only
-            // the header is written.
+            // If the lines are empty, new raw data is fetched and counted again.
             int point_count = AllPlotLinesPointCount();
             if (point_count == 0)
             {
                 GetRawData();
+                point_count = AllPlotLinesPointCount();
             }
             string pcName = Environment.MachineName ?? "";
             StreamWriter sw = new StreamWriter(FileFullPath, false);
@@ -1354,8 +1354,8 @@ namespace Torbenia.LineScan.LineView.Modules.ReferenceCompare
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(FileFullPath));
             }
-            // Same rule as for the live lines: when the reference lines are empty, only the header
-            // line is written.
+            // A fetched frame fills only the live lines, so when no reference is loaded only the
+            // header line is written.
             int point_count = AllReferenceLinesPointCoint();
             if (point_count == 0)
             {
@@ -1673,7 +1673,7 @@ namespace Torbenia.LineScan.LineView.Modules.ReferenceCompare
         {
             // The cameras are switched to line tracking on every connection, because the profiles
             // plotted here come from line mode.
-            _grpcService.SetTrackingMode(new SetTrackingModeRequest() { TrackingMode = TrackingMode.Line });
+            _grpcService.SetTrackingMode(new SetTrackingModeRequest() { TrackingMode = TrackingMode.LineOfData });
         }
 
         private bool ValidUserName(string UserName)

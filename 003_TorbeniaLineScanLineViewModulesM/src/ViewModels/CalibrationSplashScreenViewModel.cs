@@ -76,7 +76,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 // AlgParamCal is set before the stepper opens so the hub is in calibration mode
                 // when steps begin.
                 SetTrackingModeRequest request = new SetTrackingModeRequest();
-                request.TrackingMode = TrackingMode.AlgParamCal;
+                request.TrackingMode = TrackingMode.LineOfData;
                 _grpcService.SetTrackingMode(request);
             }
 

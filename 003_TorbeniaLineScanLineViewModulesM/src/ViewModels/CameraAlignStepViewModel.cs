@@ -50,16 +50,16 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             // A selection outside Cam1 to Cam4 keeps "Unknown Camera" as the second-level title.
             switch (camSelection)
             {
-                case CameraSelection.Cam1:
+                case CameraSelection.Camera1:
                     _cameraStringSecondTitle = "Camera 1";
                     break;
-                case CameraSelection.Cam2:
+                case CameraSelection.Camera2:
                     _cameraStringSecondTitle = "Camera 2";
                     break;
-                case CameraSelection.Cam3:
+                case CameraSelection.Camera3:
                     _cameraStringSecondTitle = "Camera 3";
                     break;
-                case CameraSelection.Cam4:
+                case CameraSelection.Camera4:
                     _cameraStringSecondTitle = "Camera 4";
                     break;
 

@@ -57,22 +57,22 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             // Any other CameraSelection leaves title, image and video empty.
             switch (camSelection)
             {
-                case CameraSelection.CAM_1:
+                case CameraSelection.Camera1:
                     CameraOverviewTitleString = "Camera 1 Alignment";
                     CameraOverviewImageString = CAMERA_1_OVERVIEW_IMAGE_SRC;
                     CameraOverviewVideoString = CAMERA_1_OVERVIEW_VIDEO_SRC;
                     break;
-                case CameraSelection.CAM_2:
+                case CameraSelection.Camera2:
                     CameraOverviewTitleString = "Camera 2 Alignment";
                     CameraOverviewImageString = CAMERA_2_OVERVIEW_IMAGE_SRC;
                     CameraOverviewVideoString = CAMERA_2_OVERVIEW_VIDEO_SRC;
                     break;
-                case CameraSelection.CAM_3:
+                case CameraSelection.Camera3:
                     CameraOverviewTitleString = "Camera 3 Alignment";
                     CameraOverviewImageString = CAMERA_3_OVERVIEW_IMAGE_SRC;
                     CameraOverviewVideoString = CAMERA_3_OVERVIEW_VIDEO_SRC;
                     break;
-                case CameraSelection.CAM_4:
+                case CameraSelection.Camera4:
                     CameraOverviewTitleString = "Camera 4 Alignment";
                     CameraOverviewImageString = CAMERA_4_OVERVIEW_IMAGE_SRC;
                     CameraOverviewVideoString = CAMERA_4_OVERVIEW_VIDEO_SRC;

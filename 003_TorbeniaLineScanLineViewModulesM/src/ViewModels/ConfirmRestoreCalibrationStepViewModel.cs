@@ -121,7 +121,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             ManufacturingInfoMissing = false;
             switch (SelectedBackupCalibrationInfo.BackupSource)
             {
-                case BackupCalibrationInfo.BackupSources.Pc:
+                case BackupCalibrationInfo.BackupSources.PC:
                     ConfirmationTitleText = "Are you sure you'd like to copy calibration from PC " + SelectedBackupCalibrationInfo.Title + " to the Hub?";
                     CalibrationDataTitle = "Calibration Data on PC";
                     break;

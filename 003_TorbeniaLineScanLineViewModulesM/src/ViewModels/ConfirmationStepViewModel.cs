@@ -207,6 +207,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 // Converting the date is done only to throw early: a missing calibration or date
                 // ends up in the outer catch and shows the failure message.
                 _ = _proposedCalibrationData.CalibrationDate.ToDateTime();
+                // Image Input wrote this calibration to the hub and read it back before this step.
+                HubSaveSuccess = true;
 
                 var backupPath = _incompleteCalibrationBackupDirString?.Invoke();
 

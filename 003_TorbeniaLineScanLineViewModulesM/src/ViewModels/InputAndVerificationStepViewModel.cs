@@ -4,7 +4,7 @@ using Torbenia.LineScan.LineView.Core.EventArgs;
 using Torbenia.LineScan.LineView.Core.Events;
 using static Torbenia.LineScan.LineView.Core.G3LSAlignment;
 using static Torbenia.LineScan.LineView.Core.G3LSCalibration;
-using Torbenia.LineScan.LineView.Core.G3LSLineViewEnums;
+using static Torbenia.LineScan.LineView.Core.G3LSLineViewEnums;
 using static Torbenia.LineScan.LineView.Core.Log;
 using Torbenia.LineScan.LineView.Core.Services;
 using Google.Protobuf;
@@ -59,10 +59,10 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
         private Dictionary<CameraSelection, OxyColor> camColorDict = new Dictionary<CameraSelection, OxyColor>()
         {
-            { CameraSelection.CameraSelection1, _cam1Color},
-            { CameraSelection.CameraSelection2, _cam2Color},
-            { CameraSelection.CameraSelection3, _cam3Color},
-            { CameraSelection.CameraSelection4, _cam4Color},
+            { CameraSelection.Camera1, _cam1Color},
+            { CameraSelection.Camera2, _cam2Color},
+            { CameraSelection.Camera3, _cam3Color},
+            { CameraSelection.Camera4, _cam4Color},
 
         };
 
@@ -166,8 +166,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 SetProperty(ref _camera_1_selected, value);
                 if (value)
                 {
-                    UpdateCenterPixelValueFromCameraChanged(CameraSelection.CameraSelection1);
-                    AddAnnotations(TargetCenterPixelX, CameraSelection.CameraSelection1);
+                    UpdateCenterPixelValueFromCameraChanged(CameraSelection.Camera1);
+                    AddAnnotations(TargetCenterPixelX, CameraSelection.Camera1);
                 }
 
                 RefreshPlot(false);
@@ -183,8 +183,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
                 if (value)
                 {
-                    UpdateCenterPixelValueFromCameraChanged(CameraSelection.CameraSelection2);
-                    AddAnnotations(TargetCenterPixelX, CameraSelection.CameraSelection2);
+                    UpdateCenterPixelValueFromCameraChanged(CameraSelection.Camera2);
+                    AddAnnotations(TargetCenterPixelX, CameraSelection.Camera2);
                 }
 
                 RefreshPlot(false);
@@ -199,8 +199,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 SetProperty(ref _camera_3_Selected, value);
                 if (value)
                 {
-                    UpdateCenterPixelValueFromCameraChanged(CameraSelection.CameraSelection3);
-                    AddAnnotations(TargetCenterPixelX, CameraSelection.CameraSelection3);
+                    UpdateCenterPixelValueFromCameraChanged(CameraSelection.Camera3);
+                    AddAnnotations(TargetCenterPixelX, CameraSelection.Camera3);
                 }
                 RefreshPlot(false);
             }
@@ -215,8 +215,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
                 if (value)
                 {
-                    UpdateCenterPixelValueFromCameraChanged(CameraSelection.CameraSelection4);
-                    AddAnnotations(TargetCenterPixelX, CameraSelection.CameraSelection4);
+                    UpdateCenterPixelValueFromCameraChanged(CameraSelection.Camera4);
+                    AddAnnotations(TargetCenterPixelX, CameraSelection.Camera4);
                 }
 
                 RefreshPlot(false);
@@ -240,7 +240,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 //Inform main window we're starting or stopping a loop
                 _eventAggregator.GetEvent<ModuleLoopingRequestEvent>().Publish(
                     new Tuple<G3lsHubGrpcClientService.ModuleRequestToLoop, bool>(
-                        G3lsHubGrpcClientService.ModuleRequestToLoop.CAMERA_ALIGNMENT_LOOP_REQUEST, value)
+                        G3lsHubGrpcClientService.ModuleRequestToLoop.MODULE_MAT_CALIBRATION, value)
                     );
             }
         }
@@ -497,20 +497,20 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             get
             {
                 return (
-                    _usingReplacementCamerasDict[CameraSelection.CameraSelection1] ||
-                    _usingReplacementCamerasDict[CameraSelection.CameraSelection2] ||
-                    _usingReplacementCamerasDict[CameraSelection.CameraSelection3] ||
-                    _usingReplacementCamerasDict[CameraSelection.CameraSelection4]
+                    _usingReplacementCamerasDict[CameraSelection.Camera1] ||
+                    _usingReplacementCamerasDict[CameraSelection.Camera2] ||
+                    _usingReplacementCamerasDict[CameraSelection.Camera3] ||
+                    _usingReplacementCamerasDict[CameraSelection.Camera4]
                     );
             }
         }
-        public bool UsingCamera1Replacement => _usingReplacementCamerasDict[CameraSelection.CameraSelection1];
+        public bool UsingCamera1Replacement => _usingReplacementCamerasDict[CameraSelection.Camera1];
         public bool NotUsingCamera1Replacement => !UsingCamera1Replacement;
-        public bool UsingCamera2Replacement => _usingReplacementCamerasDict[CameraSelection.CameraSelection2];
+        public bool UsingCamera2Replacement => _usingReplacementCamerasDict[CameraSelection.Camera2];
         public bool NotUsingCamera2Replacement => !UsingCamera2Replacement;
-        public bool UsingCamera3Replacement => _usingReplacementCamerasDict[CameraSelection.CameraSelection3];
+        public bool UsingCamera3Replacement => _usingReplacementCamerasDict[CameraSelection.Camera3];
         public bool NotUsingCamera3Replacement => !UsingCamera3Replacement;
-        public bool UsingCamera4Replacement => _usingReplacementCamerasDict[CameraSelection.CameraSelection4];
+        public bool UsingCamera4Replacement => _usingReplacementCamerasDict[CameraSelection.Camera4];
         public bool NotUsingCamera4Replacement => !UsingCamera4Replacement;
 
         public InputAndVerificationStepViewModel(
@@ -548,17 +548,17 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
             _usingReplacementCamerasDict = new Dictionary<CameraSelection, bool>
             {
-                [CameraSelection.CameraSelection1] = false,
-                [CameraSelection.CameraSelection2] = false,
-                [CameraSelection.CameraSelection3] = false,
-                [CameraSelection.CameraSelection4] = false
+                [CameraSelection.Camera1] = false,
+                [CameraSelection.Camera2] = false,
+                [CameraSelection.Camera3] = false,
+                [CameraSelection.Camera4] = false
             };
             _replacementCameraCalDataDict = new Dictionary<CameraSelection, ReplacementCameraData>
             {
-                [CameraSelection.CameraSelection1] = new ReplacementCameraData(),
-                [CameraSelection.CameraSelection2] = new ReplacementCameraData(),
-                [CameraSelection.CameraSelection3] = new ReplacementCameraData(),
-                [CameraSelection.CameraSelection4] = new ReplacementCameraData()
+                [CameraSelection.Camera1] = new ReplacementCameraData(),
+                [CameraSelection.Camera2] = new ReplacementCameraData(),
+                [CameraSelection.Camera3] = new ReplacementCameraData(),
+                [CameraSelection.Camera4] = new ReplacementCameraData()
             };
 
             _finalMiddlePixelDictionary = new Dictionary<CameraSelection, FinalCameraAlignEventMessage>();
@@ -630,22 +630,22 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
         private void UpdatePlotModelFromLineData(FinalCameraAlignEventMessage finalCamAlignMessage)
         {
             LineSeries lineSeriesToUpdate = new LineSeries();
-            Camera cameraToUpdate = new Camera();
+            G3LSAlignment.Camera cameraToUpdate = new G3LSAlignment.Camera();
             switch (finalCamAlignMessage.CamSelection)
             {
-                case CameraSelection.CameraSelection1:
+                case CameraSelection.Camera1:
                     lineSeriesToUpdate = Cam1Line;
                     cameraToUpdate = G3LSAln.Cam1;
                     break;
-                case CameraSelection.CameraSelection2:
+                case CameraSelection.Camera2:
                     lineSeriesToUpdate = Cam2Line;
                     cameraToUpdate = G3LSAln.Cam2;
                     break;
-                case CameraSelection.CameraSelection3:
+                case CameraSelection.Camera3:
                     lineSeriesToUpdate = Cam3Line;
                     cameraToUpdate = G3LSAln.Cam3;
                     break;
-                case CameraSelection.CameraSelection4:
+                case CameraSelection.Camera4:
                     lineSeriesToUpdate = Cam4Line;
                     cameraToUpdate = G3LSAln.Cam4;
                     break;
@@ -852,29 +852,29 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                         throw new Exception("No precalibration data found");
                     }
 
-                    // Missing settings give 0. Integer division by 100 truncates, for example 1250
-                    // becomes 12.
+                    // Missing settings give 0. VLO and HLO are hundredths, for example 1250 becomes
+                    // 12.5.
                     int VLO = _originalPreCalibrationData.CalibrationData?.CameraSettings?.VLO ?? 0;
                     int HLO = _originalPreCalibrationData.CalibrationData?.CameraSettings?.HLO ?? 0;
-                    int height = VLO / 100;
-                    int offset = HLO / 100;
+                    double height = VLO / 100d;
+                    double offset = HLO / 100d;
                     CameraCalData cameraCalData = new CameraCalData();
 
                     switch (camSelection)
                     {
-                        case CameraSelection.CameraSelection1:
+                        case CameraSelection.Camera1:
                             cameraCalData = _originalPreCalibrationData.CalibrationData.Camera1CalData;
                             break;
 
-                        case CameraSelection.CameraSelection2:
+                        case CameraSelection.Camera2:
                             cameraCalData = _originalPreCalibrationData.CalibrationData.Camera2CalData;
                             break;
 
-                        case CameraSelection.CameraSelection3:
+                        case CameraSelection.Camera3:
                             cameraCalData = _originalPreCalibrationData.CalibrationData.Camera3CalData;
                             break;
 
-                        case CameraSelection.CameraSelection4:
+                        case CameraSelection.Camera4:
                             cameraCalData = _originalPreCalibrationData.CalibrationData.Camera4CalData;
                             break;
 
@@ -897,15 +897,15 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
         {
             _preCalibrationData = preCalibrationData;
             // Update center pixel based on what is matched to current preCalibration
-            G3Ls.CameraSelection currentCamSelection = G3Ls.CameraSelection.CameraSelection1;
+            G3Ls.CameraSelection currentCamSelection = G3Ls.CameraSelection.Camera1;
             if (Camera1Selected)
-                currentCamSelection = G3Ls.CameraSelection.CameraSelection1;
+                currentCamSelection = G3Ls.CameraSelection.Camera1;
             else if (Camera2Selected)
-                currentCamSelection = G3Ls.CameraSelection.CameraSelection2;
+                currentCamSelection = G3Ls.CameraSelection.Camera2;
             else if (Camera3Selected)
-                currentCamSelection = G3Ls.CameraSelection.CameraSelection3;
+                currentCamSelection = G3Ls.CameraSelection.Camera3;
             else if (Camera4Selected)
-                currentCamSelection = G3Ls.CameraSelection.CameraSelection4;
+                currentCamSelection = G3Ls.CameraSelection.Camera4;
 
             UpdateCenterPixelValueFromCameraChanged(currentCamSelection);
         }
@@ -958,8 +958,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             Camera2Selected = false;
             Camera3Selected = false;
             Camera4Selected = false;
-            UpdateCenterPixelValueFromCameraChanged(CameraSelection.CameraSelection1);
-            AddAnnotations(TargetCenterPixelX, CameraSelection.CameraSelection1);
+            UpdateCenterPixelValueFromCameraChanged(CameraSelection.Camera1);
+            AddAnnotations(TargetCenterPixelX, CameraSelection.Camera1);
             LoopStateString = "Continuous Scan - STOP";
         }
 
@@ -999,8 +999,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 int VLO = _preCalibrationData.CalibrationData?.CameraSettings?.VLO ?? 0;
                 int HLO = _preCalibrationData.CalibrationData?.CameraSettings?.HLO ?? 0;
                 // Convert the uint to cm
-                double height = VLO / 100;
-                double offset = HLO / 100;
+                double height = VLO / 100d;
+                double offset = HLO / 100d;
 
                 double floorMarkerAngle = G3LSCalibration.CalculateFloorMarkerAngle(_state.BoothWidth, _state.BoothHeight, _state.GimbalRecessDepth, offset, height, 0.0);
                 // All four cameras must have reported a middle pixel. The dictionary lookups below
@@ -1014,10 +1014,10 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     return false;
                 }
 
-                int cam1MiddlePixel = _finalMiddlePixelDictionary[CameraSelection.CameraSelection1].MiddlePixel;
-                int cam2MiddlePixel = _finalMiddlePixelDictionary[CameraSelection.CameraSelection2].MiddlePixel;
-                int cam3MiddlePixel = _finalMiddlePixelDictionary[CameraSelection.CameraSelection3].MiddlePixel;
-                int cam4MiddlePixel = _finalMiddlePixelDictionary[CameraSelection.CameraSelection4].MiddlePixel;
+                int cam1MiddlePixel = _finalMiddlePixelDictionary[CameraSelection.Camera1].MiddlePixel;
+                int cam2MiddlePixel = _finalMiddlePixelDictionary[CameraSelection.Camera2].MiddlePixel;
+                int cam3MiddlePixel = _finalMiddlePixelDictionary[CameraSelection.Camera3].MiddlePixel;
+                int cam4MiddlePixel = _finalMiddlePixelDictionary[CameraSelection.Camera4].MiddlePixel;
 
                 Log.Record(LineViewLogLevel.INFO, LineViewLogCategory.APPLICATION, $"Final Calibration: Cam1 Midle Pixel = {cam1MiddlePixel}");
                 Log.Record(LineViewLogLevel.INFO, LineViewLogCategory.APPLICATION, $"Final Calibration: Cam2 Midle Pixel = {cam2MiddlePixel}");
@@ -1028,9 +1028,9 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
                 // Grab the initializaion calibration curve point values
                 RepeatedField<CalCurvePoint> cam1InitialCalPoints = new RepeatedField<CalCurvePoint>();
-                if (_usingReplacementCamerasDict[CameraSelection.CameraSelection1])
+                if (_usingReplacementCamerasDict[CameraSelection.Camera1])
                 {
-                    cam1InitialCalPoints = _replacementCameraCalDataDict[CameraSelection.CameraSelection1].CameraCalData.CameraCurve;
+                    cam1InitialCalPoints = _replacementCameraCalDataDict[CameraSelection.Camera1].CameraCalData.CameraCurve;
                 }
                 else
                 {
@@ -1050,9 +1050,9 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 }
 
                 RepeatedField<CalCurvePoint> cam2InitialCalPoints = new RepeatedField<CalCurvePoint>();
-                if (_usingReplacementCamerasDict[CameraSelection.CameraSelection2])
+                if (_usingReplacementCamerasDict[CameraSelection.Camera2])
                 {
-                    cam2InitialCalPoints = _replacementCameraCalDataDict[CameraSelection.CameraSelection2].CameraCalData.CameraCurve;
+                    cam2InitialCalPoints = _replacementCameraCalDataDict[CameraSelection.Camera2].CameraCalData.CameraCurve;
                 }
                 else
                 {
@@ -1073,9 +1073,9 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
 
                 RepeatedField<CalCurvePoint> cam3InitialCalPoints = new RepeatedField<CalCurvePoint>();
-                if (_usingReplacementCamerasDict[CameraSelection.CameraSelection3])
+                if (_usingReplacementCamerasDict[CameraSelection.Camera3])
                 {
-                    cam3InitialCalPoints = _replacementCameraCalDataDict[CameraSelection.CameraSelection3].CameraCalData.CameraCurve;
+                    cam3InitialCalPoints = _replacementCameraCalDataDict[CameraSelection.Camera3].CameraCalData.CameraCurve;
                 }
                 else
                 {
@@ -1096,9 +1096,9 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
 
                 RepeatedField<CalCurvePoint> cam4InitialCalPoints = new RepeatedField<CalCurvePoint>();
-                if (_usingReplacementCamerasDict[CameraSelection.CameraSelection4])
+                if (_usingReplacementCamerasDict[CameraSelection.Camera4])
                 {
-                    cam4InitialCalPoints = _replacementCameraCalDataDict[CameraSelection.CameraSelection4].CameraCalData.CameraCurve;
+                    cam4InitialCalPoints = _replacementCameraCalDataDict[CameraSelection.Camera4].CameraCalData.CameraCurve;
                 }
                 else
                 {
@@ -1179,7 +1179,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 }
 
                 string hostname = System.Environment.MachineName ?? "";
-                string commonDirectoryPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Example Vendor", "G3LS", "Calibration");
+                string commonDirectoryPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "EltaZa", "G3LS", "Calibration");
                 string systemSerialNumber = _grpcService.HubInterface.GetManufacturingInfo(new GetManufacturingInfoRequest()).ManufacturingInfo.SystemSerialNumber;
                 string testTimeString = dt.ToString(Constants.TEST_TIME_FORMAT_STRING);
                 string baseCalDataFileName = $"{hostname}_{systemSerialNumber}_{testTimeString}";
@@ -1225,16 +1225,16 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                         {
                             switch (cameraUsingReplacement.Key)
                             {
-                                case CameraSelection.CameraSelection1:
+                                case CameraSelection.Camera1:
                                     preCalibrationDataToSave.CalibrationData.Camera1CalData = new CameraCalData(_replacementCameraCalDataDict[cameraUsingReplacement.Key].CameraCalData);
                                     break;
-                                case CameraSelection.CameraSelection2:
+                                case CameraSelection.Camera2:
                                     preCalibrationDataToSave.CalibrationData.Camera2CalData = new CameraCalData(_replacementCameraCalDataDict[cameraUsingReplacement.Key].CameraCalData);
                                     break;
-                                case CameraSelection.CameraSelection3:
+                                case CameraSelection.Camera3:
                                     preCalibrationDataToSave.CalibrationData.Camera3CalData = new CameraCalData(_replacementCameraCalDataDict[cameraUsingReplacement.Key].CameraCalData);
                                     break;
-                                case CameraSelection.CameraSelection4:
+                                case CameraSelection.Camera4:
                                     preCalibrationDataToSave.CalibrationData.Camera4CalData =  new CameraCalData(_replacementCameraCalDataDict[cameraUsingReplacement.Key].CameraCalData);
                                     break;
                                 default:
@@ -1467,10 +1467,10 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
         private Boolean ReceivedAllMiddlePixels()
         {
-            return _finalMiddlePixelDictionary.ContainsKey(CameraSelection.CameraSelection1) &&
-                _finalMiddlePixelDictionary.ContainsKey(CameraSelection.CameraSelection2) &&
-                _finalMiddlePixelDictionary.ContainsKey(CameraSelection.CameraSelection3) &&
-                _finalMiddlePixelDictionary.ContainsKey(CameraSelection.CameraSelection4);
+            return _finalMiddlePixelDictionary.ContainsKey(CameraSelection.Camera1) &&
+                _finalMiddlePixelDictionary.ContainsKey(CameraSelection.Camera2) &&
+                _finalMiddlePixelDictionary.ContainsKey(CameraSelection.Camera3) &&
+                _finalMiddlePixelDictionary.ContainsKey(CameraSelection.Camera4);
         }
 
         private void SendAndVerifyCalToHub(SetSystemCalibrationRequest calDataToSaveRequest)
@@ -1541,14 +1541,14 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
         /// </summary>
         private static CameraSelection GetFirstCameraSelection(G3lsPlane plane)
         {
-            CameraSelection firstCamSelection = CameraSelection.CameraSelection1;
+            CameraSelection firstCamSelection = CameraSelection.Camera1;
             switch (plane)
             {
-                case G3lsPlane.FIRST:
-                    firstCamSelection = CameraSelection.CameraSelection1;
+                case G3lsPlane.PLANE_1:
+                    firstCamSelection = CameraSelection.Camera1;
                     break;
-                case G3lsPlane.SECOND:
-                    firstCamSelection = CameraSelection.CameraSelection3;
+                case G3lsPlane.PLANE_2:
+                    firstCamSelection = CameraSelection.Camera3;
                     break;
                 default:
                     break;
@@ -1708,7 +1708,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             {
                 switch (cc.cameraSelection)
                 {
-                    case CameraSelection.CameraSelection1:
+                    case CameraSelection.Camera1:
                         _initialCam1CalPoints = cc.calCurvePoints;
                         _preCalibrationData.CalibrationData.Camera1CalData.CameraCurve.Clear();
                         foreach (CalCurvePoint point in cc.calCurvePoints)
@@ -1716,7 +1716,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                             _preCalibrationData.CalibrationData.Camera1CalData.CameraCurve.Add(point);
                         }
                         break;
-                    case CameraSelection.CameraSelection2:
+                    case CameraSelection.Camera2:
                         _initialCam2CalPoints = cc.calCurvePoints;
                         _preCalibrationData.CalibrationData.Camera2CalData.CameraCurve.Clear();
                         foreach (CalCurvePoint point in cc.calCurvePoints)
@@ -1724,7 +1724,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                             _preCalibrationData.CalibrationData.Camera2CalData.CameraCurve.Add(point);
                         }
                         break;
-                    case CameraSelection.CameraSelection3:
+                    case CameraSelection.Camera3:
                         _initialCam3CalPoints = cc.calCurvePoints;
                         _preCalibrationData.CalibrationData.Camera3CalData.CameraCurve.Clear();
                         foreach (CalCurvePoint point in cc.calCurvePoints)
@@ -1732,7 +1732,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                             _preCalibrationData.CalibrationData.Camera3CalData.CameraCurve.Add(point);
                         }
                         break;
-                    case CameraSelection.CameraSelection4:
+                    case CameraSelection.Camera4:
                         _initialCam4CalPoints = cc.calCurvePoints;
                         _preCalibrationData.CalibrationData.Camera4CalData.CameraCurve.Clear();
                         foreach (CalCurvePoint point in cc.calCurvePoints)
@@ -1787,10 +1787,10 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             ImageWidthText = "";
             ImageOffsetFromFloorText = "";
 
-            _usingReplacementCamerasDict[CameraSelection.CameraSelection1] = false;
-            _usingReplacementCamerasDict[CameraSelection.CameraSelection2] = false;
-            _usingReplacementCamerasDict[CameraSelection.CameraSelection3] = false;
-            _usingReplacementCamerasDict[CameraSelection.CameraSelection4] = false;
+            _usingReplacementCamerasDict[CameraSelection.Camera1] = false;
+            _usingReplacementCamerasDict[CameraSelection.Camera2] = false;
+            _usingReplacementCamerasDict[CameraSelection.Camera3] = false;
+            _usingReplacementCamerasDict[CameraSelection.Camera4] = false;
         }
 
     }

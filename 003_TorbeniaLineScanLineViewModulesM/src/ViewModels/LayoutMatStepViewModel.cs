@@ -34,9 +34,9 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
         private DelegateCommand _commandExitOverviewStepper;
         private DelegateCommand _commandLigtsOnOff;
 
-        public bool IsPlane1 => (_plane == G3lsPlane.G3LS_PLANE_1);
+        public bool IsPlane1 => (_plane == G3lsPlane.PLANE_1);
 
-        public bool IsPlane2 => (_plane == G3lsPlane.G3LS_PLANE_2);
+        public bool IsPlane2 => (_plane == G3lsPlane.PLANE_2);
 
         private bool LightsAreOn { get; set; } = true;
 

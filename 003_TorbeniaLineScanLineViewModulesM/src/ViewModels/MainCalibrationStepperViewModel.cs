@@ -46,7 +46,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
         /// <summary>
         /// Both values are filled only through callbacks from the image input step. Until that step
-        /// reports them, RevertCalibration sends a null existing calibration to the hub.
+        /// reports them, RevertCalibration has nothing to restore and leaves the hub alone.
         /// </summary>
         private CalibrationData existingCalibrationData, proposedCalibrationData;
         private bool isUsingAnyCameraReplacement = false;
@@ -199,12 +199,12 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             }
 
             _boothInputStepViewModel = new BoothInputStepViewModel(regionManager, ea, _state);
-            _plane1LayoutMatStepViewModel = new LayoutMatStepViewModel(regionManager, ea, grpcService, G3LSLineViewEnums.G3lsPlane.PlaneOne, preCalData);
-            _camera1AlignStepViewModel = new CameraAlignStepViewModel(ea, grpcService, CameraSelection.Cam0, preCalData, _state);
-            _camera2AlignStepViewModel = new CameraAlignStepViewModel(ea, grpcService, CameraSelection.Cam1, preCalData, _state);
-            _plane2LayoutMatStepViewModel = new LayoutMatStepViewModel(regionManager, ea, grpcService, G3LSLineViewEnums.G3lsPlane.PlaneTwo, preCalData);
-            _camera3AlignStepViewModel = new CameraAlignStepViewModel(ea, grpcService, CameraSelection.Cam2, preCalData, _state);
-            _camera4AlignStepViewModel = new CameraAlignStepViewModel(ea, grpcService, CameraSelection.Cam3, preCalData, _state);
+            _plane1LayoutMatStepViewModel = new LayoutMatStepViewModel(regionManager, ea, grpcService, G3LSLineViewEnums.G3lsPlane.PLANE_1, preCalData);
+            _camera1AlignStepViewModel = new CameraAlignStepViewModel(ea, grpcService, CameraSelection.Camera1, preCalData, _state);
+            _camera2AlignStepViewModel = new CameraAlignStepViewModel(ea, grpcService, CameraSelection.Camera2, preCalData, _state);
+            _plane2LayoutMatStepViewModel = new LayoutMatStepViewModel(regionManager, ea, grpcService, G3LSLineViewEnums.G3lsPlane.PLANE_2, preCalData);
+            _camera3AlignStepViewModel = new CameraAlignStepViewModel(ea, grpcService, CameraSelection.Camera3, preCalData, _state);
+            _camera4AlignStepViewModel = new CameraAlignStepViewModel(ea, grpcService, CameraSelection.Camera4, preCalData, _state);
             _projectorAlignmentStepViewModel = new ProjectorAlignmentStepViewModel(ea, grpcService);
             // The image input step reports existing, proposed, backup folder and replacement
             // values back into this class. The accuracy and confirmation steps read them later
@@ -264,11 +264,11 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
             switch (accuracyEvaluationStatus)
             {
-                case TrackingGridViewModel.AccuracyEvaluationCompletionStatus.Passed:
+                case TrackingGridViewModel.AccuracyEvaluationCompletionStatus.SUCCESS:
                     Log.Record(Log.LineViewLogLevel.INFO, Log.LineViewLogCategory.System, "Accuracy Evaluation: Passed");
                     RequestContinueStepper();
                     break;
-                case TrackingGridViewModel.AccuracyEvaluationCompletionStatus.Aborted:
+                case TrackingGridViewModel.AccuracyEvaluationCompletionStatus.FAIL:
                     Log.Record(Log.LineViewLogLevel.INFO, Log.LineViewLogCategory.System, "Accuracy Evaluation: Failed or Aborted");
                     MessageBox.Show($"Calibration Aborted\r\nReverted Calibration on Hub", "Calibration Aborted", MessageBoxButton.OK, MessageBoxImage.Hand);
 
@@ -301,6 +301,9 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
         /// </summary>
         private void RevertCalibration()
         {
+            if (existingCalibrationData == null)
+                return;
+
             var request = new SetSystemCalibrationRequest { CalibrationData = existingCalibrationData };
             _grpcService.HubInterface.SetSystemCalibration(request);
             _grpcService.UpdateCalibrationData();
@@ -353,7 +356,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
             if (_grpcService.Connected)
             {
-                var trackingModeRequest = new SetTrackingModeRequest { TrackingMode = TrackingMode.Verification };
+                var trackingModeRequest = new SetTrackingModeRequest { TrackingMode = TrackingMode.NormalTracking };
                 _grpcService.SetTrackingMode(trackingModeRequest);
 
                 CheckForPreCalibration();
@@ -378,6 +381,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             _state.GimbalRecessDepth = 0;
             _state.P1P2Distance = 0;
             _state.P2P3Distance = 0;
+            existingCalibrationData = null;
 
             _boothInputStepViewModel.CleanStep();
             _plane1LayoutMatStepViewModel.CleanStep();

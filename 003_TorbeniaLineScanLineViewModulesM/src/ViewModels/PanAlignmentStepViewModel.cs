@@ -338,7 +338,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 // Every change, including setting the same value again, tells the hub service
                 // whether pan alignment wants data streamed.
                 _eventAggregator.GetEvent<ModuleLoopingRequestEvent>().Publish(
-                    new Tuple<G3lsHubGrpcClientService.ModuleRequestToLoop, bool>(G3lsHubGrpcClientService.ModuleRequestToLoop.PanAlignment, value)
+                    new Tuple<G3lsHubGrpcClientService.ModuleRequestToLoop, bool>(G3lsHubGrpcClientService.ModuleRequestToLoop.MODULE_MAT_CALIBRATION, value)
                     );
             }
 
@@ -567,7 +567,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             // Widen by 75 pixels on each side so markers near the scan edges still count toward
             // the signal level. For example, a scan of 900..1100 becomes 825..1175.
             var scanRange = new G3LSProfileCompare.ScanRange(StartScanXPixel - 75, StopScanXPixel + 75);
-            List<Peak> peaks = new List<Peak>();
+            List<G3LSAlignment.Peak> peaks = new List<G3LSAlignment.Peak>();
             LineSeries targetCamLine = new LineSeries();
             if (cameraSelection == CameraSelection.Camera1)
             {
@@ -623,10 +623,10 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
         }
 
-        private List<Peak> FilterPeaksWithinScanRange(G3LSProfileCompare.ScanRange scanRange, List<Peak> allPeaks)
+        private List<G3LSAlignment.Peak> FilterPeaksWithinScanRange(G3LSProfileCompare.ScanRange scanRange, List<G3LSAlignment.Peak> allPeaks)
         {
-            List<Peak> result = new List<Peak>();
-            foreach (Peak p in allPeaks)
+            List<G3LSAlignment.Peak> result = new List<G3LSAlignment.Peak>();
+            foreach (G3LSAlignment.Peak p in allPeaks)
             {
                 // Both ends are inclusive.
                 if (p.Pixel >= scanRange.Start && p.Pixel <= scanRange.End)

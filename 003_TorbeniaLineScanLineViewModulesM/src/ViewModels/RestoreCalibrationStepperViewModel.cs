@@ -250,6 +250,13 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     }
                 }
 
+                // Check date -> skip if invalid
+                if (calData?.CalibrationDate == null)
+                {
+                    Log.Record(LineViewLogLevel.Info, LineViewLogCategory.HMI, "Calibration file at " + calBackupSubDirectory + " has invalid DateTime");
+                    continue;
+                }
+
                 // Update calibration data in order to fill in the depricated cal data
                 G3LSCalibration.UpdateCalibrationDataFromDeprecatedFields(ref calData);
 
@@ -294,13 +301,6 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                         }
                         break;
                     }
-                }
-
-                // Check date -> skip if invalid
-                if (calData.CalibrationDate == null)
-                {
-                    Log.Record(LineViewLogLevel.Info, LineViewLogCategory.HMI, "Calibration file at " + calBackupSubDirectory + " has invalid DateTime");
-                    continue;
                 }
 
                 manufacturingInfo = new ManufacturingInfo();
@@ -352,13 +352,13 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 if (calBackupSubDirectory.Contains("INCOMPLETE"))
                     status = BackupCalibrationInfo.CalibrationStatuses.Incomplete;
                 else if (calBackupSubDirectory.Contains("FAILED"))
-                    status = BackupCalibrationInfo.CalibrationStatuses.Failed;
+                    status = BackupCalibrationInfo.CalibrationStatuses.Failure;
                 else if (calBackupSubDirectory.Contains("WARNING"))
                     status = BackupCalibrationInfo.CalibrationStatuses.Warning;
                 else
-                    status = BackupCalibrationInfo.CalibrationStatuses.Passed;
+                    status = BackupCalibrationInfo.CalibrationStatuses.Success;
 
-                BackupCalibrationInfo newCalibrationInfo = new BackupCalibrationInfo(calBackupSubDirectory, BackupCalibrationInfo.BackupSources.FileBackup, calData, preCalData,
+                BackupCalibrationInfo newCalibrationInfo = new BackupCalibrationInfo(calBackupSubDirectory, BackupCalibrationInfo.BackupSources.PC, calData, preCalData,
                     false, status, manufacturingInfo);
 
 
@@ -585,7 +585,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             // The path is a fixed label passed to BackupCalibrationInfo; it does not affect what
             // data is loaded, which comes from the hub calls above.
             var pcCalibrationBackupInfo = ConvertCalibrationDataToCalibrationInfo(@"C:\ProgramData\EltaZa\G3LS\Calibration\FullCalBackup",
-                BackupCalibrationInfo.BackupSources.FileBackup, dataFromPcBackup, preCalibrationPcData, true,
+                BackupCalibrationInfo.BackupSources.PC, dataFromPcBackup, preCalibrationPcData, true,
                 BackupCalibrationInfo.CalibrationStatuses.Active, manufacturuingInfoPcData);
 
             backupCalibrations.Insert(0, pcCalibrationBackupInfo);
@@ -602,7 +602,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     ManufacturingInfo manufacturingInfoPoleData = _grpcService.HubInterface.GetManufacturingInfo(new GetManufacturingInfoRequest()).ManufacturingInfo;
 
                     // "/data" is a fixed path label for the device-side calibration.
-                    BackupCalibrationInfo poleCalibrationInfo = ConvertCalibrationDataToCalibrationInfo("/data", BackupCalibrationInfo.BackupSources.PiBackup, dataFromPi, preCalibrationPoleData,
+                    BackupCalibrationInfo poleCalibrationInfo = ConvertCalibrationDataToCalibrationInfo("/data", BackupCalibrationInfo.BackupSources.Hub, dataFromPi, preCalibrationPoleData,
                         true,
                         BackupCalibrationInfo.CalibrationStatuses.Active, manufacturingInfoPoleData);
 

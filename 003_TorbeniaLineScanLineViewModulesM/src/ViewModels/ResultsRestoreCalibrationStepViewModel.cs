@@ -82,7 +82,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             {
                 switch (ConfirmedBackupCalibration.BackupSource)
                 {
-                    case BackupCalibrationInfo.BackupSources.Pc:
+                    case BackupCalibrationInfo.BackupSources.PC:
                         // The save runs on a worker thread so the gRPC round trips do not block
                         // the UI. Result properties are therefore set off the UI thread while the
                         // save is in progress.

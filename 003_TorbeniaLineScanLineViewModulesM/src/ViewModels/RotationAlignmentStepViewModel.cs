@@ -123,16 +123,16 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
             switch (camSelection)
             {
-                case CameraSelection.SL00:
+                case CameraSelection.Camera1:
                     CameraSelectionLabel = "Camera 1";
                     break;
-                case CameraSelection.SL01:
+                case CameraSelection.Camera2:
                     CameraSelectionLabel = "Camera 2";
                     break;
-                case CameraSelection.SL02:
+                case CameraSelection.Camera3:
                     CameraSelectionLabel = "Camera 3";
                     break;
-                case CameraSelection.SL03:
+                case CameraSelection.Camera4:
                     CameraSelectionLabel = "Camera 4";
                     break;
             }
@@ -167,16 +167,16 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             {
                 switch (replacementCameraData.CameraBoardInfo.CameraSelection)
                 {
-                    case CameraSelection.SL00:
+                    case CameraSelection.Camera1:
                         _preCalibrationData.CalibrationData.Camera1CalData = replacementCameraData.CameraCalData;
                         break;
-                    case CameraSelection.SL01:
+                    case CameraSelection.Camera2:
                         _preCalibrationData.CalibrationData.Camera2CalData = replacementCameraData.CameraCalData;
                         break;
-                    case CameraSelection.SL02:
+                    case CameraSelection.Camera3:
                         _preCalibrationData.CalibrationData.Camera3CalData = replacementCameraData.CameraCalData;
                         break;
-                    case CameraSelection.SL03:
+                    case CameraSelection.Camera4:
                         _preCalibrationData.CalibrationData.Camera4CalData = replacementCameraData.CameraCalData;
                         break;
                 }
@@ -191,18 +191,18 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             {
                 switch (cameraSelection)
                 {
-                    case CameraSelection.SL00:
+                    case CameraSelection.Camera1:
                         // Puts the camera's own original data back, so the working copy again
                         // matches what the step was built with.
                         _preCalibrationData.CalibrationData.Camera1CalData = _originalPreCalibrationData.CalibrationData.Camera1CalData;
                         break;
-                    case CameraSelection.SL01:
+                    case CameraSelection.Camera2:
                         _preCalibrationData.CalibrationData.Camera2CalData = _originalPreCalibrationData.CalibrationData.Camera2CalData;
                         break;
-                    case CameraSelection.SL02:
+                    case CameraSelection.Camera3:
                         _preCalibrationData.CalibrationData.Camera3CalData = _originalPreCalibrationData.CalibrationData.Camera3CalData;
                         break;
-                    case CameraSelection.SL03:
+                    case CameraSelection.Camera4:
                         _preCalibrationData.CalibrationData.Camera4CalData = _originalPreCalibrationData.CalibrationData.Camera4CalData;
                         break;
                 }
@@ -336,7 +336,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             {
                 SetProperty(ref _looping, value);
                 NotLooping = !_looping;
-                _eventAggregator.GetEvent<ModuleLoopingRequestEvent>().Publish(new Tuple<G3lsHubGrpcClientService.ModuleRequestToLoop, bool>(G3lsHubGrpcClientService.ModuleRequestToLoop.STEPLOOP, value));
+                _eventAggregator.GetEvent<ModuleLoopingRequestEvent>().Publish(new Tuple<G3lsHubGrpcClientService.ModuleRequestToLoop, bool>(G3lsHubGrpcClientService.ModuleRequestToLoop.MODULE_MAT_CALIBRATION, value));
             }
         }
         public string LoopStateString
@@ -473,22 +473,22 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             // Assign appropriate line data and pixels based on selected line
             switch (_cameraSelection)
             {
-                case CameraSelection.SL00:
+                case CameraSelection.Camera1:
                     cameraLineSeries = Cam1Line;
                     lineByte = g3lsRawData.C1Line;
                     lineData = G3LSAln.Cam1.LineData;
                     break;
-                case CameraSelection.SL01:
+                case CameraSelection.Camera2:
                     cameraLineSeries = Cam2Line;
                     lineByte = g3lsRawData.C2Line;
                     lineData = G3LSAln.Cam2.LineData;
                     break;
-                case CameraSelection.SL02:
+                case CameraSelection.Camera3:
                     cameraLineSeries = Cam3Line;
                     lineByte = g3lsRawData.C3Line;
                     lineData = G3LSAln.Cam3.LineData;
                     break;
-                case CameraSelection.SL03:
+                case CameraSelection.Camera4:
                     cameraLineSeries = Cam4Line;
                     lineByte = g3lsRawData.C4Line;
                     lineData = G3LSAln.Cam4.LineData;
@@ -540,7 +540,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             var lineScanRange = new G3LSAlignment.ScanRange(StartScanXPixel, StopScanXPixel);
 
             // Only replot if we are showing the correct line, not every time
-            if (cameraSelection == CameraSelection.SL00)
+            if (cameraSelection == CameraSelection.Camera1)
             {
                 G3LSAln.Cam1.Rotation.Peaks.Clear();
                 G3LSAln.Cam1.Rotation.Peaks = G3LSAlignment.FindPeaks(lineScanRange, G3LSAln.Cam1.LineData);
@@ -581,7 +581,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 }
             }
             // Only replot if we are showing the correct line, not every time
-            else if (cameraSelection == CameraSelection.SL01)
+            else if (cameraSelection == CameraSelection.Camera2)
             {
                 G3LSAln.Cam2.Rotation.Peaks.Clear();
                 G3LSAln.Cam2.Rotation.Peaks = G3LSAlignment.FindPeaks(lineScanRange, G3LSAln.Cam2.LineData);
@@ -615,7 +615,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 }
             }
             // Only replot if we are showing the correct line, not every time
-            else if (cameraSelection == CameraSelection.SL02)
+            else if (cameraSelection == CameraSelection.Camera3)
             {
                 G3LSAln.Cam3.Rotation.Peaks.Clear();
                 G3LSAln.Cam3.Rotation.Peaks = G3LSAlignment.FindPeaks(lineScanRange, G3LSAln.Cam3.LineData);
@@ -649,7 +649,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 }
             }
             // Only replot if we are showing the correct line, not every time
-            else if (cameraSelection == CameraSelection.SL03)
+            else if (cameraSelection == CameraSelection.Camera4)
             {
                 G3LSAln.Cam4.Rotation.Peaks.Clear();
                 G3LSAln.Cam4.Rotation.Peaks = G3LSAlignment.FindPeaks(lineScanRange, G3LSAln.Cam4.LineData);
@@ -703,23 +703,23 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             var lineseries = new LineSeries();
 
             // Get the signal level from the cameras peaks if possible, otherwise just the point
-            if (cameraSelection == CameraSelection.SL00)
+            if (cameraSelection == CameraSelection.Camera1)
             {
                 lineseries = Cam1Line;
                 lineData = G3LSAln.Cam1.Rotation.Peaks;
 
             }
-            else if (cameraSelection == CameraSelection.SL01)
+            else if (cameraSelection == CameraSelection.Camera2)
             {
                 lineseries = Cam2Line;
                 lineData = G3LSAln.Cam2.Rotation.Peaks;
             }   
-            else if (cameraSelection == CameraSelection.SL02)
+            else if (cameraSelection == CameraSelection.Camera3)
             {
                 lineseries = Cam3Line;
                 lineData = G3LSAln.Cam3.Rotation.Peaks;
             }
-            else if (cameraSelection == CameraSelection.SL03)
+            else if (cameraSelection == CameraSelection.Camera4)
             {
                 lineseries = Cam4Line;
                 lineData = G3LSAln.Cam4.Rotation.Peaks;
@@ -998,7 +998,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
             switch (cameraSelection)
             {
-                case CameraSelection.SL00:
+                case CameraSelection.Camera1:
                     Cam1Line = new LineSeries()
                     {
                         Title = "Cam 1",
@@ -1022,7 +1022,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     };
                     _plotModel.Series.Add(Cam1Peaks);
                     break;
-                case CameraSelection.SL01:
+                case CameraSelection.Camera2:
                     Cam2Line = new LineSeries()
                     {
                         Title = "Cam 2",
@@ -1046,7 +1046,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     };
                     _plotModel.Series.Add(Cam2Peaks);
                     break;
-                case CameraSelection.SL02:
+                case CameraSelection.Camera3:
                     Cam3Line = new LineSeries()
                     {
                         Title = "Cam 3",
@@ -1070,7 +1070,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     };
                     _plotModel.Series.Add(Cam3Peaks);
                     break;
-                case CameraSelection.SL03:
+                case CameraSelection.Camera4:
                     Cam4Line = new LineSeries()
                     {
                         Title = "Cam 4",
@@ -1106,21 +1106,21 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
         {
             switch (_cameraSelection)
             {
-                case CameraSelection.SL00:
-                    Cam1Line.IsVisible = _cameraSelection == CameraSelection.SL00;
-                    Cam1Peaks.IsVisible = (_cameraSelection == CameraSelection.SL00) && PlotDetectedPeaks;
+                case CameraSelection.Camera1:
+                    Cam1Line.IsVisible = _cameraSelection == CameraSelection.Camera1;
+                    Cam1Peaks.IsVisible = (_cameraSelection == CameraSelection.Camera1) && PlotDetectedPeaks;
                     break;
-                case CameraSelection.SL01:
-                    Cam2Line.IsVisible = _cameraSelection == CameraSelection.SL01;
-                    Cam2Peaks.IsVisible = (_cameraSelection == CameraSelection.SL01) && PlotDetectedPeaks;
+                case CameraSelection.Camera2:
+                    Cam2Line.IsVisible = _cameraSelection == CameraSelection.Camera2;
+                    Cam2Peaks.IsVisible = (_cameraSelection == CameraSelection.Camera2) && PlotDetectedPeaks;
                     break;
-                case CameraSelection.SL02:
-                    Cam3Line.IsVisible = _cameraSelection == CameraSelection.SL02;
-                    Cam3Peaks.IsVisible = (_cameraSelection == CameraSelection.SL02) && PlotDetectedPeaks;
+                case CameraSelection.Camera3:
+                    Cam3Line.IsVisible = _cameraSelection == CameraSelection.Camera3;
+                    Cam3Peaks.IsVisible = (_cameraSelection == CameraSelection.Camera3) && PlotDetectedPeaks;
                     break;
-                case CameraSelection.SL03:
-                    Cam4Line.IsVisible = _cameraSelection == CameraSelection.SL03;
-                    Cam4Peaks.IsVisible = (_cameraSelection == CameraSelection.SL03) && PlotDetectedPeaks;
+                case CameraSelection.Camera4:
+                    Cam4Line.IsVisible = _cameraSelection == CameraSelection.Camera4;
+                    Cam4Peaks.IsVisible = (_cameraSelection == CameraSelection.Camera4) && PlotDetectedPeaks;
                     break;
             }
 

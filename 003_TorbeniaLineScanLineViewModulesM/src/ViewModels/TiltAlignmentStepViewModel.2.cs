@@ -76,20 +76,20 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
             switch (camSelection)
             {
-                case CameraSelection.CAMERA_1:
+                case CameraSelection.Camera1:
                     lineData = G3LSAln.Cam1.LineData;
                     cameraCurvePoints = this._preCalibrationData.CalibrationData.Camera1CalData.CameraCurve;
 
                     break;
-                case CameraSelection.CAMERA_2:
+                case CameraSelection.Camera2:
                     lineData = G3LSAln.Cam2.LineData;
                     cameraCurvePoints = this._preCalibrationData.CalibrationData.Camera2CalData.CameraCurve;
                     break;
-                case CameraSelection.CAMERA_3:
+                case CameraSelection.Camera3:
                     lineData = G3LSAln.Cam3.LineData;
                     cameraCurvePoints = this._preCalibrationData.CalibrationData.Camera3CalData.CameraCurve;
                     break;
-                case CameraSelection.CAMERA_4:
+                case CameraSelection.Camera4:
                     lineData = G3LSAln.Cam4.LineData;
                     cameraCurvePoints = this._preCalibrationData.CalibrationData.Camera4CalData.CameraCurve;
                     break;
@@ -138,7 +138,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             calCurveAndCam.calCurvePoints = newPoints;
             data.AddCalCurveAndCamera(calCurveAndCam);
             
-            _eventAggregator.GetEvent<Events.NewInitialCalibrationDataReadyForSteps>().Publish(data);
+            _eventAggregator.GetEvent<Core.Events.NewInitialCalibrationDataReadyForSteps>().Publish(data);
         }
 
         /// <summary>

@@ -89,7 +89,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
             switch (cameraSelection)
             {
-                case CameraSelection.CAMERA_1:
+                case CameraSelection.Camera1:
                     // Hidden until RefreshPlot runs, so an empty series is not drawn before the
                     // first frame.
                     Cam1Line = new LineSeries
@@ -116,7 +116,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     _plotModel.Series.Add(Cam1Peaks);
                     break;
 
-                case CameraSelection.CAMERA_2:
+                case CameraSelection.Camera2:
                     Cam2Line = new LineSeries
                     {
                         Title = "Cam 2",
@@ -141,7 +141,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     _plotModel.Series.Add(Cam2Peaks);
                     break;
 
-                case CameraSelection.CAMERA_3:
+                case CameraSelection.Camera3:
                     Cam3Line = new LineSeries
                     {
                         Title = "Cam 3",
@@ -166,7 +166,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     _plotModel.Series.Add(Cam3Peaks);
                     break;
 
-                case CameraSelection.CAMERA_4:
+                case CameraSelection.Camera4:
                     Cam4Line = new LineSeries
                     {
                         Title = "Cam 4",
@@ -227,19 +227,19 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
         {
             switch (_cameraSelection)
             {
-                case CameraSelection.CAMERA_1:
+                case CameraSelection.Camera1:
                     Cam1Line.IsVisible = true;
                     Cam1Peaks.IsVisible = true;
                     break;
-                case CameraSelection.CAMERA_2:
+                case CameraSelection.Camera2:
                     Cam2Line.IsVisible = true;
                     Cam2Peaks.IsVisible = true;
                     break;
-                case CameraSelection.CAMERA_3:
+                case CameraSelection.Camera3:
                     Cam3Line.IsVisible = true;
                     Cam3Peaks.IsVisible = true;
                     break;
-                case CameraSelection.CAMERA_4:
+                case CameraSelection.Camera4:
                     Cam4Line.IsVisible = true;
                     Cam4Peaks.IsVisible = true;
                     break;

@@ -82,16 +82,16 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
             switch (camSelection)
             {
-                case CameraSelection.CAMERA_1:
+                case CameraSelection.Camera1:
                     CameraSelectionLabel = "Camera 1";
                     break;
-                case CameraSelection.CAMERA_2:
+                case CameraSelection.Camera2:
                     CameraSelectionLabel = "Camera 2";
                     break;
-                case CameraSelection.CAMERA_3:
+                case CameraSelection.Camera3:
                     CameraSelectionLabel = "Camera 3";
                     break;
-                case CameraSelection.CAMERA_4:
+                case CameraSelection.Camera4:
                     CameraSelectionLabel = "Camera 4";
                     break;
                 default:
@@ -100,7 +100,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
             // Prism event handlers run on whatever thread publishes, so GRPCConnected may change
             // off the UI thread.
-            _eventAggregator.GetEvent<Events.GrpcConnectionChangedEvent>().Subscribe(
+            _eventAggregator.GetEvent<Core.Events.GrpcConnectionChangedEvent>().Subscribe(
                 connected =>
                 {
                     this.GRPCConnected = connected;
@@ -108,7 +108,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
             // Frames are ignored unless this step is looping; any exception while parsing one
             // frame is dropped so the next frame can still be processed.
-            _eventAggregator.GetEvent<Events.G3lsRawDataEvent>().Subscribe(
+            _eventAggregator.GetEvent<Core.Events.G3lsRawDataEvent>().Subscribe(
                 g3lsRawData => {
                     if (Looping && g3lsRawData != null)
                     {
@@ -124,20 +124,20 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
             // The working data for any camera is replaced, but the target pixel is recomputed only
             // when the replacement is for the camera this step serves.
-            _eventAggregator.GetEvent<Events.NewReplacementCameraDataRequestedEvent>().Subscribe(
+            _eventAggregator.GetEvent<Core.Events.NewReplacementCameraDataRequestedEvent>().Subscribe(
                 replacementCameraData => {
                     switch (replacementCameraData.CameraBoardInfo.CameraSelection)
                     {
-                        case CameraSelection.CAMERA_1:
+                        case CameraSelection.Camera1:
                             this._preCalibrationData.CalibrationData.Camera1CalData = replacementCameraData.CameraCalData;
                             break;
-                        case CameraSelection.CAMERA_2:
+                        case CameraSelection.Camera2:
                             this._preCalibrationData.CalibrationData.Camera2CalData = replacementCameraData.CameraCalData;
                             break;
-                        case CameraSelection.CAMERA_3:
+                        case CameraSelection.Camera3:
                             this._preCalibrationData.CalibrationData.Camera3CalData = replacementCameraData.CameraCalData;
                             break;
-                        case CameraSelection.CAMERA_4:
+                        case CameraSelection.Camera4:
                             this._preCalibrationData.CalibrationData.Camera4CalData = replacementCameraData.CameraCalData;
                             break;
                     }
@@ -152,20 +152,20 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
             // Restores the selected camera's cal data from the original copy, undoing an earlier
             // replacement for that camera.
-            _eventAggregator.GetEvent<Events.ClearReplacementCameraDataRequestedEvent>().Subscribe(
+            _eventAggregator.GetEvent<Core.Events.ClearReplacementCameraDataRequestedEvent>().Subscribe(
                 cameraSelection => {
                     switch (cameraSelection)
                     {
-                        case CameraSelection.CAMERA_1:
+                        case CameraSelection.Camera1:
                             this._preCalibrationData.CalibrationData.Camera1CalData = this._originalPreCalibrationData.CalibrationData.Camera1CalData;
                             break;
-                        case CameraSelection.CAMERA_2:
+                        case CameraSelection.Camera2:
                             this._preCalibrationData.CalibrationData.Camera2CalData = this._originalPreCalibrationData.CalibrationData.Camera2CalData;
                             break;
-                        case CameraSelection.CAMERA_3:
+                        case CameraSelection.Camera3:
                             this._preCalibrationData.CalibrationData.Camera3CalData = this._originalPreCalibrationData.CalibrationData.Camera3CalData;
                             break;
-                        case CameraSelection.CAMERA_4:
+                        case CameraSelection.Camera4:
                             this._preCalibrationData.CalibrationData.Camera4CalData = this._originalPreCalibrationData.CalibrationData.Camera4CalData;
                             break;
                     }
@@ -180,7 +180,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
             // The published data is not used; the target pixel is recomputed from the data this
             // step already holds.
-            _eventAggregator.GetEvent<Events.NewPreCalibrationDataReadyForSteps>().Subscribe(
+            _eventAggregator.GetEvent<Core.Events.NewPreCalibrationDataReadyForSteps>().Subscribe(
                 (preCalibrationData) => {
                     UpdateCenterPixelFromNewPreCalibrationData(this._preCalibrationData);
                 });
@@ -286,8 +286,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             {
                 this.SetProperty(ref _looping, value);
                 NotLooping = !_looping;
-                _eventAggregator.GetEvent<Events.ModuleLoopingRequestEvent>().Publish(
-                    new Tuple<G3lsHubGrpcClientService.ModuleRequestToLoop, bool>(G3lsHubGrpcClientService.ModuleRequestToLoop.TILT_ALIGNMENT, value));
+                _eventAggregator.GetEvent<Core.Events.ModuleLoopingRequestEvent>().Publish(
+                    new Tuple<G3lsHubGrpcClientService.ModuleRequestToLoop, bool>(G3lsHubGrpcClientService.ModuleRequestToLoop.MODULE_MAT_CALIBRATION, value));
             }
         }
 
@@ -401,25 +401,25 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
             switch (_cameraSelection)
             {
-                case CameraSelection.CAMERA_1:
+                case CameraSelection.Camera1:
                     cameraLineSeries = this.Cam1Line;
                     lineByte = g3lsRawData.C1Line;
                     lineData = G3LSAln.Cam1.LineData;
 
                     break;
-                case CameraSelection.CAMERA_2:
+                case CameraSelection.Camera2:
                     cameraLineSeries = this.Cam2Line;
                     lineByte = g3lsRawData.C2Line;
                     lineData = G3LSAln.Cam2.LineData;
 
                     break;
-                case CameraSelection.CAMERA_3:
+                case CameraSelection.Camera3:
                     cameraLineSeries = this.Cam3Line;
                     lineByte = g3lsRawData.C3Line;
                     lineData = G3LSAln.Cam3.LineData;
 
                     break;
-                case CameraSelection.CAMERA_4:
+                case CameraSelection.Camera4:
                     cameraLineSeries = this.Cam4Line;
                     lineByte = g3lsRawData.C4Line;
                     lineData = G3LSAln.Cam4.LineData;
@@ -470,7 +470,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             // sorted ascending and inside ScanRange.
             int j = 0;
 
-            if (camSelection == CameraSelection.CAMERA_1)
+            if (camSelection == CameraSelection.Camera1)
             {
                 G3LSAln.Cam1.Tilt.Peaks.Clear();
                 G3LSAln.Cam1.Tilt.Peaks = G3LSAlignment.FindPeaks(G3LSAln.Cam1.Tilt.ScanRange, G3LSAln.Cam1.LineData);
@@ -510,7 +510,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     TiltDebugMSG = G3LSAln.Cam1.Tilt.DebugMessage;
                 }
             }
-            else if (camSelection == CameraSelection.CAMERA_2)
+            else if (camSelection == CameraSelection.Camera2)
             {
                 G3LSAln.Cam2.Tilt.Peaks.Clear();
                 G3LSAln.Cam2.Tilt.Peaks = G3LSAlignment.FindPeaks(G3LSAln.Cam2.Tilt.ScanRange, G3LSAln.Cam2.LineData);
@@ -545,7 +545,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     TiltDebugMSG = G3LSAln.Cam2.Tilt.DebugMessage;
                 }
             }
-            else if (camSelection == CameraSelection.CAMERA_3)
+            else if (camSelection == CameraSelection.Camera3)
             {
                 G3LSAln.Cam3.Tilt.Peaks.Clear();
                 G3LSAln.Cam3.Tilt.Peaks = G3LSAlignment.FindPeaks(G3LSAln.Cam3.Tilt.ScanRange, G3LSAln.Cam3.LineData);
@@ -579,7 +579,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     TiltDebugMSG = G3LSAln.Cam3.Tilt.DebugMessage;
                 }
             }
-            else if (camSelection == CameraSelection.CAMERA_4)
+            else if (camSelection == CameraSelection.Camera4)
             {
                 G3LSAln.Cam4.Tilt.Peaks.Clear();
                 G3LSAln.Cam4.Tilt.Peaks = G3LSAlignment.FindPeaks(G3LSAln.Cam4.Tilt.ScanRange, G3LSAln.Cam4.LineData);
@@ -649,16 +649,16 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     CameraCalData cameraCalData = new CameraCalData();
                     switch (camSelection)
                     {
-                        case CameraSelection.CAMERA_1:
+                        case CameraSelection.Camera1:
                             cameraCalData = _preCalibrationData.CalibrationData.Camera1CalData;
                             break;
-                        case CameraSelection.CAMERA_2:
+                        case CameraSelection.Camera2:
                             cameraCalData = _preCalibrationData.CalibrationData.Camera2CalData;
                             break;
-                        case CameraSelection.CAMERA_3:
+                        case CameraSelection.Camera3:
                             cameraCalData = _preCalibrationData.CalibrationData.Camera3CalData;
                             break;
-                        case CameraSelection.CAMERA_4:
+                        case CameraSelection.Camera4:
                             cameraCalData = _preCalibrationData.CalibrationData.Camera4CalData;
                             break;
                         default:
@@ -700,7 +700,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
         /// </summary>
         private void ContinueCameraAlignStepper()
         {
-            _eventAggregator.GetEvent<Events.SingleCameraAlignStepperContinueEvent>().Publish(_cameraSelection);
+            _eventAggregator.GetEvent<Core.Events.SingleCameraAlignStepperContinueEvent>().Publish(_cameraSelection);
         }
 
         /// <summary>
@@ -708,7 +708,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
         /// </summary>
         private void BackCameraAlignStepper()
         {
-            _eventAggregator.GetEvent<Events.SingleCameraAlignStepperBackEvent>().Publish(_cameraSelection);
+            _eventAggregator.GetEvent<Core.Events.SingleCameraAlignStepperBackEvent>().Publish(_cameraSelection);
         }
 
         private void NextImage()

@@ -1,4 +1,3 @@
-using Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.Enums;
 using Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModels;
 using MaterialDesignThemes.Wpf;
 using System.Linq;

@@ -149,8 +149,8 @@ namespace Torbenia.G3Ls.Eol {
 
     /// <summary>Field number for the "hub_mfg_info" field.</summary>
     public const int HubMfgInfoFieldNumber = 20;
-    private global::Torbenia.G3Ls.Eol.ManufacturingInfo hubMfgInfo_;
-    public global::Torbenia.G3Ls.Eol.ManufacturingInfo HubMfgInfo {
+    private global::Torbenia.G3Ls.ManufacturingInfo hubMfgInfo_;
+    public global::Torbenia.G3Ls.ManufacturingInfo HubMfgInfo {
       get { return hubMfgInfo_; }
       set {
         hubMfgInfo_ = value;
@@ -457,7 +457,7 @@ namespace Torbenia.G3Ls.Eol {
       }
       if (other.hubMfgInfo_ != null) {
         if (hubMfgInfo_ == null) {
-          HubMfgInfo = new global::Torbenia.G3Ls.Eol.ManufacturingInfo();
+          HubMfgInfo = new global::Torbenia.G3Ls.ManufacturingInfo();
         }
         HubMfgInfo.MergeFrom(other.HubMfgInfo);
       }
@@ -546,7 +546,7 @@ namespace Torbenia.G3Ls.Eol {
           }
           case 162: {
             if (hubMfgInfo_ == null) {
-              HubMfgInfo = new global::Torbenia.G3Ls.Eol.ManufacturingInfo();
+              HubMfgInfo = new global::Torbenia.G3Ls.ManufacturingInfo();
             }
             input.ReadMessage(HubMfgInfo);
             break;

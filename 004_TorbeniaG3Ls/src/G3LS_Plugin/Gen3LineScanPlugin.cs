@@ -128,7 +128,7 @@ namespace G3LS_Plugin
                 ? throw new ArgumentNullException(nameof(_gameType), "_gameType cannot be null")
                 : IsSwingHandlerPresent
                   && _options.SwingHandlerShotsAllowedRequired.Value
-                  && _gameType == GameType.GAMETYPE_GOLF;
+                  && _gameType == GameType.Golf;
         public bool IsSwingHandlerCameraAvailable => _swingHandler?.IsCameraAvailable ?? false;
         public bool StopWaitingForShotAfterShot { get; set; }
 
@@ -138,7 +138,7 @@ namespace G3LS_Plugin
         public String Name => "G3LineScanPlugin";
         public String Description => "A plugin for Gen3 Linescan hardware";
         public String Version => "0.1.0-alpha.1";
-        public ShotDetectionType DetectionType => ShotDetectionType.DETECTION_TYPE_IONINTERFACE;
+        public ShotDetectionType DetectionType => ShotDetectionType.Gen3Linescan;
 
         public event EventHandler<ReceivedShotDataEventArgs> ShotDataReceived;
 
@@ -175,8 +175,8 @@ namespace G3LS_Plugin
             _options = shotHandlerOptions;
             // Without options, the game type defaults to golf, and the sport type is derived from
             // it.
-            _gameType = _options?.GameType ?? GameType.GAMETYPE_GOLF;
-            _sportType = ConvertGameTypeToSportType(_gameType ?? GameType.GAMETYPE_GOLF);
+            _gameType = _options?.GameType ?? GameType.Golf;
+            _sportType = ConvertGameTypeToSportType(_gameType ?? GameType.Golf);
         }
 
         public bool Initialize()
@@ -534,6 +534,7 @@ namespace G3LS_Plugin
         private void BackupObjectAsBinaryWireFormatToPc(Google.Protobuf.IMessage objectToBackup, string backupFileName)
         {
             // File.Create truncates any earlier backup, so every call replaces the whole file.
+            Directory.CreateDirectory(PathToFullCalibrationBackup);
             using (FileStream outputStream = File.Create(backupFileName))
             {
                 objectToBackup.WriteTo(outputStream);
@@ -679,6 +680,7 @@ namespace G3LS_Plugin
                     _hubStateStream?.Dispose();
                     _trackingStateStream?.Dispose();
                     _detailedShotDataStream?.Dispose();
+                    _combinedShotDataEventStream?.Dispose();
                 }
                 catch (Exception exception)
                 {
@@ -709,6 +711,13 @@ namespace G3LS_Plugin
                     _serviceClient.ClientDisconnect(disconnectRequest, deadline: DateTime.UtcNow.AddSeconds(2));
 
                     _g3lsShotEventStream?.Dispose();
+                    _planeEventStream?.Dispose();
+                    _shotLogEventStream?.Dispose();
+                    _cameraEventStream?.Dispose();
+                    _combinedShotDataEventStream?.Dispose();
+                    _hubStateStream?.Dispose();
+                    _trackingStateStream?.Dispose();
+                    _detailedShotDataStream?.Dispose();
                 }
                 catch (Exception exception)
                 {
@@ -1145,11 +1154,11 @@ namespace G3LS_Plugin
             // Game types not listed here are sent as SportOther.
             return gameType switch
             {
-                GameType.GAMETYPE_BASKETBALL => SportType.SportBasketball,
-                GameType.GAMETYPE_FOOTBALL => SportType.SportFootball,
-                GameType.GAMETYPE_GOLF => SportType.SportGolf,
-                GameType.GAMETYPE_SOCCER => SportType.SportSoccer,
-                GameType.GAMETYPE_HOCKEY => SportType.SportHockey,
+                GameType.Basketball => SportType.SportBasketball,
+                GameType.Football => SportType.SportFootball,
+                GameType.Golf => SportType.SportGolf,
+                GameType.Soccer => SportType.SportSoccer,
+                GameType.Hockey => SportType.SportHockey,
                 _ => SportType.SportOther,
             };
         }
@@ -1824,12 +1833,12 @@ namespace G3LS_Plugin
             {
                 // Only these states change the flag. Any other state leaves the previous value in
                 // place.
-                case TrackingStateEnum.TrackingNotSet:
+                case TrackingStateEnum.StateTrackingNotTracking:
                     IsWaitingForShot = false;
                     break;
 
-                case TrackingStateEnum.WaitingForObject:
-                case TrackingStateEnum.EnterPlane3:
+                case TrackingStateEnum.StateTrackingStarted:
+                case TrackingStateEnum.StateTrackingShotProcessing:
                     IsWaitingForShot = true;
                     break;
 

@@ -128,7 +128,7 @@ namespace Torbenia.G3Ls.Rpc {
               "ZSIAEngKGUdldERldGFpbGVkU2hvdERhdGFTdHJlYW0SKi5mc2cuZzNscy5H" +
               "ZXREZXRhaWxlZFNob3REYXRhU3RyZWFtUmVxdWVzdBorLmZzZy5nM2xzLkdl" +
               "dERldGFpbGVkU2hvdERhdGFTdHJlYW1SZXNwb25zZSIAMAFiBnByb3RvMw=="),
-          new Google.Protobuf.Reflection.FileDescriptor[] { global::Google.Protobuf.WellKnownTypes.TimestampReflection.Descriptor, global::Google.Protobuf.WellKnownTypes.EmptyReflection.Descriptor, global::Torbenia.G3Ls.Rpc.TorbeniaG3LsCoreReflection.Descriptor, },
+          new Google.Protobuf.Reflection.FileDescriptor[] { global::Google.Protobuf.WellKnownTypes.TimestampReflection.Descriptor, global::Google.Protobuf.WellKnownTypes.EmptyReflection.Descriptor, global::Torbenia.G3Ls.TorbeniaG3LsCoreReflection.Descriptor, },
           new Google.Protobuf.Reflection.GeneratedClrTypeInfo(null, null, null));
     }
     #endregion

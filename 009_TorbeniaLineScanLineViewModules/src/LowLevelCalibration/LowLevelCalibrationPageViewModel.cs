@@ -434,7 +434,7 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
             set
             {
                 SetProperty(ref _looping, value);
-                _eventAggregator.GetEvent<ModuleLoopingRequestEvent>().Publish(new Tuple<G3lsHubGrpcClientService.ModuleRequestToLoop, bool>(G3lsHubGrpcClientService.ModuleRequestToLoop.LowLevelCalibration, value));
+                _eventAggregator.GetEvent<ModuleLoopingRequestEvent>().Publish(new Tuple<G3lsHubGrpcClientService.ModuleRequestToLoop, bool>(G3lsHubGrpcClientService.ModuleRequestToLoop.MODULE_FULL_CALIBRATION, value));
             }
         }
 
@@ -1569,7 +1569,7 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
                 }
                 if (EditHubManufacturingInfo)
                 {
-                    // Overwrite manufacturing info in hub
+                    // Overwrite manufacturing info in hub; a failed pre-cal write above stays a failure
                     successLocalSave = ModifyHubManufacturingInfoData(LLCUploadBackupDir, LLCFileNameBase);
                 }
             }
@@ -1973,7 +1973,7 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
 
                 //Cam1 structure
                 var cam1ManufacturingInfo = new CameraBoardInfo();
-                cam1ManufacturingInfo.CameraSelection = CameraSelection.camera1; //Cam1
+                cam1ManufacturingInfo.CameraSelection = CameraSelection.Camera1; //Cam1
                 cam1ManufacturingInfo.CameraBoard = new BoardInfo();
                 cam1ManufacturingInfo.CameraBoard.SerialNumber = Cam1SerialNum;
                 cam1ManufacturingInfo.CameraBoard.ManufacturedDate = Timestamp.FromDateTime(DateTime.UtcNow);
@@ -1982,7 +1982,7 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
 
                 //Cam2 structure
                 var cam2ManufacturingInfo = new CameraBoardInfo();
-                cam2ManufacturingInfo.CameraSelection = CameraSelection.camera2;
+                cam2ManufacturingInfo.CameraSelection = CameraSelection.Camera2;
                 cam2ManufacturingInfo.CameraBoard = new BoardInfo();
                 cam2ManufacturingInfo.CameraBoard.SerialNumber = Cam2SerialNum;
                 cam2ManufacturingInfo.CameraBoard.ManufacturedDate = cam1ManufacturingInfo.CameraBoard.ManufacturedDate;
@@ -1991,7 +1991,7 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
 
                 //Cam3 structure
                 var cam3ManufacturingInfo = new CameraBoardInfo();
-                cam3ManufacturingInfo.CameraSelection = CameraSelection.camera3;
+                cam3ManufacturingInfo.CameraSelection = CameraSelection.Camera3;
                 cam3ManufacturingInfo.CameraBoard = new BoardInfo();
                 cam3ManufacturingInfo.CameraBoard.SerialNumber = Cam3SerialNum;
                 cam3ManufacturingInfo.CameraBoard.ManufacturedDate = cam1ManufacturingInfo.CameraBoard.ManufacturedDate;
@@ -1999,7 +1999,7 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
 
                 //Cam4 structure
                 var cam4ManufacturingInfo = new CameraBoardInfo();
-                cam4ManufacturingInfo.CameraSelection = CameraSelection.camera4;
+                cam4ManufacturingInfo.CameraSelection = CameraSelection.Camera4;
                 cam4ManufacturingInfo.CameraBoard = new BoardInfo();
                 cam4ManufacturingInfo.CameraBoard.SerialNumber = Cam4SerialNum;
                 cam4ManufacturingInfo.CameraBoard.ManufacturedDate = cam1ManufacturingInfo.CameraBoard.ManufacturedDate;
@@ -2120,22 +2120,22 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
             {
                 switch (cameraBoardInfo.CameraSelection)
                 {
-                    case CameraSelection.camera1:
+                    case CameraSelection.Camera1:
                         {
                             Cam1SerialNum = cameraBoardInfo.CameraBoard.SerialNumber;
                         }
                         break;
-                    case CameraSelection.camera2:
+                    case CameraSelection.Camera2:
                         {
                             Cam2SerialNum = cameraBoardInfo.CameraBoard.SerialNumber;
                         }
                         break;
-                    case CameraSelection.camera3:
+                    case CameraSelection.Camera3:
                         {
                             Cam3SerialNum = cameraBoardInfo.CameraBoard.SerialNumber;
                         }
                         break;
-                    case CameraSelection.camera4:
+                    case CameraSelection.Camera4:
                         {
                             Cam4SerialNum = cameraBoardInfo.CameraBoard.SerialNumber;
                         }
@@ -2312,7 +2312,8 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
         //Method to put the hub in the calibration mode
         private void SetHubMode()
         {
-            _grpcService.SetTrackingMode(new SetTrackingModeRequest() { TrackingMode = TrackingMode.AlignmentAid });
+            // The hub's schema has no alignment-aid mode; line-of-data mode delivers the raw lines analysed here.
+            _grpcService.SetTrackingMode(new SetTrackingModeRequest() { TrackingMode = TrackingMode.LineOfData });
             _grpcService.HubInterface.SendRgbTestCommand(new SendRgbTestCommandRequest { Command = "c050" });
 
         }

@@ -104,8 +104,8 @@ namespace Torbenia.LineScan.LineView.Modules.CameraAlign
                 // Shift is required for both "?" and H.
                 if ((isAnyCtrlDown == false) && (isAnyAltDown == false) && (isAnyShiftDown == true))
                 {
-                    MessageBox.Show(   "F1 [F2, F3, F4]\t\tSelect/deselect cameras\r\n"
-                                     + "Shift+F1 [F2, F3, F4]\tSelect single camera\r\n"
+                    MessageBox.Show(   "F1 [F2, F3, F4]\t\tSelect single camera\r\n"
+                                     + "Shift+F1 [F2, F3, F4]\tSelect/deselect cameras\r\n"
                                      + "C\t\t\tStart/stop continuous scan\r\n"
                                      + "Ctrl+M\t\t\tShow Pixel Min/Max\r\n"
                                      + "Ctrl+O\t\t\tSignal offset adjustment\r\n"

@@ -1,7 +1,7 @@
 using Torbenia.G3Ls;
 using Torbenia.LineScan.LineView.Core;
 using Torbenia.LineScan.LineView.Core.Events;
-using Torbenia.LineScan.LineView.Core.G3lsHubGrpcClientService;
+using static Torbenia.LineScan.LineView.Core.G3lsHubGrpcClientService;
 using Google.Protobuf.WellKnownTypes;
 using Microsoft.Win32;
 using OxyPlot;
@@ -280,7 +280,7 @@ namespace Torbenia.LineScan.LineView.Modules.CameraAlign
                 SetProperty(ref _looping, value);
                 NotLooping = !_looping;
                 _eventAggregator.GetEvent<ModuleLoopingRequestEvent>()
-                    .Publish(new(ModuleRequestToLoop.ContinuousScanPage, value));
+                    .Publish(new(ModuleRequestToLoop.MODULE_CAMERA_ALIGNMENT, value));
             }
         }
 
@@ -826,8 +826,8 @@ namespace Torbenia.LineScan.LineView.Modules.CameraAlign
 
         private void ResetCameraConfig()
         {
-            // Sets the hub's tracking mode to exposure time.
-            _grpcService.SetTrackingMode(new SetTrackingModeRequest() { TrackingMode = TrackingMode.ExposureTime });
+            // Sets the hub's tracking mode to line data (the hub's schema has no exposure-time mode).
+            _grpcService.SetTrackingMode(new SetTrackingModeRequest() { TrackingMode = TrackingMode.LineOfData });
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using Torbenia.LineScan.LineView.Core;
-using Prism.Services.Dialogs;
 using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;

@@ -27,7 +27,7 @@ namespace Torbenia.LineScan.LineView.Modules.Log
         /// The same rule applies here: members after All map onto Core.Log.LineViewLogCategory by
         /// subtracting one.
         /// </summary>
-        public enum LogCategoryFilterEnum { All, General, Lifetime, Navigation, Network, Io, Database, UserAccount };
+        public enum LogCategoryFilterEnum { All, General, Lifetime, Navigation, Network, Database, Cloud, UserAccount };
 
         private IDisposable traceSub = null;
         private LogService _logService;
@@ -96,7 +96,7 @@ namespace Torbenia.LineScan.LineView.Modules.Log
                 else if (value == LogCategoryFilterEnum.Lifetime.ToString()) ActiveCategoryLevelFilter = LogCategoryFilterEnum.Lifetime;
                 else if (value == LogCategoryFilterEnum.Navigation.ToString()) ActiveCategoryLevelFilter = LogCategoryFilterEnum.Navigation;
                 else if (value == LogCategoryFilterEnum.Network.ToString()) ActiveCategoryLevelFilter = LogCategoryFilterEnum.Network;
-                else if (value == LogCategoryFilterEnum.Io.ToString()) ActiveCategoryLevelFilter = LogCategoryFilterEnum.Io;
+                else if (value == LogCategoryFilterEnum.Cloud.ToString()) ActiveCategoryLevelFilter = LogCategoryFilterEnum.Cloud;
                 else if (value == LogCategoryFilterEnum.Database.ToString()) ActiveCategoryLevelFilter = LogCategoryFilterEnum.Database;
                 else if (value == LogCategoryFilterEnum.UserAccount.ToString()) ActiveCategoryLevelFilter = LogCategoryFilterEnum.UserAccount;
             }
@@ -141,11 +141,11 @@ namespace Torbenia.LineScan.LineView.Modules.Log
                 switch (_active_log_category)
                 {
                     case LogCategoryFilterEnum.All:
-                        _logService.LogLevelFilerEnable = false;
+                        _logService.LogCategoryFilterEnable = false;
                         break;
 
                     default:
-                        _logService.LogLevelFilerEnable = true;
+                        _logService.LogCategoryFilterEnable = true;
                         _logService.ActiveLogCategoryFilter = (Core.Log.LineViewLogCategory)_active_log_category - 1;
                         break;
                 }
@@ -281,8 +281,8 @@ namespace Torbenia.LineScan.LineView.Modules.Log
             LogCategoryFilterEnum.Lifetime.ToString(),
             LogCategoryFilterEnum.Navigation.ToString(),
             LogCategoryFilterEnum.Network.ToString(),
-            LogCategoryFilterEnum.Io.ToString(),
             LogCategoryFilterEnum.Database.ToString(),
+            LogCategoryFilterEnum.Cloud.ToString(),
             LogCategoryFilterEnum.UserAccount.ToString()
         };
 
@@ -314,28 +314,28 @@ namespace Torbenia.LineScan.LineView.Modules.Log
                 {
                     default:
                         break;
-                    case Torbenia.G3Ls.SysLogLevel.LOG_EMERG:
+                    case Torbenia.G3Ls.SysLogLevel.Emergency:
                         HubSysLogLevel = "Emergency";
                         break;
-                    case Torbenia.G3Ls.SysLogLevel.LOG_ALERT:
+                    case Torbenia.G3Ls.SysLogLevel.Alert:
                         HubSysLogLevel = "Alert";
                         break;
-                    case Torbenia.G3Ls.SysLogLevel.LOG_CRIT:
+                    case Torbenia.G3Ls.SysLogLevel.Critical:
                         HubSysLogLevel = "Critical";
                         break;
-                    case Torbenia.G3Ls.SysLogLevel.LOG_ERR:
+                    case Torbenia.G3Ls.SysLogLevel.Error:
                         HubSysLogLevel = "Error";
                         break;
-                    case Torbenia.G3Ls.SysLogLevel.LOG_WARNING:
+                    case Torbenia.G3Ls.SysLogLevel.Warning:
                         HubSysLogLevel = "Warning";
                         break;
-                    case Torbenia.G3Ls.SysLogLevel.LOG_NOTICE:
+                    case Torbenia.G3Ls.SysLogLevel.Notification:
                         HubSysLogLevel = "Notification";
                         break;
-                    case Torbenia.G3Ls.SysLogLevel.LOG_INFO:
+                    case Torbenia.G3Ls.SysLogLevel.Information:
                         HubSysLogLevel = "Information";
                         break;
-                    case Torbenia.G3Ls.SysLogLevel.LOG_DEBUG:
+                    case Torbenia.G3Ls.SysLogLevel.Debug:
                         HubSysLogLevel = "Debug";
                         break;
                 }
@@ -354,7 +354,7 @@ namespace Torbenia.LineScan.LineView.Modules.Log
         {
             // Set the log level
             var set_log_level_req = new Torbenia.G3Ls.SetHubLogLevelRequest { };
-            set_log_level_req.SyslogLevel = Torbenia.G3Ls.SysLogLevel.LOG_INFO;
+            set_log_level_req.SyslogLevel = Torbenia.G3Ls.SysLogLevel.Information;
             var r = _grpcService.HubInterface.SetHubLogLevel(set_log_level_req);
             UpdateLogLevel();
         }
@@ -363,7 +363,7 @@ namespace Torbenia.LineScan.LineView.Modules.Log
         {
             // Set the log level
             var set_log_level_req = new Torbenia.G3Ls.SetHubLogLevelRequest { };
-            set_log_level_req.SyslogLevel = Torbenia.G3Ls.SysLogLevel.LOG_DEBUG;
+            set_log_level_req.SyslogLevel = Torbenia.G3Ls.SysLogLevel.Debug;
             var r = _grpcService.HubInterface.SetHubLogLevel(set_log_level_req);
             UpdateLogLevel();
         }

@@ -6,7 +6,6 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Windows.Media;
-    using Torbenia.LineScan.LineView.Core.ViewModels;
     using OxyPlot;
     using OxyPlot.Series;
     

@@ -89,9 +89,9 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 
 		private int NumberOfFloorMarkers;
 
-		private ObservableCollection<G3LSCalibration.WallMarker> _wall_markers_list = new ObservableCollection<G3LSCalibration.WallMarker>();
+		private ObservableCollection<G3LSCalibration.WallMarker_Int> _wall_markers_list = new ObservableCollection<G3LSCalibration.WallMarker_Int>();
 
-		private ObservableCollection<G3LSCalibration.FloorMarker> _floor_markers_list = new ObservableCollection<G3LSCalibration.FloorMarker>();
+		private ObservableCollection<G3LSCalibration.FloorMarker_Int> _floor_markers_list = new ObservableCollection<G3LSCalibration.FloorMarker_Int>();
 
 		private bool _cam1Selected;
 
@@ -349,7 +349,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 			}
 		}
 
-		public ObservableCollection<G3LSCalibration.WallMarker> UIWallMarkersList
+		public ObservableCollection<G3LSCalibration.WallMarker_Int> UIWallMarkersList
 		{
 			get
 			{
@@ -357,11 +357,11 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 			}
 			set
 			{
-				SetProperty<ObservableCollection<G3LSCalibration.WallMarker>>(ref _wall_markers_list, value, "UIWallMarkersList");
+				SetProperty<ObservableCollection<G3LSCalibration.WallMarker_Int>>(ref _wall_markers_list, value, "UIWallMarkersList");
 			}
 		}
 
-		public ObservableCollection<G3LSCalibration.FloorMarker> UIFloorMarkersList
+		public ObservableCollection<G3LSCalibration.FloorMarker_Int> UIFloorMarkersList
 		{
 			get
 			{
@@ -369,7 +369,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 			}
 			set
 			{
-				SetProperty<ObservableCollection<G3LSCalibration.FloorMarker>>(ref _floor_markers_list, value, "UIFloorMarkersList");
+				SetProperty<ObservableCollection<G3LSCalibration.FloorMarker_Int>>(ref _floor_markers_list, value, "UIFloorMarkersList");
 			}
 		}
 
@@ -526,7 +526,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 			set
 			{
 				SetProperty<bool>(ref _looping, value, "Looping");
-				_eventAggregator.GetEvent<ModuleLoopingRequestEvent>().Publish(new Tuple<G3lsHubGrpcClientService.ModuleRequestToLoop, bool>(G3lsHubGrpcClientService.ModuleRequestToLoop.FullCalibration, value));
+				_eventAggregator.GetEvent<ModuleLoopingRequestEvent>().Publish(new Tuple<G3lsHubGrpcClientService.ModuleRequestToLoop, bool>(G3lsHubGrpcClientService.ModuleRequestToLoop.MODULE_FULL_CALIBRATION, value));
 			}
 		}
 
@@ -919,7 +919,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 			// Parses the entered text with int.Parse, so non-numeric input throws a
 			// FormatException out of whichever setter called this. The marker counts come back
 			// through ref.
-			G3LSCalibration.CalculateValues(int.Parse(SimulatorWidth), int.Parse(SimulatorHeight), int.Parse(HLO), int.Parse(VLO), UIWallMarkersList, UIFloorMarkersList, ref G3lsCal, ref NumberOfWallMarkers, ref NumberOfFloorMarkers);
+			G3LSCalibration.CalculateValuesWithRecess(int.Parse(SimulatorWidth), int.Parse(SimulatorHeight), 0, int.Parse(HLO), int.Parse(VLO), UIWallMarkersList, UIFloorMarkersList, ref G3lsCal, ref NumberOfWallMarkers, ref NumberOfFloorMarkers);
 		}
 
 		/// <summary>
@@ -929,26 +929,26 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 		private void InitializeMarkersLists()
 		{
 			UIWallMarkersList.Clear();
-			G3LSCalibration.WallMarker item = new G3LSCalibration.WallMarker("Highest Marker", 9600);
+			G3LSCalibration.WallMarker_Int item = new G3LSCalibration.WallMarker_Int("Highest Marker", 9600);
 			UIWallMarkersList.Add(item);
-			item = new G3LSCalibration.WallMarker("Wall Marker #2", 7200);
+			item = new G3LSCalibration.WallMarker_Int("Wall Marker #2", 7200);
 			UIWallMarkersList.Add(item);
-			item = new G3LSCalibration.WallMarker("Wall Marker #3", 4800);
+			item = new G3LSCalibration.WallMarker_Int("Wall Marker #3", 4800);
 			UIWallMarkersList.Add(item);
-			item = new G3LSCalibration.WallMarker("Lowest Marker", 2400);
+			item = new G3LSCalibration.WallMarker_Int("Lowest Marker", 2400);
 			UIWallMarkersList.Add(item);
 			UIFloorMarkersList.Clear();
-			G3LSCalibration.FloorMarker item2 = new G3LSCalibration.FloorMarker("1st left/right markers from center", 1800);
+			G3LSCalibration.FloorMarker_Int item2 = new G3LSCalibration.FloorMarker_Int("1st left/right markers from center", 1800);
 			UIFloorMarkersList.Add(item2);
-			item2 = new G3LSCalibration.FloorMarker("2nd left/right markers from center", 3600);
+			item2 = new G3LSCalibration.FloorMarker_Int("2nd left/right markers from center", 3600);
 			UIFloorMarkersList.Add(item2);
-			item2 = new G3LSCalibration.FloorMarker("3rd left/right markers from center", 5400);
+			item2 = new G3LSCalibration.FloorMarker_Int("3rd left/right markers from center", 5400);
 			UIFloorMarkersList.Add(item2);
-			item2 = new G3LSCalibration.FloorMarker("4th left/right markers from center", 7200);
+			item2 = new G3LSCalibration.FloorMarker_Int("4th left/right markers from center", 7200);
 			UIFloorMarkersList.Add(item2);
-			item2 = new G3LSCalibration.FloorMarker("5th left/right markers from center", 0);
+			item2 = new G3LSCalibration.FloorMarker_Int("5th left/right markers from center", 0);
 			UIFloorMarkersList.Add(item2);
-			item2 = new G3LSCalibration.FloorMarker("6th left/right markers from center", 0);
+			item2 = new G3LSCalibration.FloorMarker_Int("6th left/right markers from center", 0);
 			UIFloorMarkersList.Add(item2);
 		}
 
@@ -1386,13 +1386,12 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 					HubSaveSuccess = true;
 					if (EditHubPreCal)
 					{
-						// Each factory edit replaces HubSaveSuccess. When both edits run, the
-						// manufacturing info result is the one reported.
+						// Each factory edit must succeed for HubSaveSuccess to stay true.
 						HubSaveSuccess = ModifyHubPreCalData(calibrationData, backupFolder, fileBaseName);
 					}
 					if (EditHubManufacturingInfo)
 					{
-						HubSaveSuccess = ModifyHubManufacturingInfoData(backupFolder, fileBaseName);
+						HubSaveSuccess = ModifyHubManufacturingInfoData(backupFolder, fileBaseName) && HubSaveSuccess;
 					}
 				}
 				catch (Exception ex)
@@ -1467,14 +1466,18 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 				results = results + "\tSave data to hub\t - " + (HubSaveSuccess ? "SUCCESS" : "FAILED") + "\n";
 				results = results + "\tSave data to PC\t - " + (LocalSaveSuccess ? "SUCCESS" : "FAILED") + "\n";
 				results = results + "\tSave data to AWS\t - " + (AwsSaveSuccess ? "SUCCESS" : "FAILED") + "\n\n";
-				if (EditHubPreCal || EditHubManufacturingInfo)
+				if (HubSaveSuccess && (EditHubPreCal || EditHubManufacturingInfo))
 				{
 					results += "The hub will reboot to finalize the calibration process...";
 				}
 				MessageBox.Show(results, "FULL CALIBRATION", MessageBoxButton.OK, MessageBoxImage.Asterisk);
 				// Factory data edits take effect only after a reboot. Otherwise the client reloads
-				// the calibration and shows a short progress message.
-				if (EditHubPreCal || EditHubManufacturingInfo)
+				// the calibration and shows a short progress message. A failed hub save does neither.
+				if (!HubSaveSuccess)
+				{
+					SaveProgress = "Save Calibration";
+				}
+				else if (EditHubPreCal || EditHubManufacturingInfo)
 				{
 					RebootHub();
 				}

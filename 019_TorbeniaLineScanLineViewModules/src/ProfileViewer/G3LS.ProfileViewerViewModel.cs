@@ -26,7 +26,7 @@ using Prism.Ioc;
 using Prism.Events;
 using System.IO.Ports;
 using Torbenia.LineScan.LineView.Core.Events;
-using Torbenia.LineScan.LineView.Core.G3lsHubGrpcClientService;
+using static Torbenia.LineScan.LineView.Core.G3lsHubGrpcClientService;
 using IniParser;
 using Torbenia.G3Ls;
 using static Torbenia.LineScan.LineView.Core.Log;
@@ -179,7 +179,7 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
                     // tracking whenever it connects while this view is showing.
                     if (profileViewVisible && Settings.IsModeRelease && !IsDebugVisible)
                     {
-                        _grpcService.SetTrackingMode(new SetTrackingModeRequest { TrackingMode = TrackingMode.Endofline });
+                        _grpcService.SetTrackingMode(new SetTrackingModeRequest { TrackingMode = TrackingMode.LineOfData });
                     }
                     // The first connection with no cached configuration does the one-time setup.
                     // Reconnects after that only update the tracking mode and the connection flag.
@@ -394,7 +394,7 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
                 // Other modules learn through this event that the profile viewer has started or
                 // stopped looping.
                 NotLooping = !_looping;
-                this._eventAggregator.GetEvent<ModuleLoopingRequestEvent>().Publish(new Tuple<ModuleRequestToLoop, bool>(ModuleRequestToLoop.ProfileViewer, value));
+                this._eventAggregator.GetEvent<ModuleLoopingRequestEvent>().Publish(new Tuple<ModuleRequestToLoop, bool>(ModuleRequestToLoop.MODULE_PROFILE_VIEWER, value));
             }
         }
         public bool NotLooping
@@ -1088,12 +1088,12 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
                 // frame-data read below uses its ActualMinimum.
                 _plotModel.Axes[0].Reset();
                 ZinqFilePointerString = "Ring Buffer Line 1";
-                RefreshPlot(true);
-                UpdateMinMax();
-                UpdateFrameData((int)_plotModel.Axes[0].ActualMinimum);
                 // Once this is set, UpdateFrameData decodes metadata even when the hub is not in
                 // ring-buffer-dump state.
                 RingBufferDataFileLoaded = true;
+                RefreshPlot(true);
+                UpdateMinMax();
+                UpdateFrameData((int)_plotModel.Axes[0].ActualMinimum);
             }
             catch (Exception err)
             {
@@ -1171,13 +1171,16 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
         /// </summary>
         private void UpdateFrameData(int plotMin)
         {
-            if (!RingBufferDataFileLoaded && _grpcService.HubState != HubStateEnum.Hubstateringbufferdump) { return; }
-            // Always takes points 0..2047 of each series, whatever plotMin is. GetRange throws if
-            // any series holds fewer than 2048 points.
-            var tempPointsArray1 = Cam1Line.Points.GetRange(0, LINE_PIXEL_NUMBER);
-            var  tempPointsArray2 = Cam2Line.Points.GetRange(0, LINE_PIXEL_NUMBER);
-            var tempPointsArray3 = Cam3Line.Points.GetRange(0, LINE_PIXEL_NUMBER);
-            var tempPointsArray4 = Cam4Line.Points.GetRange(0, LINE_PIXEL_NUMBER);
+            if (!RingBufferDataFileLoaded && _grpcService.HubState != HubStateEnum.StateRingBufferDump) { return; }
+            // Takes the 2048 points of the line that holds plotMin, or the first line when camera
+            // 1's series does not reach that far (live data after a file). GetRange throws if a
+            // series holds fewer than 2048 points.
+            int lineStart = plotMin - plotMin % LINE_PIXEL_NUMBER;
+            if (lineStart < 0 || lineStart + LINE_PIXEL_NUMBER > Cam1Line.Points.Count) { lineStart = 0; }
+            var tempPointsArray1 = Cam1Line.Points.GetRange(lineStart, LINE_PIXEL_NUMBER);
+            var  tempPointsArray2 = Cam2Line.Points.GetRange(lineStart, LINE_PIXEL_NUMBER);
+            var tempPointsArray3 = Cam3Line.Points.GetRange(lineStart, LINE_PIXEL_NUMBER);
+            var tempPointsArray4 = Cam4Line.Points.GetRange(lineStart, LINE_PIXEL_NUMBER);
 
             // Each point's Y is cast back to a byte, so the metadata is decoded from the plotted
             // signal values rather than from the original buffer.
@@ -1784,7 +1787,7 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
             bf.Serialize(writeBin, ringBufferData1);
             writeBin.Close();
 
-            using (StreamWriter outputFile = new StreamWriter(new FileStream(filePath + ".txt", FileMode.OpenOrCreate), System.Text.Encoding.UTF8))
+            using (StreamWriter outputFile = new StreamWriter(new FileStream(filePath + ".txt", FileMode.Create), System.Text.Encoding.UTF8))
             {
                 outputFile.WriteLine("Ring Buffer Dump");
                 // Frame count uses integer division, so 5000 bytes report 2 frames.
@@ -2008,25 +2011,25 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
                 var localRequest = new SetTrackingLEDsRequest();
                 // The LED starts as Off. An id other than "1".."4" leaves CameraIndex at its
                 // protobuf default and still sends the request.
-                var trackingLedRequest = new TrackingLedRequest { TrackingLedStatus = TrackingLedStatus.Off };
+                var trackingLedRequest = new TrackingLedRequest { TrackingLedStatus = TrackingLedStatus.TrackingLedOff };
 
                 switch (CamID)
                 {
                     case "1":
                         trackingLedRequest.CameraIndex = CameraSelection.Camera1;
-                        trackingLedRequest.TrackingLedStatus = LED1Checked ? TrackingLedStatus.On : TrackingLedStatus.Off;
+                        trackingLedRequest.TrackingLedStatus = LED1Checked ? TrackingLedStatus.TrackingLedOn : TrackingLedStatus.TrackingLedOff;
                         break;
                     case "2":
                         trackingLedRequest.CameraIndex = CameraSelection.Camera2;
-                        trackingLedRequest.TrackingLedStatus = LED2Checked ? TrackingLedStatus.On : TrackingLedStatus.Off;
+                        trackingLedRequest.TrackingLedStatus = LED2Checked ? TrackingLedStatus.TrackingLedOn : TrackingLedStatus.TrackingLedOff;
                         break;
                     case "3":
                         trackingLedRequest.CameraIndex = CameraSelection.Camera3;
-                        trackingLedRequest.TrackingLedStatus = LED3Checked ? TrackingLedStatus.On : TrackingLedStatus.Off;
+                        trackingLedRequest.TrackingLedStatus = LED3Checked ? TrackingLedStatus.TrackingLedOn : TrackingLedStatus.TrackingLedOff;
                         break;
                     case "4":
                         trackingLedRequest.CameraIndex = CameraSelection.Camera4;
-                        trackingLedRequest.TrackingLedStatus = LED4Checked ? TrackingLedStatus.On : TrackingLedStatus.Off;
+                        trackingLedRequest.TrackingLedStatus = LED4Checked ? TrackingLedStatus.TrackingLedOn : TrackingLedStatus.TrackingLedOff;
                         break;
                     default:
                         break;
@@ -2189,7 +2192,7 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
         private void EnterEndOfLineMode()
         {
             SetTrackingModeRequest trackingModeRequest = new SetTrackingModeRequest();
-            trackingModeRequest.TrackingMode = TrackingMode.Endofline;
+            trackingModeRequest.TrackingMode = TrackingMode.LineOfData;
             this._grpcService.SetTrackingMode(trackingModeRequest);
             this.GetOrMakeCameraConfig();
         }
@@ -2290,7 +2293,7 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
                     ComparatorEnabled = false,
                     EndOfLineInterruptEnabled = true,
                     TriggerInterruptEnabled = false,
-                    DataGeneratorConfiguration = DataGeneratorConfiguration.Off,
+                    DataGeneratorConfiguration = DataGeneratorConfiguration.DataIn,
                 };
                 _localCameraConfigurations.Clear();
                 var localSetRequest = new SetCameraConfigurationRequest();
@@ -2335,7 +2338,7 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
         private void ArmDetailedShotMode()
         {
             SetTrackingModeRequest request = new SetTrackingModeRequest();
-            request.TrackingMode = TrackingMode.DetailedShotData;
+            request.TrackingMode = TrackingMode.DetailedShotMode;
             // Detailed-shot mode is armed with fixed limits of 11.5 inches and 1000 ms.
             request.MaxObjectSizeInches = 11.5;
             request.FullShotTimeoutMilliseconds = 1000;
@@ -2698,16 +2701,16 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
 
             switch (detailedShotData.DetailedShotResult)
             {
-                case DetailedShotResult.CompleteShotData:
+                case DetailedShotResult.SuccessfulShot:
                     this.DetailedShotResultString = "Complete Shot";
                     break;
-                case DetailedShotResult.SameplaneTimeout:
+                case DetailedShotResult.SamePlaneTimeout:
                     this.DetailedShotResultString = "Same Plane Timeout";
                     break;
-                case DetailedShotResult.FullshotTimeout:
+                case DetailedShotResult.FullShotTimeout:
                     this.DetailedShotResultString = "Full Shot Timeout";
                     break;
-                case DetailedShotResult.ShotMathTimeout:
+                case DetailedShotResult.ShotCalculationError:
                     this.DetailedShotResultString = "Shot Calculation Error";
                     break;
                 default:
@@ -2811,6 +2814,9 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
                 try
                 {
                     var tmpDetailedData = DetailedShotData.Parser.ParseFrom(detailedDataStream.BaseStream);
+                    // Marks file data as loaded so UpdateFrameData decodes metadata outside the
+                    // hub's dump state.
+                    this.RingBufferDataFileLoaded = true;
                     ParseDetailedShotData(tmpDetailedData);
                 }
                 catch (SerializationException ex)
@@ -2818,10 +2824,6 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
                     throw new SerializationException(ex.ToString() + "\n" + ex.Source);
                 }
             }
-
-            // Marks file data as loaded so UpdateFrameData decodes metadata outside the hub's dump
-            // state.
-            this.RingBufferDataFileLoaded = true;
         }
 
         /// <summary>
@@ -2942,7 +2944,7 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
             // forces end-of-line tracking.
             if (Settings.IsModeRelease && !IsDebugVisible && GRPCConnected)
             {
-                this._grpcService.SetTrackingMode(new SetTrackingModeRequest { TrackingMode = TrackingMode.Endofline});
+                this._grpcService.SetTrackingMode(new SetTrackingModeRequest { TrackingMode = TrackingMode.LineOfData});
             }
             profileViewVisible = true;
         }

@@ -67,7 +67,7 @@ namespace Torbenia.LineScan.LineView.Modules.Info.ViewModels
 
         bool _isLogLevelControlsVisible = false;
 
-        RingBufferCaptureLevel _currentRingBufferCaptureLevel = RingBufferCaptureLevel.RbcOff;
+        RingBufferCaptureLevel _currentRingBufferCaptureLevel = RingBufferCaptureLevel.Off;
 
 	    readonly BackgroundWorker RebootProgressBarWorker = new BackgroundWorker();
 
@@ -116,9 +116,7 @@ namespace Torbenia.LineScan.LineView.Modules.Info.ViewModels
             // banner stays collapsed and the message stays empty.
             if (File.Exists($@"C:\TORBENIA\Tools\FS Core\g3ls-managed.dll"))
             {
-                // The relative path resolves against the process's current directory, which need
-                // not be the folder of the running executable.
-                var linesVersion = FileVersionInfo.GetVersionInfo("g3ls-managed.dll");
+                var linesVersion = FileVersionInfo.GetVersionInfo(Assembly.GetAssembly(typeof(g3ls.CameraEventArgs)).Location);
                 var core_version = FileVersionInfo.GetVersionInfo(@"C:\TORBENIA\Tools\FS Core\g3ls-managed.dll");
                 if (linesVersion.FileVersion != core_version.FileVersion)
                 {
@@ -134,9 +132,9 @@ namespace Torbenia.LineScan.LineView.Modules.Info.ViewModels
 
             LineViewVersion = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location).ProductVersion;
             LineViewConfigurationString = ParseLineViewConfiguration(Settings.LineViewMode);
-            if (LineViewVersion.Contains(".0"))
+            while (LineViewVersion.EndsWith(".0"))
             {
-                LineViewVersion = LineViewVersion.Replace(".0", "");
+                LineViewVersion = LineViewVersion.Substring(0, LineViewVersion.Length - 2);
             }
 
             Record(LineViewLogLevel.Information, LineViewLogCategory.General, "Info Module constructed");
@@ -226,19 +224,19 @@ namespace Torbenia.LineScan.LineView.Modules.Info.ViewModels
             {
                 switch (c.CameraSelection)
                 {
-                    case CameraSelection.CsCamera1:
+                    case CameraSelection.Camera1:
                         Cam1FwVer = c.CameraBoard.Version;
                         Cam1SerialNum = c.CameraBoard.SerialNumber;
                         break;
-                    case CameraSelection.CsCamera2:
+                    case CameraSelection.Camera2:
                         Cam2FwVer = c.CameraBoard.Version;
                         Cam2SerialNum = c.CameraBoard.SerialNumber;
                         break;
-                    case CameraSelection.CsCamera3:
+                    case CameraSelection.Camera3:
                         Cam3FwVer = c.CameraBoard.Version;
                         Cam3SerialNum = c.CameraBoard.SerialNumber;
                         break;
-                    case CameraSelection.CsCamera4:
+                    case CameraSelection.Camera4:
                         Cam4FwVer = c.CameraBoard.Version;
                         Cam4SerialNum = c.CameraBoard.SerialNumber;
                         break;
@@ -599,16 +597,16 @@ namespace Torbenia.LineScan.LineView.Modules.Info.ViewModels
                 string level = "Unknown";
                 switch (_currentRingBufferCaptureLevel)
                 {
-                    case RingBufferCaptureLevel.RbcOff:
+                    case RingBufferCaptureLevel.Off:
                     level = "Off";
                         break;
-                    case RingBufferCaptureLevel.RbcOnlyMetadata:
+                    case RingBufferCaptureLevel.OnlyMetadata:
                         level = "Only Metadata";
                         break;
-                    case RingBufferCaptureLevel.RbcFullSamePlaneTimeout:
+                    case RingBufferCaptureLevel.FullDumpSamePlaneTimeout:
                         level = "Full - Same Plane Timeout";
                         break;
-                    case RingBufferCaptureLevel.RbcFullEveryTimeout:
+                    case RingBufferCaptureLevel.FullDumpEveryTimeout:
                         level = "Full - Every Timeout";
                         break;
                 }
@@ -674,26 +672,26 @@ namespace Torbenia.LineScan.LineView.Modules.Info.ViewModels
         private void RefreshCameraInfo()
         {
             var req = new GetCameraBoardInfoRequest();
-            req.CameraSelections.Add(CameraSelection.CsCamera1);
-            req.CameraSelections.Add(CameraSelection.CsCamera2);
-            req.CameraSelections.Add(CameraSelection.CsCamera3);
-            req.CameraSelections.Add(CameraSelection.CsCamera4);
+            req.CameraSelections.Add(CameraSelection.Camera1);
+            req.CameraSelections.Add(CameraSelection.Camera2);
+            req.CameraSelections.Add(CameraSelection.Camera3);
+            req.CameraSelections.Add(CameraSelection.Camera4);
 
             var response = _grpcService.HubInterface.GetCameraBoardInfo(req);
             foreach (var c in response.CameraBoardInfos)
             {
                 switch (c.CameraSelection)
                 {
-                    case CameraSelection.CsCamera1:
+                    case CameraSelection.Camera1:
                         Cam1FwVer = c.CameraBoard.Version;
                         break;
-                    case CameraSelection.CsCamera2:
+                    case CameraSelection.Camera2:
                         Cam2FwVer = c.CameraBoard.Version;
                         break;
-                    case CameraSelection.CsCamera3:
+                    case CameraSelection.Camera3:
                         Cam3FwVer = c.CameraBoard.Version;
                         break;
-                    case CameraSelection.CsCamera4:
+                    case CameraSelection.Camera4:
                         Cam4FwVer = c.CameraBoard.Version;
                         break;
                 }
@@ -766,16 +764,16 @@ namespace Torbenia.LineScan.LineView.Modules.Info.ViewModels
                     string warningTitle = "Ring Buffer Capture Warning";
                     switch (ringBufferCaptureLevel)
                     {
-                        case RingBufferCaptureLevel.RbcOff:
+                        case RingBufferCaptureLevel.Off:
                             break;
-                        case RingBufferCaptureLevel.RbcOnlyMetadata:
+                        case RingBufferCaptureLevel.OnlyMetadata:
                             warningMessage =
                                 "After any timeout, output ring buffer metadata to SysLog - this does NOT write a file on the SD Card";
                             break;
-                        case RingBufferCaptureLevel.RbcFullSamePlaneTimeout:
+                        case RingBufferCaptureLevel.FullDumpSamePlaneTimeout:
                             warningMessage = "After a Same Plane timeout, output the ring buffer metadata to syslog and write the DetailedShotCapture to the SD Card.\n\nDetailedShotCapture includes:\n• Camera Baselines\n• Ring Buffer Metadata\n• Raw ring buffer pixel values\n\nThese are written to a file on the SD Card at /data/RingBufferCapture";
                             break;
-                        case RingBufferCaptureLevel.RbcFullEveryTimeout:
+                        case RingBufferCaptureLevel.FullDumpEveryTimeout:
                             warningMessage = "After every timeout, output the ring buffer metadata to syslog and write DetailedShotCapture to the SD Card.\n\nDetailedShotCapture includes:\n• Camera Baselines\n• Ring Buffer Metadata\n• Raw ring buffer pixel values\n\nThese are written to a file on the SD Card at /data/RingBufferCapture.\n\nNote: This slows down performance drastically and can causes more issues capturing shots in multi-sport games.";
                             break;
                     }
@@ -823,13 +821,13 @@ namespace Torbenia.LineScan.LineView.Modules.Info.ViewModels
                         MessageBoxImage.Information);
                 });
 
-                // Password authentication is listed first, then a key read from "rsa.key", a path
-                // relative to the current directory.
-                ConnectionInfo connectionInfo = new ConnectionInfo(G3lsHubGrpcClientService.LINESCAN_HUB_IP, "root",
-                    new PasswordAuthenticationMethod("root", "<hub-password>"),
-                    new PrivateKeyAuthenticationMethod("rsa.key"));
                 try
                 {
+                    // Password authentication is listed first, then a key read from "rsa.key", a path
+                    // relative to the current directory.
+                    ConnectionInfo connectionInfo = new ConnectionInfo(G3lsHubGrpcClientService.LINESCAN_HUB_IP, "root",
+                        new PasswordAuthenticationMethod("root", "<hub-password>"),
+                        new PrivateKeyAuthenticationMethod("root", new PrivateKeyFile("rsa.key")));
                     using (SshClient client = new SshClient(connectionInfo))
                     {
                         client.Connect();

@@ -71,7 +71,9 @@ namespace TortaNex.Core.Api.Client
             // Take(1) completes after the first matching event, so one response finishes one wait.
             // A response to any request raises this event, so with concurrent calls a waiter may
             // take another call's response.
-            var updateCommandResponseReceived = Observable.FromEventPattern<UpdateCommandResponseEventArgs>(this, nameof(UpdateCommandResponseReceived)).Take(1);
+            var updateCommandResponseReceived = Observable.FromEventPattern<UpdateCommandResponseEventArgs>(this, nameof(UpdateCommandResponseReceived)).Take(1).Replay();
+            // Connected before the request is sent, so a response that arrives before the wait below is kept.
+            using var updateCommandResponseSubscription = updateCommandResponseReceived.Connect();
             await ProcessCommand();
             // The timer yields null, so a null from Amb means no response arrived within
             // CommandTimeoutInSeconds (15 s).
@@ -121,7 +123,8 @@ namespace TortaNex.Core.Api.Client
             }
 
             TrackingCommandResult result = null;
-            var trackingCommandResponseReceived = Observable.FromEventPattern<TrackingCommandResponseEventArgs>(this, nameof(TrackingCommandResponseReceived)).Take(1);
+            var trackingCommandResponseReceived = Observable.FromEventPattern<TrackingCommandResponseEventArgs>(this, nameof(TrackingCommandResponseReceived)).Take(1).Replay();
+            using var trackingCommandResponseSubscription = trackingCommandResponseReceived.Connect();
             // Sends the request before the response and timeout observables are awaited.
             await ProcessCommand();
             var timeout = Observable.Timer(TimeSpan.FromSeconds(CommandTimeoutInSeconds)).Select(eventPattern => (EventPattern<TrackingCommandResponseEventArgs>) null);
@@ -204,7 +207,8 @@ namespace TortaNex.Core.Api.Client
 
             _logger.LogTrace("Processing request to get server status");
             GetServerStatusResult result = null;
-            var getStatusResponseReceived = Observable.FromEventPattern<GetServerStatusResponseEventArgs>(this, nameof(GetServerStatusResponseReceived)).Take(1);
+            var getStatusResponseReceived = Observable.FromEventPattern<GetServerStatusResponseEventArgs>(this, nameof(GetServerStatusResponseReceived)).Take(1).Replay();
+            using var getStatusResponseSubscription = getStatusResponseReceived.Connect();
             await ProcessCommand();
             // Status uses a shorter 3 s window than the other commands.
             var timeout = Observable.Timer(TimeSpan.FromSeconds(GetServerStatusTimeoutInSeconds)).Select(eventPattern => (EventPattern<GetServerStatusResponseEventArgs>)null);
@@ -560,15 +564,12 @@ namespace TortaNex.Core.Api.Client
         {
             try
             {
-                // Only a connected hub is stopped. In any other state the linked source is
+                // Only a connected hub is stopped. In every state the linked source is
                 // cancelled so that retries and close-triggered reconnects stop.
+                _connectionCts?.Cancel();
                 if (_connection.State == HubConnectionState.Connected)
                 {
                     await _connection.StopAsync(cancellationToken).ConfigureAwait(false);
-                }
-                else
-                {
-                    _connectionCts?.Cancel();
                 }
             }
             catch (Exception e)

@@ -1,0 +1,17 @@
+using Prism.Ioc;
+using Prism.Modularity;
+
+namespace Torbenia.LineScan.LineView.Modules
+{
+    public class PreCalibrationModule : IModule
+    {
+        public void OnInitialized(IContainerProvider containerProvider)
+        {
+        }
+
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterForNavigation<PreCalibration.PreCalibrationPage>();
+        }
+    }
+}

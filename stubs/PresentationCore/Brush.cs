@@ -1,0 +1,12 @@
+// Stand-in for WPF's PresentationCore under Mono, which has no WPF: the brush type that LineView
+// classes hold in fields, so that Mono can load those classes.
+using System.Reflection;
+
+[assembly: AssemblyVersion("4.0.0.0")]
+
+namespace System.Windows.Media
+{
+    public abstract class Brush
+    {
+    }
+}

@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading.Tasks;
+using Amazon.DynamoDBv2.Model;
+using Amazon.TimestreamWrite;
+using Amazon.TimestreamWrite.Model;
+using Newtonsoft.Json.Linq;
+using Prism.Events;
+using Torbenia.LineScan.LineView.Core.Events;
+using Torbenia.LineScan.LineView.Core.Services;
+using Xunit;
+using Record = Amazon.TimestreamWrite.Model.Record;
+
+namespace LineView.Tests.Aws
+{
+    /// <summary>AwsService against stubs/AwsStandIn, started on a free loopback port for each test.</summary>
+    public class AwsServiceTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        private readonly Process _standIn;
+        private readonly EventAggregator _events = new EventAggregator();
+        private readonly List<bool> _published = new List<bool>();
+
+        public AwsServiceTests()
+        {
+            int port = FreePort();
+            Directory.CreateDirectory(Path.Combine(_folder, "s3", "lineview-results"));
+            _standIn = Process.Start(new ProcessStartInfo("mono", "AwsStandIn.exe " + port + " " + _folder)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory
+            });
+            Assert.Equal("listening on " + port, _standIn.StandardOutput.ReadLine());
+            SetAppSettings("http://127.0.0.1:" + port);
+            _events.GetEvent<AwsConnectionChangedEvent>().Subscribe(_published.Add);
+        }
+
+        public void Dispose()
+        {
+            _standIn.Kill();
+            _standIn.WaitForExit();
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public async Task ConnectSetsAuthenticatedAndPublishesIt()
+        {
+            var aws = new AwsService(_events);
+            await aws.ConnectToAwsServicesAsync();
+
+            Assert.True(aws.Authenticated);
+            Assert.Equal(new[] { true }, _published);
+        }
+
+        [Fact]
+        public async Task UnreachableEndpointLeavesAuthenticatedFalse()
+        {
+            SetAppSettings("http://127.0.0.1:" + FreePort());
+            var aws = new AwsService(_events);
+            await aws.ConnectToAwsServicesAsync();
+
+            Assert.False(aws.Authenticated);
+            Assert.Equal(new[] { false }, _published);
+        }
+
+        [Fact]
+        public async Task SendToS3StoresFileUnderCallersKey()
+        {
+            string file = Path.Combine(_folder, "accuracy_test_results.csv");
+            File.WriteAllText(file, "shot,speed\n1,42.5\n");
+            var aws = new AwsService(_events);
+            await aws.SendToS3(file, "accuracy-evaluation/sim1/run1", "accuracy_test_results.csv");
+
+            string key = "accuracy-evaluation/sim1/run1/accuracy_test_results.csv";
+            Assert.Equal("shot,speed\n1,42.5\n", File.ReadAllText(Path.Combine(_folder, "s3", "lineview-results", key)));
+            Assert.Equal("/lineview-results/" + key, new Uri(aws.GetS3BucketRootUrl() + key).AbsolutePath);
+        }
+
+        [Fact]
+        public async Task DynamoDbUploadsStoreTheItems()
+        {
+            var aws = new AwsService(_events);
+            await aws.UploadToLensAlignmentTable(new Dictionary<string, AttributeValue>
+            {
+                { "cameraSerial", new AttributeValue { S = "CAM123" } },
+                { "allTestsPassed", new AttributeValue { BOOL = true } },
+                { "testArtifactUrl", new AttributeValue { SS = new List<string> { "u1", "u2" } } }
+            });
+            await aws.UploadToHubFunctionalTable("{ \"g3lsHubSerial\": \"HUB9\", \"allTestsPass\": false, \"testResults\": { \"Voltage\": { \"result\": 3.3 } } }");
+
+            var lens = JObject.Parse(File.ReadAllText(Directory.GetFiles(Path.Combine(_folder, "dynamodb", "LensAlignment"))[0]));
+            Assert.Equal("CAM123", (string)lens["cameraSerial"]["S"]);
+            Assert.True((bool)lens["allTestsPassed"]["BOOL"]);
+            Assert.Equal(new[] { "u1", "u2" }, lens["testArtifactUrl"]["SS"].ToObject<string[]>());
+            var hub = JObject.Parse(File.ReadAllText(Directory.GetFiles(Path.Combine(_folder, "dynamodb", "HubFunctional"))[0]));
+            Assert.Equal("HUB9", (string)hub["g3lsHubSerial"]["S"]);
+            Assert.Equal("3.3", (string)hub["testResults"]["M"]["Voltage"]["M"]["result"]["N"]);
+        }
+
+        [Fact]
+        public async Task TimestreamUploadStoresTheRecords()
+        {
+            var aws = new AwsService(_events);
+            await aws.UploadToTimestreamDb(new List<Record>
+            {
+                new Record
+                {
+                    Version = 1,
+                    Dimensions = new List<Dimension> { new Dimension { Name = "hubSerial", Value = "HUB9" } },
+                    MeasureName = "Voltage",
+                    MeasureValue = "3.3",
+                    MeasureValueType = MeasureValueType.DOUBLE,
+                    TimeUnit = TimeUnit.SECONDS,
+                    Time = "1700000000"
+                }
+            });
+
+            var records = JArray.Parse(File.ReadAllText(Directory.GetFiles(Path.Combine(_folder, "timestream", "LineView", "HubFunctional"))[0]));
+            Assert.Equal("Voltage", (string)records[0]["MeasureName"]);
+            Assert.Equal("DOUBLE", (string)records[0]["MeasureValueType"]);
+            Assert.Equal("HUB9", (string)records[0]["Dimensions"][0]["Value"]);
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>The Aws* appSettings that the program's App.config holds, written to this test assembly's config.</summary>
+        private static void SetAppSettings(string serviceUrl)
+        {
+            var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            var settings = new Dictionary<string, string>
+            {
+                { "AwsServiceUrl", serviceUrl }, { "AwsRegion", "us-east-1" }, { "AwsS3BucketName", "lineview-results" },
+                { "AwsAccessKeyId", "test" }, { "AwsSecretAccessKey", "test" },
+                { "AwsLensAlignmentTable", "LensAlignment" }, { "AwsCameraAssemblyTable", "CameraAssembly" },
+                { "AwsHubFunctionalTable", "HubFunctional" }, { "AwsTimestreamDatabase", "LineView" }, { "AwsTimestreamTable", "HubFunctional" }
+            };
+            foreach (var setting in settings)
+            {
+                config.AppSettings.Settings.Remove(setting.Key);
+                config.AppSettings.Settings.Add(setting.Key, setting.Value);
+            }
+            config.Save();
+            ConfigurationManager.RefreshSection("appSettings");
+            // Mono keeps the configuration that it read first and RefreshSection does not drop it: drop it here.
+            var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic)?.GetValue(null);
+            system?.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(system, null);
+        }
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using Torbenia.LineScan.LineView.Modules.ProfileViewer;
+using Xunit;
+
+namespace LineView.Tests.ProfileViewer
+{
+    // The ring-buffer dump writes RingBufferData to .ZRB with a plain BinaryFormatter
+    // (RequestRingBufferStopDump); opening a .ZRB reads it back through the view model's
+    // RingBufferDataBinder (ReadRingBufferZynqFile). The view model itself holds WPF types.
+    public class RingBufferFileTests
+    {
+        private static BinaryFormatter ZrbReader() => new BinaryFormatter
+        {
+            Binder = (SerializationBinder)Activator.CreateInstance(Type.GetType(
+                "Torbenia.LineScan.LineView.Modules.ProfileViewer.ProfileViewerViewModel+RingBufferDataBinder, Torbenia.LineScan.LineView.Modules.ProfileViewer", true), true)
+        };
+
+        [Fact]
+        public void ZrbFileRoundTrips()
+        {
+            var data = new RingBufferData
+            {
+                numCameraBytesInBuffer = 3,
+                cam1LineVector = new List<byte> { 1, 2, 3 },
+                cam2LineVector = new List<byte> { 4, 5, 6 },
+                cam3LineVector = new List<byte> { 7, 8, 9 },
+                cam4LineVector = new List<byte> { 250, 0, 255 },
+            };
+            string path = Path.GetTempFileName();
+            try
+            {
+                using (var writeBin = new FileStream(path, FileMode.Create, FileAccess.Write))
+                {
+                    new BinaryFormatter().Serialize(writeBin, data);
+                }
+                RingBufferData read;
+                using (var reader = new StreamReader(path))
+                {
+                    read = (RingBufferData)ZrbReader().Deserialize(reader.BaseStream);
+                }
+                Assert.Equal(3, read.numCameraBytesInBuffer);
+                Assert.Equal(data.cam1LineVector, read.cam1LineVector);
+                Assert.Equal(data.cam4LineVector, read.cam4LineVector);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void ZrbReaderRefusesOtherTypesSoTheProtobufReaderIsTried()
+        {
+            var stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, new List<int> { 1 });
+            stream.Position = 0;
+            Assert.Throws<SerializationException>(() => ZrbReader().Deserialize(stream));
+        }
+    }
+}
