@@ -637,7 +637,7 @@ namespace Torbenia.LineScan.LineView.Core
             );
         }
 
-        private static void CalculateValuesWithRecess(
+        public static void CalculateValuesWithRecess(
              int SimulatorWidth, int SimulatorHeight, int RecessDepth, int HLO, int VLO,
              ObservableCollection<WallMarker_Int> UIWallMarkersList,
              ObservableCollection<FloorMarker_Int> UIFloorMarkersList,

@@ -495,6 +495,7 @@ namespace Torbenia.LineScan.LineView.Core
 			this.ModuleLoopingStatus.Add(ModuleRequestToLoop.MODULE_FULL_CALIBRATION, false);
 			this.ModuleLoopingStatus.Add(ModuleRequestToLoop.MODULE_PRE_CALIBRATION, false);
 			this.ModuleLoopingStatus.Add(ModuleRequestToLoop.MODULE_MAT_CALIBRATION, false);
+			this.ModuleLoopingStatus.Add(ModuleRequestToLoop.MODULE_LOW_LEVEL_CALIBRATION, false);
 
 
 			
@@ -811,7 +812,8 @@ namespace Torbenia.LineScan.LineView.Core
 						this.ModuleLoopingStatus[ModuleRequestToLoop.MODULE_CAMERA_ALIGNMENT] |
 						this.ModuleLoopingStatus[ModuleRequestToLoop.MODULE_FULL_CALIBRATION] |
 						this.ModuleLoopingStatus[ModuleRequestToLoop.MODULE_PRE_CALIBRATION] |
-						this.ModuleLoopingStatus[ModuleRequestToLoop.MODULE_MAT_CALIBRATION])
+						this.ModuleLoopingStatus[ModuleRequestToLoop.MODULE_MAT_CALIBRATION] |
+						this.ModuleLoopingStatus[ModuleRequestToLoop.MODULE_LOW_LEVEL_CALIBRATION])
 					{
 						Google.Protobuf.WellKnownTypes.Empty request = new Google.Protobuf.WellKnownTypes.Empty();
 						var reply = this.HubInterface.GetG3lsRawData(request);
@@ -2054,6 +2056,7 @@ namespace Torbenia.LineScan.LineView.Core
 			MODULE_FULL_CALIBRATION = 3,
 			MODULE_PRE_CALIBRATION = 4,
 			MODULE_MAT_CALIBRATION = 5,
+			MODULE_LOW_LEVEL_CALIBRATION = 6,
 		}
 	}
 }

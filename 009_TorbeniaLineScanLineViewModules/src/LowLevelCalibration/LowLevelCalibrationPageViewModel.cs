@@ -434,7 +434,7 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
             set
             {
                 SetProperty(ref _looping, value);
-                _eventAggregator.GetEvent<ModuleLoopingRequestEvent>().Publish(new Tuple<G3lsHubGrpcClientService.ModuleRequestToLoop, bool>(G3lsHubGrpcClientService.ModuleRequestToLoop.MODULE_FULL_CALIBRATION, value));
+                _eventAggregator.GetEvent<ModuleLoopingRequestEvent>().Publish(new Tuple<G3lsHubGrpcClientService.ModuleRequestToLoop, bool>(G3lsHubGrpcClientService.ModuleRequestToLoop.MODULE_LOW_LEVEL_CALIBRATION, value));
             }
         }
 
@@ -1570,7 +1570,7 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
                 if (EditHubManufacturingInfo)
                 {
                     // Overwrite manufacturing info in hub; a failed pre-cal write above stays a failure
-                    successLocalSave = ModifyHubManufacturingInfoData(LLCUploadBackupDir, LLCFileNameBase);
+                    successLocalSave &= ModifyHubManufacturingInfoData(LLCUploadBackupDir, LLCFileNameBase);
                 }
             }
             catch (Exception hubException)
