@@ -10,3 +10,18 @@ namespace System.Windows.Media
     {
     }
 }
+
+namespace System.Windows.Media
+{
+    public struct Color
+    {
+    }
+
+    public static class Colors
+    {
+        public static Color LightGreen => new Color();
+        public static Color LightBlue => new Color();
+        public static Color Yellow => new Color();
+        public static Color Pink => new Color();
+    }
+}
