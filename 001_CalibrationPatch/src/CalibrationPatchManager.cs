@@ -186,6 +186,11 @@ namespace CalibrationPatch
             _hubInterface.BackupSystemCalibrationToPc(updatedCalibrationData);
         }
 
+        public void Shutdown()
+        {
+            _hubInterface.Shutdown();
+        }
+
         private void CheckIsInitialized()
         {
             if (!_hubInterface.IsInitialized)

@@ -143,9 +143,10 @@ namespace CalibrationPatch
             // only run if exit code is 0 (or there were no command line arguments provided)
             if (exitCode == 0)
             {
+                CalibrationPatchManager manager = null;
                 try
                 {
-                    CalibrationPatchManager manager = new CalibrationPatchManager(logger);
+                    manager = new CalibrationPatchManager(logger);
                     CalibrationData updatedCalibrationData = manager.GetSystemCalibrationData();
                     // Patches are applied in turn to the same object that is saved afterwards.
                     updatedCalibrationData = manager.ApplyMinPixelThresholdPatch(updatedCalibrationData);
@@ -172,6 +173,11 @@ namespace CalibrationPatch
                 {
                     logger.Log("Failed to apply calibration patches: " + e.Message);
                     exitCode = 177;
+                }
+                finally
+                {
+                    // Open hub streams would keep Grpc.Core's exit hook waiting for ever.
+                    manager?.Shutdown();
                 }
             }
             logger.Log(string.Format("EXIT CODE = {0}", exitCode));

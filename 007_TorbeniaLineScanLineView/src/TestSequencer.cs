@@ -299,7 +299,10 @@ namespace Torbenia.LineScan.LineView
             }
             else
             {
-                _state_machine.Fire(Trigger.Error);
+                // Without a results folder nothing can be kept or uploaded: the run does not start.
+                Log.Record(Log.LineViewLogLevel.Error, Log.LineViewLogCategory.Internal, "Recipe sets no ResultsFolder: test not started");
+                Instructions = "The recipe sets no ResultsFolder: test not started.";
+                return;
             }
 
             if (Core.Settings.GlobalValues.TryGetValue("VexosReportPath", out var filePath))
@@ -761,7 +764,7 @@ namespace Torbenia.LineScan.LineView
 
                 FileUri fileUri = new FileUri
                 {
-                    Type = FileTypeEnum.GoldenImage
+                    Type = FileTypeEnum.FileTypeSetUpImages
                 };
 
                 fileUri.Uri.Add(_awsService.GetS3BucketRootUrl() + HUB_FUNCTIONAL_S3_FOLDER_NAME + "/" + _testFriendlyName + "/" + Path.GetFileName(artifactFiles[aIdx]));

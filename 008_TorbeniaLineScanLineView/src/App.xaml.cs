@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -9,10 +10,15 @@ using Torbenia.LineScan.LineView.Core;
 using Torbenia.LineScan.LineView.Core.Services;
 using Torbenia.LineScan.LineView.Modules;
 using log4net.Core;
+using Prism.Events;
+using Prism.Ioc;
 using Prism.Modularity;
+using TortaNex.Core.Api.Client;
+using Torbenia.LineScan.LineView.Core.ViewModels;
 
-using Torbenia.LineScan.LineView.Core.Log;
+using static Torbenia.LineScan.LineView.Core.Log;
 using log4net;
+using log4net.Config;
 namespace Torbenia.LineScan.LineView
 {
     /// <summary>
@@ -37,9 +43,9 @@ namespace Torbenia.LineScan.LineView
             // Runs after the handlers are attached, so a failure reading the entry assembly's file
             // version is reported through them rather than passing unseen.
             string version = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location).FileVersion;
-            if (version.Contains(".0"))
+            while (version.EndsWith(".0"))
             {
-                version = version.Replace(".0", "");
+                version = version.Substring(0, version.Length - 2);
             }
             Constants.APP_VERSION_STRING = version;
             
@@ -58,10 +64,36 @@ namespace Torbenia.LineScan.LineView
             return this._mainWindow;
         }
 
-    
+        /// <summary>
+        /// Settings first (the module catalog, the hub service and TestSequencer read them), then
+        /// log4net and the LogService, then the services the pages' constructors ask for.
+        /// </summary>
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            _settings = new UserSettingsService();
+            Settings.Initialize(_settings);
 
+            GlobalContext.Properties["LogDir"] = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"EltaZa\Logs");
+            XmlConfigurator.Configure();
+            CleanupDefaultLogDirectory();
+            var eventAggregator = Container.Resolve<IEventAggregator>();
+            _logService = new LogService(_log4netHubAppLog, _log4netHubSystemLog, eventAggregator);
+            Log.Initialize(_logService);
+            containerRegistry.RegisterInstance(_logService);
 
-
+            containerRegistry.RegisterInstance<IApiRestClient>(new ApiRestClient(new ApiClientOptions
+            {
+                Url = ConfigurationManager.AppSettings["TortaNexUrl"],
+                ApiUrl = ConfigurationManager.AppSettings["TortaNexApiUrl"]
+            }));
+            containerRegistry.RegisterSingleton<IG3lsHubGrpcClients, G3lsHubGrpcClientService>();
+            _awsService = new AwsService(eventAggregator);
+            containerRegistry.RegisterInstance(_awsService);
+            _g3lsReportService = new G3lsReportService(eventAggregator);
+            containerRegistry.RegisterInstance(_g3lsReportService);
+            containerRegistry.RegisterSingleton<TestSequencer>();
+            containerRegistry.RegisterSingleton<TrackingGridViewModel>();
+        }
 
         private void CleanupDefaultLogDirectory()
         {
@@ -218,8 +250,6 @@ namespace Torbenia.LineScan.LineView
 
         private void PrismApplication_Exit(object sender, ExitEventArgs e)
         {
-            // _logService is not assigned anywhere in this class, so this call depends on it being
-            // set elsewhere before exit.
             this._logService.Close();
             
         }

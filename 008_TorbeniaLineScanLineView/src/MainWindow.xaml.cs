@@ -317,6 +317,11 @@ namespace Torbenia.LineScan.LineView
             }
 
         }
+
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            _thisViewModel?.WindowClosing.Execute();
+        }
     }
 
     /// <summary>

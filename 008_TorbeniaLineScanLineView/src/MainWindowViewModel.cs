@@ -516,7 +516,7 @@ namespace Torbenia.LineScan.LineView
             bool? wasForceNavigationSuccessful = ForceNavigateToItem?.Invoke("ItemSerialControls");
             if (wasForceNavigationSuccessful != true)
             {
-                Navigate("SeriaCommandsPage");
+                Navigate("SerialControlsPage");
             }
         }
 
@@ -569,15 +569,17 @@ namespace Torbenia.LineScan.LineView
             _swuProcess.EnableRaisingEvents = true;
             _swuProcess.Exited += _swuProcess_Exited;
             _swuProcess.OutputDataReceived += _swuProcess_OutputDataReceived;
-            _swuProcess.StartInfo.FileName = Path.Combine(_swuDirectory, "swupdate_client.exe");
-            // With UseShellExecute true, the output is not redirected and BeginOutputReadLine is
-            // never called, so OutputDataReceived is not raised for this process.
-            _swuProcess.StartInfo.UseShellExecute = true;
-            _swuProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-            // timeout is 90 seconds, the progress bar will be 90 seconds as well
-            _swuProcess.StartInfo.Arguments = "\"" + _swuFileName + "\" " + G3lsHubGrpcClientService.LINESCAN_HUB_IP + " 8080 --timeout=90 --log=\"" + swuLogFilePath + "\"";
             try
             {
+                // Outside release mode _swuDirectory is unset: Combine throws and the catch reports
+                // the failure.
+                _swuProcess.StartInfo.FileName = Path.Combine(_swuDirectory, "swupdate_client.exe");
+                // With UseShellExecute true, the output is not redirected and BeginOutputReadLine is
+                // never called, so OutputDataReceived is not raised for this process.
+                _swuProcess.StartInfo.UseShellExecute = true;
+                _swuProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                // timeout is 90 seconds, the progress bar will be 90 seconds as well
+                _swuProcess.StartInfo.Arguments = "\"" + _swuFileName + "\" " + G3lsHubGrpcClientService.LINESCAN_HUB_IP + " 8080 --timeout=90 --log=\"" + swuLogFilePath + "\"";
                 if (_swuProcess.Start())
                 {
                     // The progress worker is started only after a successful Start. It reads

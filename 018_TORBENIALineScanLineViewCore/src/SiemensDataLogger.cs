@@ -8,7 +8,6 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using Prism.Events;
-using Torbenia.LineScan.LineView.Core.Message;
 using Amazon.S3.Model;
 using static Torbenia.LineScan.LineView.Core.ViewModels.TrackingGridViewModel;
 

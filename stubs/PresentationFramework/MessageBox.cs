@@ -15,6 +15,11 @@ namespace System.Windows
 
     public static class MessageBox
     {
+        public static MessageBoxResult Show(string messageBoxText, string caption)
+        {
+            return Show(messageBoxText, caption, MessageBoxButton.OK, MessageBoxImage.None);
+        }
+
         public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon)
         {
             throw new NotSupportedException($"No WPF under Mono to show \"{caption}\": {messageBoxText}");

@@ -13,8 +13,8 @@ using Prism.Events;
 namespace Torbenia.LineScan.LineView.Modules
 {
     /// <summary>
-    /// Prism module for the hub functional page. The constructor only stores injected services and
-    /// OnInitialized does nothing, so the module registers no views or types of its own.
+    /// Prism module for the hub functional page. The constructor only stores injected services;
+    /// RegisterTypes makes the page a navigation target.
     /// </summary>
     public class HubFunctionalModule : IModule
     {
@@ -33,9 +33,11 @@ namespace Torbenia.LineScan.LineView.Modules
             _logService = logService;
         }
         
-        /// <summary>
-        /// Intentionally empty; nothing here is registered with the container or a region.
-        /// </summary>
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterForNavigation<HubFunctionalPage>();
+        }
+
         public void OnInitialized(IContainerProvider containerProvider)
         {           
         }

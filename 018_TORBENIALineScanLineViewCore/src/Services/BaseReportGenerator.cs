@@ -63,6 +63,21 @@ namespace Torbenia.LineScan.LineView.Core.Services
             }
         }
 
+        /// <summary>
+        /// Writes to the open file, or buffers the line until a file is started.
+        /// </summary>
+        protected void AddLine(string line)
+        {
+            if (_writer != null)
+            {
+                _writer.WriteLine(line);
+            }
+            else
+            {
+                _reportText.AppendLine(line);
+            }
+        }
+
         protected abstract string GetReportPath();
     }
 }

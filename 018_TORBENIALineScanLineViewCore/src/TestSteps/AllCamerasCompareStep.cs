@@ -1,14 +1,9 @@
 using Torbenia.G3Ls;
-using Torbenia.G3Ls.Camera;
-using Torbenia.G3Ls.HubDevice;
-using Torbenia.G3Ls.HubInterface;
-using Torbenia.LineScan.Logging;
 using Torbenia.LineScan.LineView.Core.Services;
-using G3LSProfileCompare;
 using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
+using Enum = System.Enum;
 using Grpc.Core;
-using INIFileParser;
 using OxyPlot;
 using OxyPlot.Series;
 using OxyPlot.Axes;
@@ -73,12 +68,12 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
         public LineSeries Cam1Peaks { get; private set; }
         public LineSeries Cam1RefPeaks { get; private set; }
 
-        private Dictionary<CameraSelection, Camera> compareCameraDictionary = new Dictionary<CameraSelection, Camera>
+        private Dictionary<CameraSelection, G3LSProfileCompare.Camera> compareCameraDictionary = new Dictionary<CameraSelection, G3LSProfileCompare.Camera>
         {
-            { CameraSelection.Cam1, G3LSProfileCompare.G3LSProfileCompare.Cam1 },
-            { CameraSelection.Cam2, G3LSProfileCompare.G3LSProfileCompare.Cam2 },
-            { CameraSelection.Cam3, G3LSProfileCompare.G3LSProfileCompare.Cam3 },
-            { CameraSelection.Cam4, G3LSProfileCompare.G3LSProfileCompare.Cam4 }
+            { CameraSelection.Camera1, G3LSProfileCompare.Cam1 },
+            { CameraSelection.Camera2, G3LSProfileCompare.Cam2 },
+            { CameraSelection.Camera3, G3LSProfileCompare.Cam3 },
+            { CameraSelection.Camera4, G3LSProfileCompare.Cam4 }
         };
 
         private Dictionary<CameraSelection, LineSeries> _rawCameraLines = new Dictionary<CameraSelection, LineSeries>();
@@ -102,14 +97,14 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
 
             run_func = CompareAllFourCameras;
             InitializeHubFunctionalPlotModel();
-            _rawCameraLines[CameraSelection.Cam1] = _hubFunctionalCam1Line;
-            _rawCameraLines[CameraSelection.Cam2] = _hubFunctionalCam2Line;
-            _rawCameraLines[CameraSelection.Cam3] = _hubFunctionalCam3Line;
-            _rawCameraLines[CameraSelection.Cam4] = _hubFunctionalCam4Line;
-            _referenceCameraLines[CameraSelection.Cam1] = _hubFunctionalCam1RefLine;
-            _referenceCameraLines[CameraSelection.Cam2] = _hubFunctionalCam2RefLine;
-            _referenceCameraLines[CameraSelection.Cam3] = _hubFunctionalCam3RefLine;
-            _referenceCameraLines[CameraSelection.Cam4] = _hubFunctionalCam4RefLine;
+            _rawCameraLines[CameraSelection.Camera1] = _hubFunctionalCam1Line;
+            _rawCameraLines[CameraSelection.Camera2] = _hubFunctionalCam2Line;
+            _rawCameraLines[CameraSelection.Camera3] = _hubFunctionalCam3Line;
+            _rawCameraLines[CameraSelection.Camera4] = _hubFunctionalCam4Line;
+            _referenceCameraLines[CameraSelection.Camera1] = _hubFunctionalCam1RefLine;
+            _referenceCameraLines[CameraSelection.Camera2] = _hubFunctionalCam2RefLine;
+            _referenceCameraLines[CameraSelection.Camera3] = _hubFunctionalCam3RefLine;
+            _referenceCameraLines[CameraSelection.Camera4] = _hubFunctionalCam4RefLine;
         }
 
         protected override void ResetThis()
@@ -170,23 +165,23 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                 // read in reference file
                 ReadHubFunctionalCamerasRefFile();
                 // initialize compare code
-                G3LSProfileCompare.G3LSProfileCompare.Initialize(profileCompareIniHeader);
+                G3LSProfileCompare.Initialize(profileCompareIniHeader);
                 // Initialize may replace the Cam1 to Cam4 objects, so the dictionary is refreshed
                 // after it. Otherwise the loop below would compare and read results from the
                 // objects it held before.
-                compareCameraDictionary[CameraSelection.Cam1] = G3LSProfileCompare.G3LSProfileCompare.Cam1;
-                compareCameraDictionary[CameraSelection.Cam2] = G3LSProfileCompare.G3LSProfileCompare.Cam2;
-                compareCameraDictionary[CameraSelection.Cam3] = G3LSProfileCompare.G3LSProfileCompare.Cam3;
-                compareCameraDictionary[CameraSelection.Cam4] = G3LSProfileCompare.G3LSProfileCompare.Cam4;
+                compareCameraDictionary[CameraSelection.Camera1] = G3LSProfileCompare.Cam1;
+                compareCameraDictionary[CameraSelection.Camera2] = G3LSProfileCompare.Cam2;
+                compareCameraDictionary[CameraSelection.Camera3] = G3LSProfileCompare.Cam3;
+                compareCameraDictionary[CameraSelection.Camera4] = G3LSProfileCompare.Cam4;
 
                 // get camera boards versions
                 Dictionary<CameraSelection, string> camBoardsVersions = new Dictionary<CameraSelection, string>();
                 // request version from 4 camera boards
                 var camBoardInfoRequest = new GetCameraBoardInfoRequest();
-                camBoardInfoRequest.CameraSelections.Add(CameraSelection.Cam1);
-                camBoardInfoRequest.CameraSelections.Add(CameraSelection.Cam2);
-                camBoardInfoRequest.CameraSelections.Add(CameraSelection.Cam3);
-                camBoardInfoRequest.CameraSelections.Add(CameraSelection.Cam4);
+                camBoardInfoRequest.CameraSelections.Add(CameraSelection.Camera1);
+                camBoardInfoRequest.CameraSelections.Add(CameraSelection.Camera2);
+                camBoardInfoRequest.CameraSelections.Add(CameraSelection.Camera3);
+                camBoardInfoRequest.CameraSelections.Add(CameraSelection.Camera4);
                 var camBoardInfoResponse = _g3lsGrpcClients.HubInterface.GetCameraBoardInfo(camBoardInfoRequest);
                 // Versions are stored only when all four boards answer. If fewer answer, the
                 // version lookup in the loop throws KeyNotFoundException and the catch fails the
@@ -209,7 +204,7 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                     compareCameraDictionary[camSelection].ReferencePeaksPlot = _referenceCameraLines[camSelection];
                     // Compare reads the raw and reference points through the series set just
                     // above, so both must be filled before this call.
-                    G3LSProfileCompare.G3LSProfileCompare.Compare(compareCameraDictionary[camSelection]);
+                    G3LSProfileCompare.Compare(compareCameraDictionary[camSelection]);
                     var compareResult = compareCameraDictionary[camSelection].TestPassed;
                     var compareResultMessage = compareCameraDictionary[camSelection].ResultMessage();
                     Log.Record(Log.LineViewLogLevel.DEBUG, Log.LineViewLogCategory.GENERAL,
@@ -304,10 +299,10 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                     var values = line.Split(' ');
                     // Convert.ToByte throws on values above 255 or non-numeric text, which ends
                     // the read through the catch below.
-                    _referenceCameraLines[CameraSelection.Cam1].Points.Add(new DataPoint(pixel, Convert.ToByte(values[0])));
-                    _referenceCameraLines[CameraSelection.Cam2].Points.Add(new DataPoint(pixel, Convert.ToByte(values[1])));
-                    _referenceCameraLines[CameraSelection.Cam3].Points.Add(new DataPoint(pixel, Convert.ToByte(values[2])));
-                    _referenceCameraLines[CameraSelection.Cam4].Points.Add(new DataPoint(pixel, Convert.ToByte(values[3])));
+                    _referenceCameraLines[CameraSelection.Camera1].Points.Add(new DataPoint(pixel, Convert.ToByte(values[0])));
+                    _referenceCameraLines[CameraSelection.Camera2].Points.Add(new DataPoint(pixel, Convert.ToByte(values[1])));
+                    _referenceCameraLines[CameraSelection.Camera3].Points.Add(new DataPoint(pixel, Convert.ToByte(values[2])));
+                    _referenceCameraLines[CameraSelection.Camera4].Points.Add(new DataPoint(pixel, Convert.ToByte(values[3])));
                 }
             }
             // close file and move on
@@ -483,13 +478,13 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
             switch (camSelection)
             {
                 // Any selection other than Cam1 to Cam3 falls through to C4Line.
-                case CameraSelection.Cam1:
+                case CameraSelection.Camera1:
                     retLine = rawData.C1Line;
                     break;
-                case CameraSelection.Cam2:
+                case CameraSelection.Camera2:
                     retLine = rawData.C2Line;
                     break;
-                case CameraSelection.Cam3:
+                case CameraSelection.Camera3:
                     retLine = rawData.C3Line;
                     break;
                 default:

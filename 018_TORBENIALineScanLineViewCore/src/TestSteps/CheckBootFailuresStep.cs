@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Torbenia.LineScan.LineView.Core.Services;
-using static Torbenia.LineScan.StepException;
 
 namespace Torbenia.LineScan.LineView.Core.TestSteps
 {

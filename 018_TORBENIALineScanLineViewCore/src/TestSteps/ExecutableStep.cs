@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Runtime.InteropServices;
 using Prism.Events;
 using Torbenia.LineScan.LineView.Core.Events;
-using Council;
 using System.Diagnostics;
 using System.Runtime.ExceptionServices;
 using System.Threading;
@@ -178,7 +177,7 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
             processinfo.WorkingDirectory = Settings.GlobalValues["ResultsFolder"];
             // Python children write stdout unbuffered, so each line reaches the output handlers as
             // it is printed rather than when the program exits.
-            processinfo.EnvironmentVariables.Add("PYTHONUNBUFFERED", "PYTHONUNBUFFERED");
+            processinfo.EnvironmentVariables["PYTHONUNBUFFERED"] = "PYTHONUNBUFFERED";
 
             // Stays -1 when the process fails to start or when waiting throws.
             int retVal = -1;

@@ -5,7 +5,6 @@ using System.Xml.Linq;
 using System.Reflection;
 using Grpc.Core;
 using Empty = Google.Protobuf.WellKnownTypes.Empty;
-using Council;
 using System.Diagnostics;
 using System.Xml.Serialization;
 using Prism.Events;

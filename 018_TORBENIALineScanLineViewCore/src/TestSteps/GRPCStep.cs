@@ -5,7 +5,6 @@ using System.Xml.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Grpc.Core;
-using Council;
 using System.Diagnostics;
 using System.Xml.Serialization;
 using Torbenia.G3Ls.Rpc;
@@ -135,15 +134,17 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
         }
 
         /// <summary>
-        /// Client object the gRPC call is invoked on.
+        /// Client object the gRPC call is invoked on: the hub at the address and port that the hub
+        /// connection uses.
         /// </summary>
+        private G3lsService.G3lsServiceClient _hubClient;
         private object _grpcClient
         {
             get
             {
                 switch (_target)
                 {
-                    case GRPCTarget.HUB: return new object();
+                    case GRPCTarget.HUB: return _hubClient ?? (_hubClient = new G3lsService.G3lsServiceClient(new Channel(G3lsHubGrpcClientService.LINESCAN_HUB_IP + ":8085", ChannelCredentials.Insecure)));
                     default:
                         throw new NotImplementedException("Unsupported target type");
                 }

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Xml.Linq;
 using static Torbenia.LineScan.LineView.Core.TestSteps.GRPCConfigStep;
 using Torbenia.LineScan.LineView.Core.Events;
-using Torbenia.LineScan.LineView.Core.TestStepPrompts;
 using Torbenia.LineScan.LineView.Core.Services;
 
 namespace Torbenia.LineScan.LineView.Core.TestSteps
@@ -95,7 +94,9 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                 {
                     // A fresh completion source is made for each prompt because SetResult can only
                     // be called once per instance.
-                    exitCloseEvent = new TaskCompletionSource<bool>(_cancellationToken);
+                    exitCloseEvent = new TaskCompletionSource<bool>();
+                    // Stop ends the wait; the prompt is then dropped unanswered.
+                    var stopped = _cancellationToken.Register(() => exitCloseEvent.TrySetResult(false));
 
                     OnTaskPrompt(new TaskPromptEventArgs(SetString, ShortDescription, "Enter", () =>
                     {
@@ -107,6 +108,12 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                     }, true, true, System.Windows.Input.Key.Return));
 
                     await exitCloseEvent.Task;
+                    stopped.Dispose();
+                    if (_cancellationToken.IsCancellationRequested)
+                    {
+                        Status = TestStatus.Failed;
+                        return false;
+                    }
                     if (_value !=  null)
                     {
                         if (_validationRegex == null || _validationRegex.IsMatch(_value))

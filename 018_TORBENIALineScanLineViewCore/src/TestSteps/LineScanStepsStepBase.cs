@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using static Torbenia.LineScan.StepException;
+using Torbenia.G3Ls.Eol;
 
 namespace Torbenia.LineScan.LineView.Core.TestSteps
 {

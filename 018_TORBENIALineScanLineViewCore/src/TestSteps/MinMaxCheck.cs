@@ -1,7 +1,5 @@
 using System;
-using Torbenia.G3Ls.Behaviors;
 using Torbenia.G3Ls.Eol;
-using Torbenia.LineScan.Utility.Logging;
 using Google.Protobuf.WellKnownTypes;
 
 namespace Torbenia.LineScan.LineView.Core.TestSteps

@@ -150,6 +150,16 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
             return new Task<bool>(() => { return Status == TestStatus.Passed; });
         }
 
+        /// <summary>
+        /// One row of the full report: serial, id, name, result and value, then the type, limit and
+        /// spare columns that MinMax and String checks fill in.
+        /// </summary>
+        public virtual string ToCSV()
+        {
+            Settings.TryGetGlobalValue("HubSerialNumber", out GlobalParseString serialNumber);
+            return $"{serialNumber},{StepID},{Name},{(Status == TestStatus.Passed ? "PASS" : "FAIL")},{LastToken},,,,,,";
+        }
+
         public void SoftStop() { }
         public void Stop() { }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using System.Xml.Linq;
-using static Torbenia.LineScan.StepException;
 
 namespace Torbenia.LineScan.LineView.Core.TestSteps
 {

@@ -4,8 +4,6 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using Torbenia.LineScan.LineView.Core.Events;
 using Prism.Events;
-using Torbenia.LineScan.Utility;
-using Torbenia.LineScan.Utility.Logging;
 using Prism.Ioc;
 
 namespace Torbenia.LineScan.LineView.Core.TestSteps
@@ -139,8 +137,7 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                 }
             }
 
-            // A cancelled run is shown as failed even when passing is true, but the return value
-            // is still passing.
+            // A cancelled run fails, whatever its steps returned.
             Status = (passing && !_cancellationToken.IsCancellationRequested)
                 ? TestStatus.Passed
                 : TestStatus.Failed;
@@ -149,7 +146,7 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                 _eventAggregator.GetEvent<HubFunctionalPageScrollEvent>().Publish(scrollOffset);
             }
             
-            return passing;
+            return Passing;
         }
 
         private void TaskPromptHandler(object sender, TaskPromptEventArgs args)

@@ -3,7 +3,6 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Renci.SshNet;
-using static Torbenia.LineScan.StepException;
 
 namespace Torbenia.LineScan.LineView.Core.TestSteps
 {
@@ -75,7 +74,7 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
             // cannot be loaded from the working directory, an exception is thrown here, outside
             // the try block.
             ConnectionInfo sshConnInfo = new ConnectionInfo(G3lsHubGrpcClientService.LINESCAN_HUB_IP, "root", 
-                new PasswordAuthenticationMethod("root", "<ssh-password>"), new PrivateKeyAuthenticationMethod("rsa.key"));
+                new PasswordAuthenticationMethod("root", "<ssh-password>"), new PrivateKeyAuthenticationMethod("root", new PrivateKeyFile("rsa.key")));
             sshConnInfo.Timeout = TimeSpan.FromSeconds(60);
             try
             {

@@ -396,7 +396,7 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
 
         public bool EnterStandbyButtonEnabled { get { return true; } }
         public bool EnterPlaneTrackingButtonEnabled { get { return true; } }
-        public bool TrackingIsStandby { get { return _grpcService.TrackingState == TrackingStateEnum.Standby; } }
+        public bool TrackingIsStandby { get { return _grpcService.TrackingState == TrackingStateEnum.StateTrackingNotTracking; } }
 
         /// <summary>
         /// The layout values are set before the property itself changes, so bindings that react to
@@ -529,8 +529,8 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
 
         public AccuracyEvaluationTarget currentAccuracyTarget = new AccuracyEvaluationTarget();
 
-        G3lsShot latestG3lsShot = new G3lsShot();
-        Dictionary<CameraSelection, CameraEvent> latestCameraEvents = new Dictionary<CameraSelection, CameraEvent>();
+        G3lsShot latestG3lsShot = new G3lsShot() { ScreenPosition = new Point3d(), VelocityVector = new Point3d(), Plane1Event = new PlaneEvent(), Plane2Event = new PlaneEvent() };
+        Dictionary<CameraSelection, CameraEvent> latestCameraEvents = new Dictionary<CameraSelection, CameraEvent> { [CameraSelection.Camera1] = null, [CameraSelection.Camera2] = null, [CameraSelection.Camera3] = null, [CameraSelection.Camera4] = null };
         List<AccuracyEvalHistoryItem> accuracyEvalHistory = new List<AccuracyEvalHistoryItem>();
 
         private double lastP1MisalignmentInches;
@@ -638,7 +638,7 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
                 if (_evaluationState != value)
                 {
                     _evaluationState = value;
-                    RaisePropertyChanged(nameof(EvaluationState));
+                    RaisePropertyChanged(nameof(evaluationState));
                     switch (value)
                     {
                         case EvaluationState.TEST_NOT_STARTED:
@@ -804,7 +804,7 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
         private static float SIZE_GOLF_MULTIPLIER = 2.5f;
         private static int DEFAULT_NONE_TIMEOUT_MS = 0;
 
-        private static string ACCURACY_EALUATION_FOLDER_PATH = "C:\\ProgramData\\EltaZa\\G3LS\\Accuracy Evaluation";
+        private static string ACCURACY_EALUATION_FOLDER_PATH = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"EltaZa\G3LS\Accuracy Evaluation");
         private static string ACCURACY_EVALUATION_FILE_PATH = Path.Combine(ACCURACY_EALUATION_FOLDER_PATH, "accuracy_targets.csv");
         private static string ACCURACY_EVALUATION_HISTORY_FOLDER_PATH = Path.Combine(ACCURACY_EALUATION_FOLDER_PATH, "History");
 
@@ -908,7 +908,7 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
 
             // EltaZa is chosen at start-up. Since the defaults always include it, a match is
             // found whenever defaults are in use.
-            ActiveSportTypeString = GameType.EltaZa.ToString();
+            ActiveSportTypeString = GameType.Golf.ToString();
 
             //Check the accuracy targets file against hardcoded values
             if (File.Exists(ACCURACY_EVALUATION_FILE_PATH))
@@ -956,7 +956,15 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
         /// </summary>
         async private void HandleAccuracyEvaluationCompleteAsync(object sender, AccuracyEvaluationCompletionStatus e)
         {
-            var simConfig = _tortanexClientApi.GetSimConfig();
+            TortaNex.Core.Api.Config.ConfigResponseDto simConfig = null;
+            try
+            {
+                simConfig = _tortanexClientApi.GetSimConfig();
+            }
+            catch (Exception ex)
+            {
+                Log.Record(Log.LineViewLogLevel.ERROR, Log.LineViewLogCategory.GENERAL, "Could not get the sim config from FS Core: " + ex.Message);
+            }
 
             var simId = 0;
             var settingsFileName = "accuracy_test_sim_settings_and_calibration.json";
@@ -1065,17 +1073,17 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
         {
             return new List<GameConfigResponseDto>
             {
-                new GameConfigResponseDto() { GameType = GameType.BaseBall, TrackedObjectSizeInInches = DEFAULT_BASEBALL_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_BASEBALL_TIMEOUT_MS },
-                new GameConfigResponseDto() { GameType = GameType.BasketBall, TrackedObjectSizeInInches = DEFAULT_BASKETBALL_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_BASKETBALL_TIMEOUT_MS },
+                new GameConfigResponseDto() { GameType = GameType.Baseball, TrackedObjectSizeInInches = DEFAULT_BASEBALL_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_BASEBALL_TIMEOUT_MS },
+                new GameConfigResponseDto() { GameType = GameType.Basketball, TrackedObjectSizeInInches = DEFAULT_BASKETBALL_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_BASKETBALL_TIMEOUT_MS },
                 new GameConfigResponseDto() { GameType = GameType.Bocce, TrackedObjectSizeInInches = DEFAULT_BOCCE_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_BOCCE_TIMEOUT_MS },
-                new GameConfigResponseDto() { GameType = GameType.Carnivale, TrackedObjectSizeInInches = DEFAULT_CARNIVILLE_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_CARNIVILLE_TIMEOUT_MS },
+                new GameConfigResponseDto() { GameType = GameType.Carniville, TrackedObjectSizeInInches = DEFAULT_CARNIVILLE_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_CARNIVILLE_TIMEOUT_MS },
                 new GameConfigResponseDto() { GameType = GameType.Cricket, TrackedObjectSizeInInches = DEFAULT_CRICKET_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_CARNIVILLE_TIMEOUT_MS },
                 new GameConfigResponseDto() { GameType = GameType.Rugby, TrackedObjectSizeInInches = DEFAULT_RUGBY_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_RUGBY_TIMEOUT_MS },
                 new GameConfigResponseDto() { GameType = GameType.Zombie, TrackedObjectSizeInInches = DEFAULT_ZOMBIE_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_ZOMBIE_TIMEOUT_MS },
                 new GameConfigResponseDto() { GameType = GameType.Lacrosse, TrackedObjectSizeInInches = DEFAULT_LACROSSE_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_LACROSSE_TIMEOUT_MS },
-                new GameConfigResponseDto() { GameType = GameType.Other, TrackedObjectSizeInInches = DEFAULT_OTHER_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_OTHER_TIMEOUT_MS },
+                new GameConfigResponseDto() { GameType = GameType.Unknown, TrackedObjectSizeInInches = DEFAULT_OTHER_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_OTHER_TIMEOUT_MS },
                 new GameConfigResponseDto() { GameType = GameType.Football, TrackedObjectSizeInInches = DEFAULT_FOOTBALL_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_FOOTBALL_TIMEOUT_MS },
-                new GameConfigResponseDto() { GameType = GameType.EltaZa, TrackedObjectSizeInInches = DEFAULT_GOLF_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_GOLF_TIMEOUT_MS },
+                new GameConfigResponseDto() { GameType = GameType.Golf, TrackedObjectSizeInInches = DEFAULT_GOLF_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_GOLF_TIMEOUT_MS },
                 new GameConfigResponseDto() { GameType = GameType.Hockey, TrackedObjectSizeInInches = DEFAULT_HOCKEY_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_HOCKEY_TIMEOUT_MS },
                 new GameConfigResponseDto() { GameType = GameType.Soccer, TrackedObjectSizeInInches = DEFAULT_SOCCER_SIZE_INCHES, ShotDetectionTimeoutInMilliseconds = DEFAULT_SOCCER_TIMEOUT_MS },
             };
@@ -1135,7 +1143,7 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
                         {
                             //Set the hub back into "Normal" mode
                             SetTrackingModeRequest trackingModeRequest = new SetTrackingModeRequest();
-                            trackingModeRequest.TrackingMode = TrackingMode.Normal;
+                            trackingModeRequest.TrackingMode = TrackingMode.NormalTracking;
                             trackingModeRequest.FullShotTimeoutMilliseconds = _activeGame.ShotDetectionTimeoutInMilliseconds;
                             // The size limit sent to the hub is the tracked object size times a
                             // multiplier. For example, EltaZa is 1.7 * 2.5 = 4.25 inches and
@@ -1192,7 +1200,7 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
 
                 //Send the hub back to normal mode to get it going again.
                 SetTrackingModeRequest trackingModeRequest = new SetTrackingModeRequest();
-                trackingModeRequest.TrackingMode = TrackingMode.Normal;
+                trackingModeRequest.TrackingMode = TrackingMode.NormalTracking;
                 trackingModeRequest.FullShotTimeoutMilliseconds = _activeGame.ShotDetectionTimeoutInMilliseconds;
                 trackingModeRequest.MaxObjectSizeInches = _activeGame.TrackedObjectSizeInInches * GetSizeFilter(_activeGame.GameType);
 
@@ -1509,7 +1517,7 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
             ClearEventViewerGUI();
 
             SetTrackingModeRequest trackingModeRequest = new SetTrackingModeRequest();
-            trackingModeRequest.TrackingMode = TrackingMode.Standby;
+            trackingModeRequest.TrackingMode = TrackingMode.NotSet;
 
             _grpcService.SetTrackingMode(trackingModeRequest);
 
@@ -1520,7 +1528,7 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
         {
             this.PlaneModeIsActive = false;
             SetTrackingModeRequest trackingModeRequest = new SetTrackingModeRequest();
-            trackingModeRequest.TrackingMode = TrackingMode.Normal;
+            trackingModeRequest.TrackingMode = TrackingMode.NormalTracking;
             trackingModeRequest.FullShotTimeoutMilliseconds = _activeGame.ShotDetectionTimeoutInMilliseconds;
             trackingModeRequest.MaxObjectSizeInches = _activeGame.TrackedObjectSizeInInches * GetSizeFilter(_activeGame.GameType);
 
@@ -1536,7 +1544,7 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
 
             ClearEventViewerGUI();
             SetTrackingModeRequest trackingModeRequest = new SetTrackingModeRequest();
-            trackingModeRequest.TrackingMode = TrackingMode.Normal;
+            trackingModeRequest.TrackingMode = TrackingMode.NormalTracking;
             trackingModeRequest.FullShotTimeoutMilliseconds = _activeGame.ShotDetectionTimeoutInMilliseconds;
             trackingModeRequest.MaxObjectSizeInches = _activeGame.TrackedObjectSizeInInches * GetSizeFilter(_activeGame.GameType);
 
@@ -1555,10 +1563,10 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
             ClearEventViewerGUI();
             SetTrackingModeRequest trackingModeRequest = new SetTrackingModeRequest();
 
-            trackingModeRequest.TrackingMode = TrackingMode.Standby;
+            trackingModeRequest.TrackingMode = TrackingMode.NotSet;
             _grpcService.SetTrackingMode(trackingModeRequest);
 
-            trackingModeRequest.TrackingMode = TrackingMode.PlaneOne;
+            trackingModeRequest.TrackingMode = TrackingMode.TrackingPlane1;
             _grpcService.SetTrackingMode(trackingModeRequest);
 
             RaisePropertyChanged(nameof(TrackingIsStandby));
@@ -1570,10 +1578,10 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
             ClearEventViewerGUI();
             SetTrackingModeRequest trackingModeRequest = new SetTrackingModeRequest();
 
-            trackingModeRequest.TrackingMode = TrackingMode.Standby;
+            trackingModeRequest.TrackingMode = TrackingMode.NotSet;
             _grpcService.SetTrackingMode(trackingModeRequest);
 
-            trackingModeRequest.TrackingMode = TrackingMode.PlaneTwo;
+            trackingModeRequest.TrackingMode = TrackingMode.TrackingPlane2;
             _grpcService.SetTrackingMode(trackingModeRequest);
 
             RaisePropertyChanged(nameof(TrackingIsStandby));
@@ -1585,7 +1593,7 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
             ClearEventViewerGUI();
             SetTrackingModeRequest trackingModeRequest = new SetTrackingModeRequest();
 
-            trackingModeRequest.TrackingMode = TrackingMode.CaptureDetailedShotData;
+            trackingModeRequest.TrackingMode = TrackingMode.DetailedShotMode;
             _grpcService.SetTrackingMode(trackingModeRequest);
         }
 
@@ -1822,19 +1830,19 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
 
             switch (curTrackingMode.TrackingMode)
             {
-                case TrackingMode.Standby:
+                case TrackingMode.NotSet:
                     EnterStandby();
                     break;
-                case TrackingMode.Normal:
+                case TrackingMode.NormalTracking:
                     EnterNormalTracking();
                     break;
-                case TrackingMode.PlaneOne:
+                case TrackingMode.TrackingPlane1:
                     EnterPlane1Tracking();
                     break;
-                case TrackingMode.PlaneTwo:
+                case TrackingMode.TrackingPlane2:
                     EnterPlane2Tracking();
                     break;
-                case TrackingMode.CaptureDetailedShotData:
+                case TrackingMode.DetailedShotMode:
                     EnterDetailedShotCaptureTracking();
                     break;
             }
@@ -1856,7 +1864,7 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
         private static float GetSizeFilter(GameType gameType)
         {
             float sizeFilter = SIZE_MULTIPLIER;
-            if (gameType == GameType.EltaZa)
+            if (gameType == GameType.Golf)
             {
                 sizeFilter = SIZE_GOLF_MULTIPLIER;
             }
@@ -2207,10 +2215,10 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
             // All four cameras must have reported since start-up before a shot can be scored. The
             // dictionary is filled only by HandleCameraEventReceived, which SimulateShot also
             // calls.
-            if (latestCameraEvents[CameraSelection.One] == null ||
-                latestCameraEvents[CameraSelection.Two] == null ||
-                latestCameraEvents[CameraSelection.Three] == null ||
-                latestCameraEvents[CameraSelection.Four] == null)
+            if (latestCameraEvents[CameraSelection.Camera1] == null ||
+                latestCameraEvents[CameraSelection.Camera2] == null ||
+                latestCameraEvents[CameraSelection.Camera3] == null ||
+                latestCameraEvents[CameraSelection.Camera4] == null)
             {
                 //Don't attempt to render if we don't have all 4 cameras events
                 MessageBox.Show("Camera Events are null", "Camera Events are null");
@@ -2662,23 +2670,23 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
         }
 
         /// <summary>
-        /// Needs an event from all four cameras. Distances are stored in hundredths of an inch,
-        /// next to the raw tick differentials.
+        /// A camera that has not reported leaves its fields empty. Distances are stored in
+        /// hundredths of an inch, next to the raw tick differentials.
         /// </summary>
         private void AddButtonClickToHistory(AccuracyButtonClicked buttonClicked, AccuracyEvaluationTarget currentTarget, G3lsShot shot, string error = "")
         {
             //Cam1
-            var cam1Evt = latestCameraEvents[CameraSelection.One];
-            var cam1String = $"CAM1, FrameNumber={cam1Evt.FrameCount}, StartPixel={cam1Evt.StartPixel}, StopPixel={cam1Evt.StopPixel}, NumberOfScans={cam1Evt.ScanCount}";
+            var cam1Evt = latestCameraEvents[CameraSelection.Camera1];
+            var cam1String = $"CAM1, FrameNumber={cam1Evt?.FrameCount}, StartPixel={cam1Evt?.StartPixel}, StopPixel={cam1Evt?.StopPixel}, NumberOfScans={cam1Evt?.ScanCount}";
             //Cam2
-            var cam2Evt = latestCameraEvents[CameraSelection.Two];
-            var cam2String = $"CAM2, FrameNumber={cam2Evt.FrameCount}, StartPixel={cam2Evt.StartPixel}, StopPixel={cam2Evt.StopPixel}, NumberOfScans={cam2Evt.ScanCount}";
+            var cam2Evt = latestCameraEvents[CameraSelection.Camera2];
+            var cam2String = $"CAM2, FrameNumber={cam2Evt?.FrameCount}, StartPixel={cam2Evt?.StartPixel}, StopPixel={cam2Evt?.StopPixel}, NumberOfScans={cam2Evt?.ScanCount}";
             //Cam3
-            var cam3Evt = latestCameraEvents[CameraSelection.Three];
-            var cam3String = $"CAM3, FrameNumber={cam3Evt.FrameCount}, StartPixel={cam3Evt.StartPixel}, StopPixel={cam3Evt.StopPixel}, NumberOfScans={cam3Evt.ScanCount}";
+            var cam3Evt = latestCameraEvents[CameraSelection.Camera3];
+            var cam3String = $"CAM3, FrameNumber={cam3Evt?.FrameCount}, StartPixel={cam3Evt?.StartPixel}, StopPixel={cam3Evt?.StopPixel}, NumberOfScans={cam3Evt?.ScanCount}";
             //Cam4
-            var cam4Evt = latestCameraEvents[CameraSelection.Four];
-            var cam4String = $"CAM4, FrameNumber={cam4Evt.FrameCount}, StartPixel={cam4Evt.StartPixel}, StopPixel={cam4Evt.StopPixel}, NumberOfScans={cam4Evt.ScanCount}";
+            var cam4Evt = latestCameraEvents[CameraSelection.Camera4];
+            var cam4String = $"CAM4, FrameNumber={cam4Evt?.FrameCount}, StartPixel={cam4Evt?.StartPixel}, StopPixel={cam4Evt?.StopPixel}, NumberOfScans={cam4Evt?.ScanCount}";
 
             var history = new AccuracyEvalHistoryItem()
             {
@@ -2777,11 +2785,11 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
             int timeDifferentialP2 = ConvertDistanceAndVelocityToPlaneTimeDifferentialTicks(alignmentErrorInchesP2, velocityZ);
 
             //Camera 1,2
-            HandleCameraEventReceived(null, new G3LS_Plugin.CameraEventArgs(new CameraEvent() { CameraSelection = CameraSelection.One, FrameCount = 1234, StartPixel = 10, StopPixel = 15, ScanCount = 2, FirstActiveFrame = 1000 }));
-            HandleCameraEventReceived(null, new G3LS_Plugin.CameraEventArgs(new CameraEvent() { CameraSelection = CameraSelection.Two, FrameCount = 1236, StartPixel = 20, StopPixel = 25, ScanCount = 3, FirstActiveFrame = 1000 + timeDifferentialP1 }));
+            HandleCameraEventReceived(null, new G3LS_Plugin.CameraEventArgs(new CameraEvent() { CameraSelection = CameraSelection.Camera1, FrameCount = 1234, StartPixel = 10, StopPixel = 15, ScanCount = 2, FirstActiveFrame = 1000 }));
+            HandleCameraEventReceived(null, new G3LS_Plugin.CameraEventArgs(new CameraEvent() { CameraSelection = CameraSelection.Camera2, FrameCount = 1236, StartPixel = 20, StopPixel = 25, ScanCount = 3, FirstActiveFrame = 1000 + timeDifferentialP1 }));
             //Camera 3,4
-            HandleCameraEventReceived(null, new G3LS_Plugin.CameraEventArgs(new CameraEvent() { CameraSelection = CameraSelection.Three, FrameCount = 1334, StartPixel = 30, StopPixel = 35, ScanCount = 4, FirstActiveFrame = 2000 }));
-            HandleCameraEventReceived(null, new G3LS_Plugin.CameraEventArgs(new CameraEvent() { CameraSelection = CameraSelection.Four, FrameCount = 1336, StartPixel = 40, StopPixel = 45, ScanCount = 6, FirstActiveFrame = 2000 + timeDifferentialP2 }));
+            HandleCameraEventReceived(null, new G3LS_Plugin.CameraEventArgs(new CameraEvent() { CameraSelection = CameraSelection.Camera3, FrameCount = 1334, StartPixel = 30, StopPixel = 35, ScanCount = 4, FirstActiveFrame = 2000 }));
+            HandleCameraEventReceived(null, new G3LS_Plugin.CameraEventArgs(new CameraEvent() { CameraSelection = CameraSelection.Camera4, FrameCount = 1336, StartPixel = 40, StopPixel = 45, ScanCount = 6, FirstActiveFrame = 2000 + timeDifferentialP2 }));
 
             var shot = new G3lsShot()
             {

@@ -1,4 +1,3 @@
-using Torbenia.LineScan.LineView.Core.Message;
 using Torbenia.LineScan.LineView.Core.ViewModels;
 using OxyPlot.Annotations;
 using OxyPlot.Axes;
@@ -7,6 +6,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using EllipseAnnotation = OxyPlot.Annotations.EllipseAnnotation;
 
@@ -70,7 +70,7 @@ namespace Torbenia.LineScan.LineView.Core.Views
         /// Loaded can fire more than once; the null check keeps the first handler and does not add
         /// another.
         /// </summary>
-        private void BindViewModel(object sender, EventArgs e)
+        private void BindViewModel(object sender, System.EventArgs e)
         {
             _viewModel = (TrackingGridViewModel)this.DataContext;
             

@@ -29,7 +29,7 @@ namespace Torbenia.LineScan.LineView.Modules.HubFunctional
 
         private void HubFunctionalPage_Loaded(object sender, RoutedEventArgs e)
         {
-           
+            _hubFunctionalPageViewModel.StartupCommand.Execute();
         }
 
         private delegate void HubFunctionalPage_Scrolled_UIDelegate(double scrollOffset);

@@ -554,8 +554,8 @@ namespace Torbenia.LineScan.LineView.Modules.HubFunctional
 
         /// <summary>
         /// Reconnect loop: connect with a 5 second timeout, poll IsConnected once per second, then
-        /// reconnect after a drop. A failed connect sets the status false and retries immediately,
-        /// with no delay.
+        /// reconnect after a drop. A failed connect sets the status false and retries after a
+        /// second.
         /// </summary>
         private void MonitorSshConnectionStatus()
         {
@@ -584,6 +584,7 @@ namespace Torbenia.LineScan.LineView.Modules.HubFunctional
                 catch (Exception)
                 {
                     HubSshConnected = false;
+                    System.Threading.Thread.Sleep(1000);
                 }
             }
         }
