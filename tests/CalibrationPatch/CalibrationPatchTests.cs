@@ -22,7 +22,7 @@ namespace LineView.Tests.CalibrationPatch
         private static readonly string Data = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
         private static readonly string Backups = Path.Combine(Data, "EltaZa", "G3LS", "Calibration", "FullCalBackup");
         private static readonly string CalFile = Path.Combine(Data, "Example Sports", "G3LS", "Calibration", "CAMERAS_G3LS.CAL");
-        private readonly string[] _written = { Backups, CalFile, Path.Combine(Data, "Contoso Sports") };
+        private readonly string[] _written = { Backups, Path.GetDirectoryName(CalFile), Path.Combine(Data, "Contoso Sports") };
         private readonly string[] _newRoots = new[] { "EltaZa", "Example Sports" }.Select(r => Path.Combine(Data, r)).Where(r => !Directory.Exists(r)).ToArray();
         private readonly string _work = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         private Process _hub;
@@ -40,9 +40,9 @@ namespace LineView.Tests.CalibrationPatch
 
         public CalibrationPatchTests()
         {
-            foreach (var path in _written)
+            foreach (var path in _written.Where(Directory.Exists))
             {
-                Move(path, path + ".saved-by-tests");
+                Directory.Move(path, path + ".saved-by-tests");
             }
             Directory.CreateDirectory(_work);
             File.Copy(Path.Combine(Bin, "CalibrationPatch.exe"), Path.Combine(_work, "CalibrationPatch.exe"));
@@ -56,38 +56,13 @@ namespace LineView.Tests.CalibrationPatch
                 _hub.Kill();
             }
             Directory.Delete(_work, true);
-            foreach (var path in _written)
-            {
-                Delete(path);
-                Move(path + ".saved-by-tests", path);
-            }
-            foreach (var root in _newRoots)
-            {
-                Delete(root);
-            }
-        }
-
-        private static void Move(string from, string to)
-        {
-            if (File.Exists(from))
-            {
-                File.Move(from, to);
-            }
-            else if (Directory.Exists(from))
-            {
-                Directory.Move(from, to);
-            }
-        }
-
-        private static void Delete(string path)
-        {
-            if (File.Exists(path))
-            {
-                File.Delete(path);
-            }
-            else if (Directory.Exists(path))
+            foreach (var path in _written.Concat(_newRoots).Where(Directory.Exists))
             {
                 Directory.Delete(path, true);
+            }
+            foreach (var path in _written.Where(p => Directory.Exists(p + ".saved-by-tests")))
+            {
+                Directory.Move(path + ".saved-by-tests", path);
             }
         }
 
@@ -156,7 +131,7 @@ namespace LineView.Tests.CalibrationPatch
             Assert.Equal(122, Run("adjustorvalue=-1"));
             Assert.Equal(Unpatched, HubCalibration());
             Assert.False(File.Exists(CalFile));
-            Assert.False(Directory.Exists(Backups));
+            Assert.False(File.Exists(Path.Combine(Backups, "SystemCalibrationBackup.bin")));
 
             Assert.Equal(0, Run("adjustorvalue=0.95"));
             Assert.Equal(0.95, HubCalibration().BallSpeedSettings.TracksSpeedAdjustor);

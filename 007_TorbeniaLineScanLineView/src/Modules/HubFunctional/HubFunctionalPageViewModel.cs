@@ -559,17 +559,18 @@ namespace Torbenia.LineScan.LineView.Modules.HubFunctional
         /// </summary>
         private void MonitorSshConnectionStatus()
         {
-            var ConnectionInformation = new ConnectionInfo(
-                Core.G3lsHubGrpcClientService.LINESCAN_HUB_IP,
-                "root",
-                new AuthenticationMethod[] {new PasswordAuthenticationMethod("root", "<hub-ssh-password>"),
-                                            new PrivateKeyAuthenticationMethod("rsa.key")});
-            // Bounds each connect attempt, so a missing hub is reported about every 5 seconds.
-            ConnectionInformation.Timeout = TimeSpan.FromSeconds(5);
             while(true)
             {
                 try
                 {
+                    // Built on each attempt: a missing rsa.key (read here) is a failed attempt.
+                    var ConnectionInformation = new ConnectionInfo(
+                        Core.G3lsHubGrpcClientService.LINESCAN_HUB_IP,
+                        "root",
+                        new AuthenticationMethod[] {new PasswordAuthenticationMethod("root", "<hub-ssh-password>"),
+                                                    new PrivateKeyAuthenticationMethod("root", new PrivateKeyFile("rsa.key"))});
+                    // Bounds each connect attempt, so a missing hub is reported about every 5 seconds.
+                    ConnectionInformation.Timeout = TimeSpan.FromSeconds(5);
                     using (var sshClient = new SshClient(ConnectionInformation))
                     {
                         sshClient.Connect();
