@@ -560,6 +560,7 @@ namespace Torbenia.LineScan.LineView.Core
 
 			this.HubInterface.HubStateEventReceived += HandleHubSystemStateChanged;
 			this.HubInterface.TrackingStateEventReceived += HandleTrackingStateChanged;
+			this.HubInterface.ShotLogEventReceived += (sender, args) => this._eventAggregator.GetEvent<ShotLogEvent>().Publish(args.theEvent);
 			this.StartMonitor();
 			// In mock mode the calibration is loaded at once, so CalibrationEventHandler
 			// subscribers get the mock data without waiting for a Ready transition.
