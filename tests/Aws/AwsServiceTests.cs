@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
-using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using System.Threading.Tasks;
 using Amazon.DynamoDBv2.Model;
 using Amazon.TimestreamWrite;
@@ -23,29 +18,23 @@ namespace LineView.Tests.Aws
     public class AwsServiceTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        private readonly Process _standIn;
+        private readonly StandInProcess _standIn;
         private readonly EventAggregator _events = new EventAggregator();
         private readonly List<bool> _published = new List<bool>();
 
         public AwsServiceTests()
         {
-            int port = FreePort();
+            int port = StandInProcess.FreePort();
             Directory.CreateDirectory(Path.Combine(_folder, "s3", "lineview-results"));
-            _standIn = Process.Start(new ProcessStartInfo("mono", "AwsStandIn.exe " + port + " " + _folder)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory
-            });
-            Assert.Equal("listening on " + port, _standIn.StandardOutput.ReadLine());
-            SetAppSettings("http://127.0.0.1:" + port);
+            _standIn = new StandInProcess("AwsStandIn.exe " + port + " " + _folder);
+            Assert.Equal(port, _standIn.Port);
+            StandInProcess.PointAwsAt("http://127.0.0.1:" + port);
             _events.GetEvent<AwsConnectionChangedEvent>().Subscribe(_published.Add);
         }
 
         public void Dispose()
         {
-            _standIn.Kill();
-            _standIn.WaitForExit();
+            _standIn.Dispose();
             Directory.Delete(_folder, true);
         }
 
@@ -62,7 +51,7 @@ namespace LineView.Tests.Aws
         [Fact]
         public async Task UnreachableEndpointLeavesAuthenticatedFalse()
         {
-            SetAppSettings("http://127.0.0.1:" + FreePort());
+            StandInProcess.PointAwsAt("http://127.0.0.1:" + StandInProcess.FreePort());
             var aws = new AwsService(_events);
             await aws.ConnectToAwsServicesAsync();
 
@@ -126,38 +115,6 @@ namespace LineView.Tests.Aws
             Assert.Equal("Voltage", (string)records[0]["MeasureName"]);
             Assert.Equal("DOUBLE", (string)records[0]["MeasureValueType"]);
             Assert.Equal("HUB9", (string)records[0]["Dimensions"][0]["Value"]);
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        /// <summary>The Aws* appSettings that the program's App.config holds, written to this test assembly's config.</summary>
-        private static void SetAppSettings(string serviceUrl)
-        {
-            var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-            var settings = new Dictionary<string, string>
-            {
-                { "AwsServiceUrl", serviceUrl }, { "AwsRegion", "us-east-1" }, { "AwsS3BucketName", "lineview-results" },
-                { "AwsAccessKeyId", "test" }, { "AwsSecretAccessKey", "test" },
-                { "AwsLensAlignmentTable", "LensAlignment" }, { "AwsCameraAssemblyTable", "CameraAssembly" },
-                { "AwsHubFunctionalTable", "HubFunctional" }, { "AwsTimestreamDatabase", "LineView" }, { "AwsTimestreamTable", "HubFunctional" }
-            };
-            foreach (var setting in settings)
-            {
-                config.AppSettings.Settings.Remove(setting.Key);
-                config.AppSettings.Settings.Add(setting.Key, setting.Value);
-            }
-            config.Save();
-            ConfigurationManager.RefreshSection("appSettings");
-            // Mono keeps the configuration that it read first and RefreshSection does not drop it: drop it here.
-            var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic)?.GetValue(null);
-            system?.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(system, null);
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
 using Torbenia.G3Ls;
@@ -22,10 +21,9 @@ namespace LineView.Tests.CalibrationPatch
         private static readonly string Data = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
         private static readonly string Backups = Path.Combine(Data, "EltaZa", "G3LS", "Calibration", "FullCalBackup");
         private static readonly string CalFile = Path.Combine(Data, "Example Sports", "G3LS", "Calibration", "CAMERAS_G3LS.CAL");
-        private readonly string[] _written = { Backups, Path.GetDirectoryName(CalFile), Path.Combine(Data, "Contoso Sports") };
-        private readonly string[] _newRoots = new[] { "EltaZa", "Example Sports" }.Select(r => Path.Combine(Data, r)).Where(r => !Directory.Exists(r)).ToArray();
+        private readonly MovedAside[] _written = new[] { Backups, Path.GetDirectoryName(CalFile), Path.Combine(Data, "Contoso Sports") }.Select(p => new MovedAside(p)).ToArray();
         private readonly string _work = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        private Process _hub;
+        private HubStandInProcess _hub;
         private Channel _channel;
 
         private static readonly CalibrationData Unpatched = new CalibrationData
@@ -40,10 +38,6 @@ namespace LineView.Tests.CalibrationPatch
 
         public CalibrationPatchTests()
         {
-            foreach (var path in _written.Where(Directory.Exists))
-            {
-                Directory.Move(path, path + ".saved-by-tests");
-            }
             Directory.CreateDirectory(_work);
             File.Copy(Path.Combine(Bin, "CalibrationPatch.exe"), Path.Combine(_work, "CalibrationPatch.exe"));
         }
@@ -51,28 +45,19 @@ namespace LineView.Tests.CalibrationPatch
         public void Dispose()
         {
             _channel?.ShutdownAsync().Wait();
-            if (_hub != null && !_hub.HasExited)
-            {
-                _hub.Kill();
-            }
+            _hub?.Dispose();
             Directory.Delete(_work, true);
-            foreach (var path in _written.Concat(_newRoots).Where(Directory.Exists))
+            foreach (var folder in _written)
             {
-                Directory.Delete(path, true);
-            }
-            foreach (var path in _written.Where(p => Directory.Exists(p + ".saved-by-tests")))
-            {
-                Directory.Move(path + ".saved-by-tests", path);
+                folder.Dispose();
             }
         }
 
         private void StartHub()
         {
-            var stateFile = Path.Combine(_work, "hub.json");
             var manufacturingInfo = new ManufacturingInfo { SystemSerialNumber = "G3LS-0001", HubSoftwareVersions = new HubSoftwareVersions { HubSoftwareVersion = "1.0.160" } };
-            File.WriteAllText(stateFile, $"{{\"calibration\":{JsonFormatter.Default.Format(Unpatched)},\"preCalibration\":{JsonFormatter.Default.Format(new PreCalibrationData { CalibrationData = Unpatched })},\"manufacturingInfo\":{JsonFormatter.Default.Format(manufacturingInfo)}}}");
-            _hub = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(Bin, "HubStandIn.exe")}\" 0 \"{stateFile}\"") { UseShellExecute = false, RedirectStandardOutput = true });
-            var endpoint = "127.0.0.1:" + _hub.StandardOutput.ReadLine().Split(' ').Last();
+            _hub = new HubStandInProcess(manufacturingInfo, Unpatched, new PreCalibrationData { CalibrationData = Unpatched });
+            var endpoint = _hub.Endpoint;
             File.WriteAllText(Path.Combine(_work, "CalibrationPatch.exe.config"), File.ReadAllText(Path.Combine(Bin, "CalibrationPatch.exe.config"))
                 .Replace("key=\"HandlerEndpoint\" value=\"\"", $"key=\"HandlerEndpoint\" value=\"{endpoint}\""));
             _channel = new Channel(endpoint, ChannelCredentials.Insecure);
@@ -164,8 +149,7 @@ namespace LineView.Tests.CalibrationPatch
         public void WithoutTheHubItExits177()
         {
             StartHub();
-            _hub.Kill();
-            _hub.WaitForExit();
+            _hub.Stop();
 
             Assert.Equal(177, Run());
         }

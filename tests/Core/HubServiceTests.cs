@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Concurrent;
-using System.Diagnostics;
 using System.IO;
 using System.Threading;
-using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
 using Prism.Events;
 using Torbenia.G3Ls;
@@ -23,17 +21,11 @@ namespace LineView.Tests.Core
     [Collection("Core")]
     public class HubServiceTests : IDisposable
     {
-        private static readonly string Backup = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "EltaZa", "G3LS", "Calibration", "FullCalBackup");
-        private readonly string _saved = Backup + ".saved-by-core-tests";
-        private readonly string _stateFile = Path.GetTempFileName();
-        private Process _hub;
+        private readonly MovedAside _backup = new MovedAside(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "EltaZa", "G3LS", "Calibration", "FullCalBackup"));
+        private readonly HubStandInProcess _hub;
 
         public HubServiceTests()
         {
-            if (Directory.Exists(Backup))
-            {
-                Directory.Move(Backup, _saved);
-            }
             // Set before the service type is first touched: it reads the hub address once.
             Settings.Initialize(new UserSettingsService());
             Settings.OperatingHubIP = "127.0.0.1";
@@ -45,41 +37,15 @@ namespace LineView.Tests.Core
                 TimeoutSettings = new TimeoutSettings(),
                 MaxObjectSizeSettings = new MaxObjectSizeSettings()
             };
-            File.WriteAllText(_stateFile, "{\"calibration\":" + JsonFormatter.Default.Format(new CalibrationData { CameraSettings = new CameraSettings { HLO = 901 } })
-                + ",\"preCalibration\":" + JsonFormatter.Default.Format(new PreCalibrationData { CalibrationData = dated })
-                + ",\"manufacturingInfo\":" + JsonFormatter.Default.Format(new ManufacturingInfo { SystemSerialNumber = "G3LS-0042", HubSoftwareVersions = new HubSoftwareVersions { HubSoftwareVersion = "2.4.17" } }) + "}");
-            StartHub();
-        }
-
-        private void StartHub()
-        {
-            _hub = Process.Start(new ProcessStartInfo("mono", "HubStandIn.exe 8085 \"" + _stateFile + "\"")
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory
-            });
-            Assert.Equal("listening on 8085", _hub.StandardOutput.ReadLine());
-        }
-
-        private void StopHub()
-        {
-            _hub.Kill();
-            _hub.WaitForExit();
+            _hub = new HubStandInProcess(new ManufacturingInfo { SystemSerialNumber = "G3LS-0042", HubSoftwareVersions = new HubSoftwareVersions { HubSoftwareVersion = "2.4.17" } },
+                new CalibrationData { CameraSettings = new CameraSettings { HLO = 901 } }, new PreCalibrationData { CalibrationData = dated }, 8085);
+            Assert.Equal(8085, _hub.Port);
         }
 
         public void Dispose()
         {
-            StopHub();
-            File.Delete(_stateFile);
-            if (Directory.Exists(_saved))
-            {
-                if (Directory.Exists(Backup))
-                {
-                    Directory.Delete(Backup, true);
-                }
-                Directory.Move(_saved, Backup);
-            }
+            _hub.Dispose();
+            _backup.Dispose();
         }
 
         [Fact]
@@ -105,9 +71,10 @@ namespace LineView.Tests.Core
             Assert.Equal("G3LS-0042", service.CurrentManufacturingInfo.SystemSerialNumber);
 
             // The hub restarts while no page polls; after the reconnect one poller serves a page.
-            StopHub();
+            _hub.Stop();
             Assert.True(WaitFor(readiness, false));
-            StartHub();
+            _hub.Start();
+            Assert.Equal(8085, _hub.Port);
             Assert.True(WaitFor(readiness, true));
             service.RawDataPollRate = 100;
             events.GetEvent<ModuleLoopingRequestEvent>().Publish(Tuple.Create(G3lsHubGrpcClientService.ModuleRequestToLoop.MODULE_PROFILE_VIEWER, true));

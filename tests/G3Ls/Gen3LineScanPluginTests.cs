@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Concurrent;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using G3LS_Plugin;
-using Google.Protobuf;
 using Google.Protobuf.WellKnownTypes;
 using Microsoft.Extensions.Logging;
 using Torbenia.G3Ls;
@@ -21,13 +19,9 @@ namespace LineView.Tests.G3Ls
     [Collection("Core")] // other tests of the hub (018) write the same folder
     public class Gen3LineScanPluginTests : IDisposable
     {
-        private static readonly string Root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "EltaZa");
-        private static readonly string Backup = Path.Combine(Root, "G3LS", "Calibration", "FullCalBackup");
-        private readonly bool _rootExisted = Directory.Exists(Root);
-        private readonly string _saved = Backup + ".saved-by-tests";
-        private readonly string _stateFile = Path.GetTempFileName();
+        private readonly MovedAside _backup = new MovedAside(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "EltaZa", "G3LS", "Calibration", "FullCalBackup"));
         private readonly LogList _log = new LogList();
-        private Process _hub;
+        private HubStandInProcess _hub;
 
         private static readonly CalibrationData Calibration = new CalibrationData
         {
@@ -37,41 +31,17 @@ namespace LineView.Tests.G3Ls
             MaxObjectSizeSettings = new MaxObjectSizeSettings { Baseball = 600, Basketball = 1200, Golf = 350, Soccer = 1200, Hockey = 500, Football = 1000, Other = 1000 }
         };
 
-        public Gen3LineScanPluginTests()
-        {
-            if (Directory.Exists(Backup))
-            {
-                Directory.Move(Backup, _saved);
-            }
-        }
-
         public void Dispose()
         {
-            _hub?.Kill();
-            File.Delete(_stateFile);
-            if (Directory.Exists(Backup))
-            {
-                Directory.Delete(Backup, true);
-            }
-            if (Directory.Exists(_saved))
-            {
-                Directory.Move(_saved, Backup);
-            }
-            // Folders the test made above the backup folder go too, unless others wrote into them meanwhile.
-            for (var dir = Path.GetDirectoryName(Backup); !_rootExisted && dir.StartsWith(Root) && !Directory.EnumerateFileSystemEntries(dir).Any(); dir = Path.GetDirectoryName(dir))
-            {
-                Directory.Delete(dir);
-            }
+            _hub?.Dispose();
+            _backup.Dispose();
         }
 
         private Gen3LineScanPlugin StartHubAndPlugin(string version)
         {
             var manufacturingInfo = new ManufacturingInfo { SystemSerialNumber = "G3-0001", HubSoftwareVersions = new HubSoftwareVersions { HubSoftwareVersion = version } };
-            File.WriteAllText(_stateFile, $"{{\"calibration\":{JsonFormatter.Default.Format(Calibration)},\"preCalibration\":{JsonFormatter.Default.Format(new PreCalibrationData { CalibrationData = Calibration })},\"manufacturingInfo\":{JsonFormatter.Default.Format(manufacturingInfo)}}}");
-            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HubStandIn.exe");
-            _hub = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" 0 \"{_stateFile}\"") { UseShellExecute = false, RedirectStandardOutput = true });
-            var port = _hub.StandardOutput.ReadLine().Split(' ').Last();
-            return new Gen3LineScanPlugin(_log, new ShotHandlerOptions { HandlerEndpoint = $"127.0.0.1:{port}", GameType = GameType.Golf });
+            _hub = new HubStandInProcess(manufacturingInfo, Calibration, new PreCalibrationData { CalibrationData = Calibration });
+            return _hub.Plugin(GameType.Golf, _log);
         }
 
         [Fact]

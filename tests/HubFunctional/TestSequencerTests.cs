@@ -1,13 +1,7 @@
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
-using System.Configuration;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using log4net;
@@ -32,7 +26,8 @@ namespace LineView.Tests.HubFunctional
     public class TestSequencerTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "hubfunctional-" + Guid.NewGuid().ToString("N"));
-        private readonly List<Process> _standIns = new List<Process>();
+        private HubStandInProcess _hub;
+        private StandInProcess _aws;
 
         public TestSequencerTests()
         {
@@ -47,25 +42,14 @@ namespace LineView.Tests.HubFunctional
 
         public void Dispose()
         {
-            foreach (var process in _standIns)
-            {
-                process.Kill();
-                process.WaitForExit();
-            }
+            _hub?.Dispose();
+            _aws?.Dispose();
             Directory.Delete(_dir, true);
-        }
-
-        private void Start(string arguments)
-        {
-            var process = Process.Start(new ProcessStartInfo("mono", arguments) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory });
-            _standIns.Add(process);
-            Assert.StartsWith("listening on", process.StandardOutput.ReadLine());
         }
 
         [Fact]
         public async Task RecipeRunsFromRunToTheUploadedReport()
         {
-            File.WriteAllText(Path.Combine(_dir, "hub.json"), "{\"manufacturingInfo\":{\"systemSerialNumber\":\"UNSET\",\"hubSoftwareVersions\":{\"hubSoftwareVersion\":\"2.4.17\"}}}");
             File.WriteAllText(Path.Combine(_dir, "HubFunctional.xml"), $$"""
                 <Recipe>
                   <GlobalValues><SetGlobal Key="ResultsFolder">{{_dir}}/results</SetGlobal></GlobalValues>
@@ -77,10 +61,9 @@ namespace LineView.Tests.HubFunctional
                   </StepSequencer>
                 </Recipe>
                 """);
-            int awsPort = FreePort();
-            Start($"HubStandIn.exe 8085 \"{Path.Combine(_dir, "hub.json")}\"");
-            Start($"AwsStandIn.exe {awsPort} \"{Path.Combine(_dir, "aws")}\"");
-            SetAppSettings("http://127.0.0.1:" + awsPort);
+            _hub = new HubStandInProcess(new ManufacturingInfo { SystemSerialNumber = "UNSET", HubSoftwareVersions = new HubSoftwareVersions { HubSoftwareVersion = "2.4.17" } }, port: 8085);
+            _aws = new StandInProcess($"AwsStandIn.exe {StandInProcess.FreePort()} \"{Path.Combine(_dir, "aws")}\"");
+            StandInProcess.PointAwsAt("http://127.0.0.1:" + _aws.Port);
 
             G3lsHubGrpcClientService.LINESCAN_HUB_IP = "127.0.0.1";
             var events = new EventAggregator();
@@ -135,35 +118,6 @@ namespace LineView.Tests.HubFunctional
 
             Assert.Equal(TestSequencer.State.Init, sequencer.CurrentState);
             Assert.Equal("The recipe sets no ResultsFolder: test not started.", sequencer.Instructions);
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        /// <summary>The Aws* appSettings of the program's App.config, pointed at the stand-in.</summary>
-        private static void SetAppSettings(string serviceUrl)
-        {
-            var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-            foreach (var setting in new Dictionary<string, string>
-            {
-                { "AwsServiceUrl", serviceUrl }, { "AwsRegion", "us-east-1" }, { "AwsS3BucketName", "lineview-results" },
-                { "AwsAccessKeyId", "test" }, { "AwsSecretAccessKey", "test" }, { "AwsHubFunctionalTable", "HubFunctional" }
-            })
-            {
-                config.AppSettings.Settings.Remove(setting.Key);
-                config.AppSettings.Settings.Add(setting.Key, setting.Value);
-            }
-            config.Save();
-            ConfigurationManager.RefreshSection("appSettings");
-            // Mono keeps the configuration that it read first and RefreshSection does not drop it: drop it here.
-            var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic)?.GetValue(null);
-            system?.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(system, null);
         }
     }
 }

@@ -1,19 +1,11 @@
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
-using System.Linq;
 using System.Windows.Input;
-using G3LS_Plugin;
 using log4net;
-using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Events;
 using Torbenia.G3Ls;
 using Torbenia.LineScan.LineView.Core;
-using Torbenia.LineScan.LineView.Core.EventArgs;
 using Torbenia.LineScan.LineView.Core.Services;
 using Torbenia.LineScan.LineView.Modules;
-using TortaNex.Core.Models;
 using Xunit;
 
 namespace LineView.Tests.LogPage
@@ -42,7 +34,7 @@ namespace LineView.Tests.LogPage
         [Fact]
         public void CategoryFilterSwitchesTheServiceCategoryFilter()
         {
-            var page = NewPage(new HubClients());
+            var page = NewPage(new HubClients(null) { Connected = false });
             PageViewModel.GetProperty("SelectedLogCategoryFilter").SetValue(page, "Database");
 
             Assert.True(_service.LogCategoryFilterEnable);
@@ -53,15 +45,12 @@ namespace LineView.Tests.LogPage
         [Fact]
         public void HubSyslogLevelIsShownAndSetOnTheHub()
         {
-            string state = Path.GetTempFileName();
-            File.WriteAllText(state, "{\"manufacturingInfo\":{\"hubSoftwareVersions\":{\"hubSoftwareVersion\":\"1.0.0\"}}}");
-            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HubStandIn.exe");
-            var process = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" 0 \"{state}\"") { UseShellExecute = false, RedirectStandardOutput = true });
-            var plugin = new Gen3LineScanPlugin(NullLogger<Gen3LineScanPlugin>.Instance, new ShotHandlerOptions { HandlerEndpoint = "127.0.0.1:" + process.StandardOutput.ReadLine().Split(' ').Last() });
+            var hub = new HubStandInProcess(new ManufacturingInfo { HubSoftwareVersions = new HubSoftwareVersions { HubSoftwareVersion = "1.0.0" } });
+            var plugin = hub.Plugin();
             try
             {
                 plugin.Initialize(true);
-                var page = NewPage(new HubClients { HubInterface = plugin, Connected = true });
+                var page = NewPage(new HubClients(plugin));
                 Assert.Equal("Emergency", Get(page, "HubSysLogLevel"));
 
                 ((ICommand)Get(page, "CommaandSetLogLevelDebug")).Execute(null);
@@ -71,31 +60,8 @@ namespace LineView.Tests.LogPage
             finally
             {
                 plugin.Shutdown();
-                process.Kill();
-                File.Delete(state);
+                hub.Dispose();
             }
-        }
-
-        private class HubClients : IG3lsHubGrpcClients
-        {
-            public IG3lsHubMethods HubInterface { get; set; }
-            public bool Connected { get; set; }
-            public CalibrationData CurrentCalibration => null;
-            public bool CurrentCalibrationValid => false;
-            public ManufacturingInfo CurrentManufacturingInfo => null;
-            public int RawDataPollRate { get; set; }
-            public HubStateEnum HubState => default;
-            public TrackingStateEnum TrackingState => default;
-            public bool CalibrationMismatch => false;
-            public bool NeedToRunCalibration => false;
-            public bool SystemError => false;
-            public bool MissingPcCalFile => false;
-            public bool LastCalibrationFailed => false;
-            public event EventHandler<CalibrationDataEventArgs> CalibrationEventHandler { add { } remove { } }
-            public SetTrackingModeResponse SetTrackingMode(SetTrackingModeRequest setTrackingModeRequest) => throw new NotImplementedException();
-            public void UpdateCalibrationMismatch() => throw new NotImplementedException();
-            public void UpdateCalibrationData() => throw new NotImplementedException();
-            public void UpdateLocalSwuVersion(Version localSwuVersion) => throw new NotImplementedException();
         }
     }
 }

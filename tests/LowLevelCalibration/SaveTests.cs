@@ -1,16 +1,11 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using G3LS_Plugin;
-using Google.Protobuf;
-using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Events;
 using Torbenia.G3Ls;
 using Torbenia.LineScan.LineView.Core;
-using Torbenia.LineScan.LineView.Core.EventArgs;
-using TortaNex.Core.Models;
 using Xunit;
 
 namespace LineView.Tests.LowLevelCalibration
@@ -23,27 +18,22 @@ namespace LineView.Tests.LowLevelCalibration
     public class SaveTests : IDisposable
     {
         private static readonly Type ViewModel = Type.GetType("Torbenia.LineScan.LineView.Modules.LowLevelCalibration.LowLevelCalibrationPageViewModel, Torbenia.LineScan.LineView.Modules.LowLevelCalibration", true);
-        private readonly string _stateFile = Path.GetTempFileName();
         private readonly string _backupDir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        private readonly Process _hub;
+        private readonly HubStandInProcess _hub = new HubStandInProcess(new ManufacturingInfo { SystemSerialNumber = "1234567890", HubSoftwareVersions = new HubSoftwareVersions { HubSoftwareVersion = "2.4.17" } });
         private readonly Gen3LineScanPlugin _plugin;
         private readonly object _vm;
 
         public SaveTests()
         {
-            File.WriteAllText(_stateFile, "{\"manufacturingInfo\":" + JsonFormatter.Default.Format(new ManufacturingInfo { SystemSerialNumber = "1234567890", HubSoftwareVersions = new HubSoftwareVersions { HubSoftwareVersion = "2.4.17" } }) + "}");
-            _hub = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HubStandIn.exe")}\" 0 \"{_stateFile}\"") { UseShellExecute = false, RedirectStandardOutput = true });
-            _plugin = new Gen3LineScanPlugin(NullLogger<Gen3LineScanPlugin>.Instance, new ShotHandlerOptions { HandlerEndpoint = "127.0.0.1:" + _hub.StandardOutput.ReadLine().Split(' ').Last() });
+            _plugin = _hub.Plugin();
             Assert.True(_plugin.Initialize(true));
-            _vm = Activator.CreateInstance(ViewModel, new EventAggregator(), new HubClients { HubInterface = _plugin }, null);
+            _vm = Activator.CreateInstance(ViewModel, new EventAggregator(), new HubClients(_plugin) { RawDataPollRate = 80 }, null);
         }
 
         public void Dispose()
         {
             _plugin.Shutdown();
-            _hub.Kill();
-            _hub.WaitForExit();
-            File.Delete(_stateFile);
+            _hub.Dispose();
             if (Directory.Exists(_backupDir))
             {
                 Directory.Delete(_backupDir, true);
@@ -106,28 +96,6 @@ namespace LineView.Tests.LowLevelCalibration
             // A calibration without camera curves: the hub keeps it, but the pre-calibration check of the curves fails.
             Assert.False((bool)Call("SaveNewCalibrationToHub", new SetSystemCalibrationRequest { CalibrationData = new CalibrationData() }));
             Assert.Equal("0987654321", _plugin.GetManufacturingInfo(new GetManufacturingInfoRequest()).ManufacturingInfo.SystemSerialNumber);
-        }
-
-        private class HubClients : IG3lsHubGrpcClients
-        {
-            public IG3lsHubMethods HubInterface { get; set; }
-            public bool Connected => true;
-            public CalibrationData CurrentCalibration => null;
-            public bool CurrentCalibrationValid => false;
-            public ManufacturingInfo CurrentManufacturingInfo => null;
-            public int RawDataPollRate { get; set; } = 80;
-            public HubStateEnum HubState => default;
-            public TrackingStateEnum TrackingState => default;
-            public bool CalibrationMismatch => false;
-            public bool NeedToRunCalibration => false;
-            public bool SystemError => false;
-            public bool MissingPcCalFile => false;
-            public bool LastCalibrationFailed => false;
-            public event EventHandler<CalibrationDataEventArgs> CalibrationEventHandler;
-            public SetTrackingModeResponse SetTrackingMode(SetTrackingModeRequest request) => HubInterface.SetTrackingMode(request);
-            public void UpdateCalibrationMismatch() { }
-            public void UpdateCalibrationData() { }
-            public void UpdateLocalSwuVersion(Version localSwuVersion) { }
         }
     }
 }

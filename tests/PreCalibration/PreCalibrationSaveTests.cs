@@ -1,21 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using G3LS_Plugin;
-using Google.Protobuf;
-using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Events;
 using Torbenia.G3Ls;
 using Torbenia.LineScan.LineView.Core;
-using Torbenia.LineScan.LineView.Core.EventArgs;
 using Torbenia.LineScan.LineView.Core.Services;
-using TortaNex.Core.Models;
 using Xunit;
 
 namespace LineView.Tests.PreCalibration
@@ -30,44 +25,32 @@ namespace LineView.Tests.PreCalibration
     public class PreCalibrationSaveTests : IDisposable
     {
         private static readonly string Root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Northwind Sim");
-        private readonly string _saved = Root + ".saved-by-tests";
-        private readonly string _stateFile = Path.GetTempFileName();
-        private readonly Process _hub;
+        private readonly MovedAside _root = new MovedAside(Root);
+        private readonly HubStandInProcess _hub;
         private readonly Gen3LineScanPlugin _plugin;
 
         public PreCalibrationSaveTests()
         {
-            if (Directory.Exists(Root))
-            {
-                Directory.Move(Root, _saved);
-            }
             var iniFolder = Directory.CreateDirectory(Path.Combine(Root, "G3LS", "Pre Calibration")).FullName;
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PreCalibration.ini"), Path.Combine(iniFolder, "PreCalibration.ini"));
             var info = new ManufacturingInfo { SystemSerialNumber = "100000000001", HubSoftwareVersions = new HubSoftwareVersions { HubSoftwareVersion = "1.0.160" } };
-            File.WriteAllText(_stateFile, "{\"manufacturingInfo\":" + JsonFormatter.Default.Format(info) + "}");
-            _hub = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HubStandIn.exe")}\" 0 \"{_stateFile}\"") { UseShellExecute = false, RedirectStandardOutput = true });
-            _plugin = new Gen3LineScanPlugin(NullLogger<Gen3LineScanPlugin>.Instance, new ShotHandlerOptions { HandlerEndpoint = "127.0.0.1:" + _hub.StandardOutput.ReadLine().Split(' ').Last() });
+            _hub = new HubStandInProcess(info);
+            _plugin = _hub.Plugin();
             _plugin.Initialize(true);
         }
 
         public void Dispose()
         {
             _plugin.Shutdown();
-            _hub.Kill();
-            _hub.WaitForExit();
-            File.Delete(_stateFile);
-            Directory.Delete(Root, true);
-            if (Directory.Exists(_saved))
-            {
-                Directory.Move(_saved, Root);
-            }
+            _hub.Dispose();
+            _root.Dispose();
         }
 
         [Fact]
         public async Task SaveWritesTheIniStationAndTheFoundPeaksToTheHub()
         {
             var type = Type.GetType("Torbenia.LineScan.LineView.Modules.PreCalibration.PreCalibrationPageViewModel, Torbenia.LineScan.LineView.Modules.PreCalibration", true);
-            var vm = Activator.CreateInstance(type, new EventAggregator(), new ConnectedHub(_plugin), FormatterServices.GetUninitializedObject(typeof(AwsService)));
+            var vm = Activator.CreateInstance(type, new EventAggregator(), new HubClients(_plugin), FormatterServices.GetUninitializedObject(typeof(AwsService)));
             type.GetMethod("UpdateMarkerValues").Invoke(vm, null);
             var cal = (G3LSCalibration)type.GetField("G3lsCal").GetValue(vm);
             var cameras = new[] { cal.Cam1, cal.Cam2, cal.Cam3, cal.Cam4 };
@@ -91,29 +74,6 @@ namespace LineView.Tests.PreCalibration
             Assert.Equal(new uint[] { 157, 230, 301, 368, 465, 499, 539, 585, 643, 707, 784, 869, 960 }, saved.Camera1CalData.CameraCurve.Select(p => p.FPixel));
             Assert.Equal(cal.Cam4.CalPoints.Select(p => p.Angle), saved.Camera4CalData.CameraCurve.Select(p => p.FAngle));
             Assert.Equal(4, _plugin.GetManufacturingInfo(new GetManufacturingInfoRequest()).ManufacturingInfo.CameraBoardInfo.Count);
-        }
-
-        private class ConnectedHub : IG3lsHubGrpcClients
-        {
-            public ConnectedHub(IG3lsHubMethods hub) => HubInterface = hub;
-            public IG3lsHubMethods HubInterface { get; }
-            public bool Connected => true;
-            public CalibrationData CurrentCalibration => null;
-            public bool CurrentCalibrationValid => false;
-            public ManufacturingInfo CurrentManufacturingInfo => null;
-            public int RawDataPollRate { get; set; } = 50;
-            public HubStateEnum HubState => default;
-            public TrackingStateEnum TrackingState => default;
-            public bool CalibrationMismatch => false;
-            public bool NeedToRunCalibration => false;
-            public bool SystemError => false;
-            public bool MissingPcCalFile => false;
-            public bool LastCalibrationFailed => false;
-            public event EventHandler<CalibrationDataEventArgs> CalibrationEventHandler { add { } remove { } }
-            public SetTrackingModeResponse SetTrackingMode(SetTrackingModeRequest request) => HubInterface.SetTrackingMode(request);
-            public void UpdateCalibrationMismatch() { }
-            public void UpdateCalibrationData() { }
-            public void UpdateLocalSwuVersion(Version localSwuVersion) { }
         }
     }
 }

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using G3LS_Plugin;
-using Google.Protobuf;
-using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Events;
 using Torbenia.G3Ls;
 using Torbenia.LineScan.LineView.Core;
@@ -14,7 +11,6 @@ using Torbenia.LineScan.LineView.Core.EventArgs;
 using Torbenia.LineScan.LineView.Core.Events;
 using Torbenia.LineScan.LineView.Core.Services;
 using Torbenia.LineScan.LineView.Core.TestSteps;
-using TortaNex.Core.Models;
 using Xunit;
 
 namespace LineView.Tests.TestSteps
@@ -136,8 +132,6 @@ namespace LineView.Tests.TestSteps
             {
                 info.CameraBoardInfo.Add(new CameraBoardInfo { CameraSelection = camera, CameraBoard = new BoardInfo { Version = "1.2" } });
             }
-            string state = Path.Combine(_dir, "hub.json");
-            File.WriteAllText(state, "{\"manufacturingInfo\":" + JsonFormatter.Default.Format(info) + "}");
             // The step keeps its reference folder under CommonApplicationData; one the test makes goes again.
             string referenceRoot = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Contoso Devices");
             bool referenceRootExisted = Directory.Exists(referenceRoot);
@@ -147,11 +141,11 @@ namespace LineView.Tests.TestSteps
             Directory.CreateDirectory(Path.Combine(_dir, "results"));
             // GRPCStep calls the hub at the hub connection's address and port, as the program does.
             G3lsHubGrpcClientService.LINESCAN_HUB_IP = "127.0.0.1";
-            Process hub = Process.Start(new ProcessStartInfo("mono", $"HubStandIn.exe 8085 \"{state}\"") { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory });
-            var plugin = new Gen3LineScanPlugin(NullLogger<Gen3LineScanPlugin>.Instance, new ShotHandlerOptions { HandlerEndpoint = "127.0.0.1:8085" });
+            var hub = new HubStandInProcess(info, port: 8085);
+            var plugin = hub.Plugin();
             try
             {
-                Assert.Equal("listening on 8085", hub.StandardOutput.ReadLine());
+                Assert.Equal(8085, hub.Port);
                 Assert.True(plugin.Initialize(true));
                 IStep root = Load("""
                     <StepSequencer NameSpace="Hub" Id="1">
@@ -182,8 +176,7 @@ namespace LineView.Tests.TestSteps
             finally
             {
                 plugin.Shutdown();
-                hub.Kill();
-                hub.WaitForExit();
+                hub.Dispose();
                 if (!referenceRootExisted && Directory.Exists(referenceRoot))
                 {
                     Directory.Delete(referenceRoot, true);

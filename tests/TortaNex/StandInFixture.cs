@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using TortaNex.Core.Api.Client;
 using TortaNex.Core.Models;
@@ -26,10 +24,7 @@ namespace LineView.Tests.TortaNex
 
         public StandInFixture()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            var port = StandInProcess.FreePort();
             BaseUrl = $"http://127.0.0.1:{port}";
             File.WriteAllText(_valuesFile, Values);
 

@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using G3LS_Plugin;
-using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Events;
 using Torbenia.G3Ls;
-using Torbenia.LineScan.LineView.Core;
-using Torbenia.LineScan.LineView.Core.EventArgs;
 using Torbenia.LineScan.LineView.Core.ViewModels;
-using TortaNex.Core.Models;
 using Xunit;
 
 namespace LineView.Tests.TrackingGrid
@@ -26,41 +21,25 @@ namespace LineView.Tests.TrackingGrid
         private static readonly string Folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "EltaZa", "G3LS", "Accuracy Evaluation");
         private static readonly string TargetsFile = Path.Combine(Folder, "accuracy_targets.csv");
         private const string Header = "X,Y,RedDiameter,YellowDiameter,GreenDiameter,PlaneAlignmentThresholdWarning,PlaneAlignmentThresholdError,MinimumShotSpeed,MaximumShotSpeed";
-        private readonly string _saved = Folder + ".saved-by-tests";
-        private readonly string _stateFile = Path.GetTempFileName();
-        private readonly Process _hub;
+        private readonly MovedAside _folder = new MovedAside(Folder);
+        private readonly HubStandInProcess _hub = new HubStandInProcess(new ManufacturingInfo { HubSoftwareVersions = new HubSoftwareVersions { HubSoftwareVersion = "1.0.160" } });
         private readonly Gen3LineScanPlugin _plugin;
 
         public TrackingGridTests()
         {
-            if (Directory.Exists(Folder))
-            {
-                Directory.Move(Folder, _saved);
-            }
             Directory.CreateDirectory(Folder);
-            File.WriteAllText(_stateFile, "{\"manufacturingInfo\":{\"hubSoftwareVersions\":{\"hubSoftwareVersion\":\"1.0.160\"}}}");
-            _hub = Process.Start(new ProcessStartInfo("mono", $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HubStandIn.exe")}\" 0 \"{_stateFile}\"") { UseShellExecute = false, RedirectStandardOutput = true });
-            _plugin = new Gen3LineScanPlugin(NullLogger<Gen3LineScanPlugin>.Instance, new ShotHandlerOptions { HandlerEndpoint = "127.0.0.1:" + _hub.StandardOutput.ReadLine().Split(' ').Last() });
+            _plugin = _hub.Plugin();
             _plugin.Initialize(true);
         }
 
         public void Dispose()
         {
             _plugin.Shutdown();
-            _hub.Kill();
-            _hub.WaitForExit();
-            File.Delete(_stateFile);
-            if (Directory.Exists(Folder))
-            {
-                Directory.Delete(Folder, true);
-            }
-            if (Directory.Exists(_saved))
-            {
-                Directory.Move(_saved, Folder);
-            }
+            _hub.Dispose();
+            _folder.Dispose();
         }
 
-        private TrackingGridViewModel NewViewModel() => new TrackingGridViewModel(new EventAggregator(), new Hub(_plugin), null, null);
+        private TrackingGridViewModel NewViewModel() => new TrackingGridViewModel(new EventAggregator(), new HubClients(_plugin), null, null);
 
         private TrackingMode HubTrackingMode => _plugin.GetTrackingMode(new GetTrackingModeRequest()).TrackingMode;
 
@@ -124,29 +103,6 @@ namespace LineView.Tests.TrackingGrid
             vm.SimulateShotCommand.Execute();
             Assert.Equal(TrackingGridViewModel.EvaluationState.SLOW_SHOT, vm.evaluationState);
             Assert.Empty(vm.results);
-        }
-
-        private class Hub : IG3lsHubGrpcClients
-        {
-            public Hub(IG3lsHubMethods hub) => HubInterface = hub;
-            public IG3lsHubMethods HubInterface { get; }
-            public bool Connected => true;
-            public CalibrationData CurrentCalibration => null;
-            public bool CurrentCalibrationValid => false;
-            public ManufacturingInfo CurrentManufacturingInfo => null;
-            public int RawDataPollRate { get; set; } = 80;
-            public HubStateEnum HubState => default;
-            public TrackingStateEnum TrackingState => default;
-            public bool CalibrationMismatch => false;
-            public bool NeedToRunCalibration => false;
-            public bool SystemError => false;
-            public bool MissingPcCalFile => false;
-            public bool LastCalibrationFailed => false;
-            public event EventHandler<CalibrationDataEventArgs> CalibrationEventHandler { add { } remove { } }
-            public SetTrackingModeResponse SetTrackingMode(SetTrackingModeRequest request) => HubInterface.SetTrackingMode(request);
-            public void UpdateCalibrationMismatch() { }
-            public void UpdateCalibrationData() { }
-            public void UpdateLocalSwuVersion(Version localSwuVersion) { }
         }
     }
 }
