@@ -106,7 +106,6 @@ namespace Torbenia.LineScan.LineView
                                 // Setting SelectedItem raises SelectionChanged, which runs the
                                 // same navigation as a user click on that menu item.
                                 ListViewMenu.SelectedItem = forceSelectItem;
-                                ListViewMenu.SelectedItems.Add(forceSelectItem);
                                 bRetValue = true;
                             }
 

@@ -1,10 +1,12 @@
 // Stand-in for the G3LS hub (the four-camera line-scan device that LineView reaches over gRPC on
 // port 8085). A gRPC server on the generated G3lsService.G3lsServiceBase: the unary calls keep the
-// hub's state (what a Set stores, the matching Get returns), GetTime gives the clock, and the event
-// streams stay open (with no cameras, no events) until the client ends them.
+// hub's state (what a Set stores, the matching Get returns), GetTime gives the clock, a raw-data
+// frame is the seeded one with its number counting up, and the event streams stay open (with no
+// shots, no events) until the client ends them.
 // Usage: mono HubStandIn.exe PORT STATE.json   (PORT 0 picks a free port; the chosen one is printed)
 // STATE.json: {"calibration":{CalibrationData},"preCalibration":{PreCalibrationData},
-//              "manufacturingInfo":{ManufacturingInfo}} in protobuf JSON; a missing part is unset.
+//              "manufacturingInfo":{ManufacturingInfo},"cameraConfigurations":[{CameraConfiguration},...],
+//              "rawData":{G3lsRawData}} in protobuf JSON; a missing part is unset or empty.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,6 +49,7 @@ namespace HubStandIn
         private SysLogLevel _sysLogLevel;
         private RingBufferCaptureLevel _ringBufferCaptureLevel;
         private readonly Dictionary<CameraSelection, CameraConfiguration> _cameraConfigurations = new Dictionary<CameraSelection, CameraConfiguration>();
+        private readonly G3lsRawData _rawData;
 
         public Hub(string stateFile)
         {
@@ -58,6 +61,11 @@ namespace HubStandIn
             _calibration = Parse<CalibrationData>(state["calibration"]);
             _preCalibration = Parse<PreCalibrationData>(state["preCalibration"]);
             _manufacturingInfo = Parse<ManufacturingInfo>(state["manufacturingInfo"]);
+            _rawData = Parse<G3lsRawData>(state["rawData"]) ?? new G3lsRawData();
+            foreach (var configuration in state["cameraConfigurations"]?.Select(Parse<CameraConfiguration>) ?? Enumerable.Empty<CameraConfiguration>())
+            {
+                _cameraConfigurations[configuration.CameraSelect] = configuration;
+            }
         }
 
         private static T Parse<T>(JToken json) where T : IMessage, new()
@@ -124,8 +132,12 @@ namespace HubStandIn
 
         public override Task<GetCurrentHubSystemStateResponse> GetCurrentHubSystemState(GetCurrentHubSystemStateRequest request, ServerCallContext context) => Task.FromResult(new GetCurrentHubSystemStateResponse { HubSystemState = _trackingMode == TrackingMode.NotSet ? HubStateEnum.StateStandby : HubStateEnum.StateNormalTracking });
 
-        // No cameras are attached, so a frame carries only its number and no line data.
-        public override Task<G3lsRawData> GetG3lsRawData(Empty request, ServerCallContext context) => Task.FromResult(new G3lsRawData { FrameNumber = Interlocked.Increment(ref _frameNumber) });
+        public override Task<G3lsRawData> GetG3lsRawData(Empty request, ServerCallContext context)
+        {
+            G3lsRawData frame = _rawData.Clone();
+            frame.FrameNumber = Interlocked.Increment(ref _frameNumber);
+            return Task.FromResult(frame);
+        }
 
         public override Task<StartRingBufferDumpResponse> StartRingBufferDump(StartRingBufferDumpRequest request, ServerCallContext context) => Task.FromResult(new StartRingBufferDumpResponse());
 

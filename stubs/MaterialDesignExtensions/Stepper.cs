@@ -58,8 +58,8 @@ namespace MaterialDesignExtensions.Controls
 
     /// <summary>
     /// Shows the active step's header ("n/count: title") above its Content. Continue and Back move
-    /// one step and raise ActiveStepChanged; the first step is announced once the stepper is
-    /// loaded (or at once, when Steps is set later).
+    /// one step and raise ActiveStepChanged; each time the stepper is loaded (or Steps is set
+    /// while it is loaded) it starts again at the first step and announces it.
     /// </summary>
     public class Stepper : ContentControl
     {
@@ -71,7 +71,6 @@ namespace MaterialDesignExtensions.Controls
 
         private readonly TextBlock _header = new TextBlock { Margin = new Thickness(8), FontWeight = FontWeights.Bold };
         private readonly ContentPresenter _stepContent = new ContentPresenter();
-        private bool _announced;
 
         public Stepper()
         {
@@ -79,10 +78,8 @@ namespace MaterialDesignExtensions.Controls
             Content = new DockPanel { Children = { _header, _stepContent } };
             Loaded += (sender, e) =>
             {
-                if (!_announced)
-                {
-                    Announce();
-                }
+                Controller.InitSteps(Steps);
+                Announce();
             };
         }
 
@@ -119,7 +116,6 @@ namespace MaterialDesignExtensions.Controls
         private void OnStepsChanged()
         {
             Controller.InitSteps(Steps);
-            _announced = false;
             if (IsLoaded)
             {
                 Announce();
@@ -128,7 +124,6 @@ namespace MaterialDesignExtensions.Controls
 
         private void Announce()
         {
-            _announced = true;
             IStep step = Controller.ActiveStep;
             _header.Text = step == null ? string.Empty : $"{Controller.Index + 1}/{Controller.Count}: {step.Header}";
             _stepContent.Content = step?.Content;

@@ -1,9 +1,10 @@
 // Stand-in for OxyPlot.Wpf, which is not served here: only the members LineView calls.
-// The model is drawn by OxyPlot.Core through WpfRenderContext; mouse input is not handed to
-// the controller.
+// The model is drawn by OxyPlot.Core through WpfRenderContext; mouse and key input go to the
+// controller, which raises the model's events.
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
 
@@ -20,6 +21,9 @@ namespace OxyPlot.Wpf
 
         private IPlotController _defaultController;
 
+        // Kept apart from the dependency property so that InvalidatePlot works from any thread.
+        private PlotModel _currentModel;
+
         public PlotModel Model
         {
             get { return (PlotModel)GetValue(ModelProperty); }
@@ -32,7 +36,7 @@ namespace OxyPlot.Wpf
             set { SetValue(ControllerProperty, value); }
         }
 
-        public PlotModel ActualModel => Model;
+        public PlotModel ActualModel => _currentModel;
 
         public IPlotController ActualController => Controller ?? (_defaultController ?? (_defaultController = new PlotController()));
 
@@ -46,6 +50,7 @@ namespace OxyPlot.Wpf
         {
             ((IPlotModel)oldModel)?.AttachPlotView(null);
             ((IPlotModel)newModel)?.AttachPlotView(this);
+            _currentModel = newModel;
             InvalidatePlot(true);
         }
 
@@ -73,6 +78,59 @@ namespace OxyPlot.Wpf
                     ((IPlotModel)model).Render(new WpfRenderContext(drawingContext), ActualWidth, ActualHeight);
                 }
             }
+        }
+
+        protected override void OnMouseDown(MouseButtonEventArgs e)
+        {
+            base.OnMouseDown(e);
+            Focus();
+            CaptureMouse();
+            var args = new OxyMouseDownEventArgs
+            {
+                Position = ToScreenPoint(e),
+                ChangedButton = e.ChangedButton == MouseButton.Left ? OxyMouseButton.Left
+                    : e.ChangedButton == MouseButton.Middle ? OxyMouseButton.Middle
+                    : e.ChangedButton == MouseButton.Right ? OxyMouseButton.Right
+                    : e.ChangedButton == MouseButton.XButton1 ? OxyMouseButton.XButton1 : OxyMouseButton.XButton2,
+                ClickCount = e.ClickCount,
+                ModifierKeys = ModifierKeys(),
+            };
+            e.Handled = ActualController.HandleMouseDown(this, args);
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            e.Handled = ActualController.HandleMouseMove(this, new OxyMouseEventArgs { Position = ToScreenPoint(e), ModifierKeys = ModifierKeys() });
+        }
+
+        protected override void OnMouseUp(MouseButtonEventArgs e)
+        {
+            base.OnMouseUp(e);
+            e.Handled = ActualController.HandleMouseUp(this, new OxyMouseEventArgs { Position = ToScreenPoint(e), ModifierKeys = ModifierKeys() });
+            ReleaseMouseCapture();
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            var args = new OxyKeyEventArgs { Key = e.Key == Key.Escape ? OxyKey.Escape : OxyKey.Unknown, ModifierKeys = ModifierKeys() };
+            e.Handled = ActualController.HandleKeyDown(this, args);
+        }
+
+        private ScreenPoint ToScreenPoint(MouseEventArgs e)
+        {
+            Point position = e.GetPosition(this);
+            return new ScreenPoint(position.X, position.Y);
+        }
+
+        private static OxyModifierKeys ModifierKeys()
+        {
+            var modifiers = OxyModifierKeys.None;
+            if ((Keyboard.Modifiers & System.Windows.Input.ModifierKeys.Shift) != 0) modifiers |= OxyModifierKeys.Shift;
+            if ((Keyboard.Modifiers & System.Windows.Input.ModifierKeys.Control) != 0) modifiers |= OxyModifierKeys.Control;
+            if ((Keyboard.Modifiers & System.Windows.Input.ModifierKeys.Alt) != 0) modifiers |= OxyModifierKeys.Alt;
+            return modifiers;
         }
 
         public void HideTracker()

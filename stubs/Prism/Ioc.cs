@@ -12,10 +12,6 @@ namespace Prism.Ioc
 
     public interface IContainerRegistry
     {
-        IContainerRegistry Register<TFrom, TTo>() where TTo : TFrom;
-
-        IContainerRegistry Register<T>();
-
         IContainerRegistry RegisterSingleton<TFrom, TTo>() where TTo : TFrom;
 
         IContainerRegistry RegisterSingleton<T>();

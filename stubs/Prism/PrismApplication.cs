@@ -76,18 +76,6 @@ namespace Prism.Unity
             _unity.RegisterInstance<IContainerRegistry>(this);
         }
 
-        public IContainerRegistry Register<TFrom, TTo>() where TTo : TFrom
-        {
-            _unity.RegisterType<TFrom, TTo>();
-            return this;
-        }
-
-        public IContainerRegistry Register<T>()
-        {
-            _unity.RegisterType<T>();
-            return this;
-        }
-
         public IContainerRegistry RegisterSingleton<TFrom, TTo>() where TTo : TFrom
         {
             _unity.RegisterSingleton<TFrom, TTo>();
