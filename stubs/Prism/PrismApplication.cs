@@ -1,5 +1,7 @@
 // Stand-in for Prism (Prism.Core/Prism.Wpf), which is not served here: only the members LineView calls.
 using System;
+using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Markup;
 using Prism.Events;
@@ -7,6 +9,7 @@ using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Regions;
 using Unity;
+using Unity.Injection;
 
 [assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism.Mvvm")]
 [assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism.Regions")]
@@ -96,7 +99,9 @@ namespace Prism.Unity
 
         public IContainerRegistry RegisterForNavigation<TView>()
         {
-            _unity.RegisterType<object, TView>(typeof(TView).Name);
+            // Views are built through their public constructor; Unity alone would also take an internal one.
+            ConstructorInfo constructor = typeof(TView).GetConstructors().OrderByDescending(c => c.GetParameters().Length).First();
+            _unity.RegisterType<object, TView>(typeof(TView).Name, new InjectionConstructor(constructor.GetParameters().Select(p => (object)p.ParameterType).ToArray()));
             return this;
         }
 
