@@ -76,11 +76,7 @@ namespace MaterialDesignExtensions.Controls
         {
             DockPanel.SetDock(_header, Dock.Top);
             Content = new DockPanel { Children = { _header, _stepContent } };
-            Loaded += (sender, e) =>
-            {
-                Controller.InitSteps(Steps);
-                Announce();
-            };
+            Loaded += (sender, e) => OnStepsChanged();
         }
 
         public IEnumerable Steps
