@@ -1631,8 +1631,11 @@ namespace Torbenia.LineScan.LineView.Modules.ReferenceCompare
 			}
 
 			// Transfer of Cam 1 Peak results
-			TransferPeaksToPlot(Cam1Peaks, G3LSProfileCompare.PeakScanRange.Start, G3LSProfileCompare.PeakScanRange.End, G3LSProfileCompare.Cam1.LinePeaks, Cam1Line.Points);
-			TransferPeaksToPlot(Cam1RefPeaks, G3LSProfileCompare.PeakScanRange.Start, G3LSProfileCompare.PeakScanRange.End, G3LSProfileCompare.Cam1.ReferencePeaks, Cam1RefLine.Points);
+			Application.Current.Dispatcher.Invoke(() =>
+			{
+				TransferPeaksToPlot(Cam1Peaks, G3LSProfileCompare.PeakScanRange.Start, G3LSProfileCompare.PeakScanRange.End, G3LSProfileCompare.Cam1.LinePeaks, Cam1Line.Points);
+				TransferPeaksToPlot(Cam1RefPeaks, G3LSProfileCompare.PeakScanRange.Start, G3LSProfileCompare.PeakScanRange.End, G3LSProfileCompare.Cam1.ReferencePeaks, Cam1RefLine.Points);
+			});
         }
 
         private void TransferPeaksToPlot(LineSeries TargetPlot, int ScanStart, int ScanEnd, List<G3LSProfileCompare.Peak> PeaksList, List<DataPoint> SignalPoints)
