@@ -214,10 +214,13 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             try
             {
                 ReplacementCameraData newReplacementCameraData = new ReplacementCameraData();
-                // Only these exact spellings are matched; a mixed-case extension such as ".Json"
-                // falls to default and publishes the empty ReplacementCameraData created above.
-                switch (fileType)
+                // The extension is matched ignoring case; any other type is reported as an error
+                // and nothing is published.
+                switch (fileType.ToLowerInvariant())
                 {
+                    case ".ini":
+                        newReplacementCameraData = ParseIniReplacementPreCalibrationFile(filePath);
+                        break;
                     case ".json":
                     case ".JSON":
                         newReplacementCameraData = ParseJsonReplacementPreCalibrationFile(filePath);
@@ -227,7 +230,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                         newReplacementCameraData = ParseBinaryReplacementPreCalibrationFile(filePath);
                         break;
                     default:
-                        break;
+                        throw new Exception("Unsupported file type " + fileType);
                 }
 
                 // Set only after parsing succeeds, so a failed load leaves the previous file name
@@ -365,6 +368,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     // The whole stream is read as one protobuf message; a truncated or
                     // non-protobuf file throws and is rewrapped below.
                     parsedReplacementCameraDataFile = ReplacementCameraData.Parser.ParseFrom(input);
+                    parsedReplacementCameraDataFile.CameraBoardInfo.CameraSelection = _cameraSelection;
                 }
             }
             catch (Exception ex)
