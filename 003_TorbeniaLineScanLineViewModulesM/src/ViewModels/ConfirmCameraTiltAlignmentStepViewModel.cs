@@ -139,9 +139,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
             _eventAggregator.GetEvent<NewPreCalibrationDataReadyForSteps>().Subscribe(preCalibrationData =>
             {
-                // The event payload is not used. The center pixel is recomputed from the data this
-                // step already holds.
-                UpdateCenterPixelFromNewPreCalibrationData(_preCalibrationData);
+                // The center pixel is recomputed from a working copy of the newly published data.
+                UpdateCenterPixelFromNewPreCalibrationData(new PreCalibrationData(preCalibrationData));
             });
 
             G3LSAln = new G3LSAlignment();
@@ -382,9 +381,12 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             });
             // Order matters here. Tilt peaks and the single-peak check both read the LineData just
             // filled, and the plot is refreshed last so it shows the new peaks.
-            GetTiltData(_cameraSelection);
-            UpdateIfSinglePeakInScanRange(_cameraSelection);
-            RefreshPlot(UpdateData: true);
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                GetTiltData(_cameraSelection);
+                UpdateIfSinglePeakInScanRange(_cameraSelection);
+                RefreshPlot(UpdateData: true);
+            });
         }
 
         private void UpdateIfSinglePeakInScanRange(CameraSelection cameraSelection)
