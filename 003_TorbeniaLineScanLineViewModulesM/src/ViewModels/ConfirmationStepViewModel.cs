@@ -197,6 +197,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             LocalSaveSuccess = false;
             HubSaveSuccess = false;
             AwsSaveSuccess = false;
+            ShowSavedSuccess = false;
+            ShowSavedFailed = false;
 
             List<string> pdfs = new List<string>();
 
