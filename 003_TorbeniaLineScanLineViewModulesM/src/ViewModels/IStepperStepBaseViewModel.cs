@@ -8,12 +8,12 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
     /// <summary>
     /// Base class for view model viewing in a region
     /// </summary>
-    public class IStepperStepBaseViewModel
+    public class IStepperStepBaseViewModel : INotifyPropertyChanged
     {
 
         /// <summary>
-        /// The class declares the event without implementing INotifyPropertyChanged, so binding
-        /// does not subscribe to it through that interface.
+        /// The class implements INotifyPropertyChanged, so binding subscribes to this event
+        /// through that interface.
         /// </summary>
         public event PropertyChangedEventHandler PropertyChanged;
 
