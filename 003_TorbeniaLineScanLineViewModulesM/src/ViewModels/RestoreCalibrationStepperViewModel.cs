@@ -223,6 +223,12 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                             continue;
                         }
 
+                        if (calData == null)
+                        {
+                            calData = new CalibrationData();
+                            continue;
+                        }
+
                         // We found a file
                         break;
                     }
