@@ -98,8 +98,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                         });
                         break;
                 }
-                // This runs right after the task is queued, not after the save finishes. The
-                // PC-to-Hub path calls it again once its writes have been checked.
+                // This runs right after the task is queued, not after the save finishes. Both
+                // save paths call it again once their writes have finished.
                 _grpcService.UpdateCalibrationMismatch();
             }
         }
@@ -219,6 +219,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 _grpcService.HubInterface.BackupPreCalibrationToPc(backupCalibrationInfo.PreCalibrationData);
                 _grpcService.HubInterface.BackupManufacturingInfoToPc(backupCalibrationInfo.ManufacturingInfo);
                 G3LSCalibration.SaveCalToIniFile(backupCalibrationInfo.SystemCalibrationData, _eventAggregator);
+                _grpcService.UpdateCalibrationMismatch();
                 ResultsColor = Colors.Lime;
                 ResultsText = "Success";
                 ResultsDescription = "Successfully restored calibration from the Hub to the PC";
