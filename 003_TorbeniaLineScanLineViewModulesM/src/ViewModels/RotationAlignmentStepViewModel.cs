@@ -521,7 +521,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
             // Peaks must be found before the signal level is updated, because the level is
             // averaged from those peaks when there are any.
-            GetRotationData(_cameraSelection);
+            System.Windows.Application.Current.Dispatcher.Invoke(new System.Action(() => GetRotationData(_cameraSelection)));
             UpdateSignalLevel(_cameraSelection);
 
             // Redraw the plot with the new data
