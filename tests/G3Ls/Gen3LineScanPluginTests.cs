@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using G3LS_Plugin;
 using Google.Protobuf.WellKnownTypes;
@@ -88,6 +89,27 @@ namespace LineView.Tests.G3Ls
             hub.SavePreCalibrationData(new SavePreCalibrationDataRequest());
             Assert.Equal(IG3lsHubMethods.CalibrationCheckResult.SystemError, hub.CheckCalibrationStatus(HubCalibration(), manufacturingInfo));
             hub.Shutdown();
+        }
+
+        [Fact]
+        public void AHubShotIsPassedOnWhenFsCoreGaveNoTrackingPlaneSpacing()
+        {
+            var calibration = Calibration.Clone();
+            calibration.Plane1Settings = new Plane1Settings { P1Width = 8000 };
+            calibration.Plane3Settings = new Plane3Settings { P3Width = 20000 };
+            _hub = new HubStandInProcess(new ManufacturingInfo { SystemSerialNumber = "G3-0001", HubSoftwareVersions = new HubSoftwareVersions { HubSoftwareVersion = "1.0.160" } }, calibration, new PreCalibrationData { CalibrationData = calibration });
+            // The options as G3lsHubGrpcClientService builds them when FS Core supplies no dimensions.
+            var plugin = new Gen3LineScanPlugin(_log, new ShotHandlerOptions { HandlerEndpoint = _hub.Endpoint, GameType = GameType.Unknown, SwingHandlerShotsAllowedRequired = false, ThrottleShotDetection = false });
+            Assert.True(plugin.Initialize(true));
+            ShotMessage passedOn = null;
+            plugin.ShotDataReceived += (sender, e) => passedOn = e.ShotMessage;
+
+            // The hub's shot stream hands each shot to this method.
+            var shot = new G3lsShot { HorizontalAngle = 3, VelocityVector = new Point3d { Z = 1760 }, Plane1Event = new PlaneEvent(), Plane2Event = new PlaneEvent(), ScreenPosition = new Point3d(), Timestamp = Timestamp.FromDateTime(DateTime.UtcNow) };
+            typeof(Gen3LineScanPlugin).GetMethod("ProcessG3lsShot", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugin, new object[] { shot });
+            plugin.Shutdown();
+
+            Assert.Equal(3f, passedOn.BallDirection);
         }
 
         private class LogList : ILogger<Gen3LineScanPlugin>

@@ -1486,7 +1486,9 @@ namespace G3LS_Plugin
                     launchAngle *= (float)_options.LaunchAngleModifier.Value;
                 }
 
-                var launchDirection = (float)Physics.GetBallDirection((double)screenFrameX, (double)teeFrameX, (double)_options.TrackingPlaneSpacingInInches.Value);
+                var launchDirection = _options?.TrackingPlaneSpacingInInches != null
+                    ? (float)Physics.GetBallDirection((double)screenFrameX, (double)teeFrameX, (double)_options.TrackingPlaneSpacingInInches.Value)
+                    : (float)currentShot.HorizontalAngle;
                 _logger?.LogInformation($"Received launch direction was: {currentShot.HorizontalAngle}, Calculated launch direction was {launchDirection}");
 
                 // Without options, the tee-to-screen distance is 0 for the thrown-ball test.
@@ -1708,7 +1710,14 @@ namespace G3LS_Plugin
                             break;
 
                         case CombinedShotData.ShotDataOneofCase.G3LsShot:
-                            ProcessG3lsShot(combinedShotDataEvent.G3LsShot);
+                            try
+                            {
+                                ProcessG3lsShot(combinedShotDataEvent.G3LsShot);
+                            }
+                            catch (Exception exception)
+                            {
+                                _logger.LogError("A(n) {ExceptionType} was caught while processing a shot from the combined shot data stream. Details: {@Exception}", exception.GetType(), exception);
+                            }
 
                             break;
 
