@@ -350,10 +350,17 @@ namespace Torbenia.LineScan.LineView.Modules.SerialControls
         /// </summary>
         private void ShowCommands()
         {
-            // Delete throws if the viewer still holds the file from an earlier open; this method
-            // has no catch for that.
-            if (System.IO.File.Exists(PDF)) File.Delete(PDF);
-            File.WriteAllBytes(PDF, Torbenia.LineScan.LineView.Modules.SerialControls.Properties.Resources.Serial_Commands_20230509);
+            // Delete throws if the viewer still holds the file from an earlier open; the copy
+            // already in the temp folder is then opened instead.
+            try
+            {
+                if (System.IO.File.Exists(PDF)) File.Delete(PDF);
+                File.WriteAllBytes(PDF, Torbenia.LineScan.LineView.Modules.SerialControls.Properties.Resources.Serial_Commands_20230509);
+            }
+            catch (IOException E)
+            {
+                Core.Log.Record(Core.Log.LineViewLogLevel.ERROR, Core.Log.LineViewLogCategory.SYSTEM, "SerialControls: Error in ShowCommands(): " + E.Message);
+            }
             Process.Start(PDF);
         }
 
