@@ -663,7 +663,10 @@ namespace Torbenia.LineScan.LineView
             _prompt = new Queue<TaskPromptEventArgs>();
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Prompt"));
 
-            _state_machine.Fire(Trigger.CancelTest);
+            if (_state_machine.CanFire(Trigger.CancelTest))
+            {
+                _state_machine.Fire(Trigger.CancelTest);
+            }
         }
 
         /// <summary>
