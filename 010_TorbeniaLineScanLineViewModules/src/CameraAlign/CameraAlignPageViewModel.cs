@@ -482,9 +482,12 @@ namespace Torbenia.LineScan.LineView.Modules.CameraAlign
 
             // Only one check runs per frame. Tilt takes precedence over rotation, and rotation
             // over pan, when more than one flag is set.
-            if (CheckingTilt) GetTiltData();
-            else if (CheckingRotation) GetRotationData();
-            else if (CheckingPan) GetPanData();
+            Application.Current.Dispatcher.Invoke(() =>
+            {
+                if (CheckingTilt) GetTiltData();
+                else if (CheckingRotation) GetRotationData();
+                else if (CheckingPan) GetPanData();
+            });
 
             RefreshPlot(true);
         }
