@@ -11,7 +11,8 @@ namespace TortaNex.Core.Extensions
         /// </summary>
         public static string GetEnumDescription(T value)
         {
-            var descriptionAttribute = Attribute.GetCustomAttribute(value.GetType().GetField(value.ToString()),
+            var field = value.GetType().GetField(value.ToString());
+            var descriptionAttribute = field == null ? null : Attribute.GetCustomAttribute(field,
                                                                     typeof(DescriptionAttribute)) as DescriptionAttribute;
             return descriptionAttribute?.Description ?? value.ToString();
         }
