@@ -49,10 +49,9 @@ namespace TortaNex.Core.Models
             get => _ballDirection;
             set
             {
-                // The divide and multiply by MaxInputValue cancel, apart from floating-point
-                // rounding, so this floors to a whole number: 12.7 becomes 12 and −12.3 becomes
+                // This floors to a whole number: 12.7 becomes 12 and −12.3 becomes
                 // −13.
-                var newValue = Math.Floor((value / MaxInputValue) * MaxInputValue);
+                var newValue = Math.Floor(value);
                 var oldValue = _ballDirection;
                 _ballDirection = newValue;
                 if (oldValue != newValue)
@@ -72,7 +71,7 @@ namespace TortaNex.Core.Models
             get => _ballSpeed;
             set
             {
-                var newValue = Math.Floor((value / MaxInputValue) * MaxInputValue);
+                var newValue = Math.Floor(value);
                 var oldValue = _ballSpeed;
                 _ballSpeed = newValue;
                 if (oldValue != newValue)
@@ -89,7 +88,7 @@ namespace TortaNex.Core.Models
             get => _launchAngle;
             set
             {
-                var newValue = Math.Floor((value / MaxInputValue) * MaxInputValue);
+                var newValue = Math.Floor(value);
                 var oldValue = _launchAngle;
                 _launchAngle = newValue;
                 if (oldValue != newValue)
@@ -106,7 +105,7 @@ namespace TortaNex.Core.Models
             get => _sideSpin;
             set
             {
-                var newValue = Math.Floor((value / MaxInputValue) * MaxInputValue);
+                var newValue = Math.Floor(value);
                 var oldValue = _sideSpin;
                 _sideSpin = newValue;
                 if (oldValue != newValue)
