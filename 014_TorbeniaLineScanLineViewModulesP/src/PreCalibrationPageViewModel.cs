@@ -2243,9 +2243,9 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
                 }
                 catch (Exception e)
                 {
-                    // Every parse or hub failure is rethrown with a prefixed message. Nothing here
-                    // catches it, so the command surfaces it unhandled.
-                    throw new Exception("Error Parsing JSON: " + e.Message);
+                    // Every parse or hub failure is logged and shown with a prefixed message.
+                    Log.Record(LineViewLogLevel.CRITICAL, LineViewLogCategory.NAVIGATION, "Error Parsing JSON: " + e.Message);
+                    MessageBox.Show("Error Parsing JSON: " + e.Message, "Load Pre Calibration File", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 finally
                 {
