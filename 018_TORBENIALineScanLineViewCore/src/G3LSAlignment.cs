@@ -198,25 +198,24 @@ namespace Torbenia.LineScan.LineView.Core
                 TILT_SMALL_DELTA = ParseInt(iniParsedData["Camera_Align_Mode"]["TILT_SMALL_DELTA"], TILT_SMALL_DELTA);
                 TILT_EXPECTED_PIXEL = ParseInt(iniParsedData["Camera_Align_Mode"]["TILT_EXPECTED_PIXEL"], TILT_EXPECTED_PIXEL);
                 TILT_PIXEL_TOLERANCE = ParseInt(iniParsedData["Camera_Align_Mode"]["TILT_PIXEL_TOLERANCE"], TILT_PIXEL_TOLERANCE);
-                // Range strings have no default fallback; a missing key gives null here, and the
-                // ScanRange constructor then throws in the G3LSAlignment constructor.
-                TILT_SCAN_RANGE = iniParsedData["Camera_Align_Mode"]["TILT_SCAN_RANGE"];
+                // Range strings keep their current default when the key is missing.
+                TILT_SCAN_RANGE = iniParsedData["Camera_Align_Mode"]["TILT_SCAN_RANGE"] ?? TILT_SCAN_RANGE;
                 ROTATION_LARGE_DELTA = ParseInt(iniParsedData["Camera_Align_Mode"]["ROTATION_LARGE_DELTA"], ROTATION_LARGE_DELTA);
                 ROTATION_SMALL_DELTA = ParseInt(iniParsedData["Camera_Align_Mode"]["ROTATION_SMALL_DELTA"], ROTATION_SMALL_DELTA);
                 ROTATION_EXPECTED_PIXEL = ParseInt(iniParsedData["Camera_Align_Mode"]["ROTATION_EXPECTED_PIXEL"], ROTATION_EXPECTED_PIXEL);
                 ROTATION_PIXEL_TOLERANCE = ParseInt(iniParsedData["Camera_Align_Mode"]["ROTATION_PIXEL_TOLERANCE"], ROTATION_PIXEL_TOLERANCE);
                 ROTATION_AMPLITUDE_TOLERANCE = ParseInt(iniParsedData["Camera_Align_Mode"]["ROTATION_AMPLITUDE_TOLERANCE"], ROTATION_AMPLITUDE_TOLERANCE);
-                ROTATION_SCAN_RANGE = iniParsedData["Camera_Align_Mode"]["ROTATION_SCAN_RANGE"];
+                ROTATION_SCAN_RANGE = iniParsedData["Camera_Align_Mode"]["ROTATION_SCAN_RANGE"] ?? ROTATION_SCAN_RANGE;
                 PAN_LARGE_DELTA = ParseInt(iniParsedData["Camera_Align_Mode"]["PAN_LARGE_DELTA"], PAN_LARGE_DELTA);
                 PAN_SMALL_DELTA = ParseInt(iniParsedData["Camera_Align_Mode"]["PAN_SMALL_DELTA"], PAN_SMALL_DELTA);
                 PAN_PIXEL_TOLERANCE = ParseInt(iniParsedData["Camera_Align_Mode"]["PAN_PIXEL_TOLERANCE"], PAN_PIXEL_TOLERANCE);
                 PAN_AMPLITUDE_TOLERANCE = ParseInt(iniParsedData["Camera_Align_Mode"]["PAN_AMPLITUDE_TOLERANCE"], PAN_AMPLITUDE_TOLERANCE);
                 PAN_FIRST_EXPECTED_PIXEL = ParseInt(iniParsedData["Camera_Align_Mode"]["PAN_FIRST_EXPECTED_PIXEL"], PAN_FIRST_EXPECTED_PIXEL);
-                PAN_FIRST_SCAN_RANGE = iniParsedData["Camera_Align_Mode"]["PAN_FIRST_SCAN_RANGE"];
+                PAN_FIRST_SCAN_RANGE = iniParsedData["Camera_Align_Mode"]["PAN_FIRST_SCAN_RANGE"] ?? PAN_FIRST_SCAN_RANGE;
                 PAN_SECOND_EXPECTED_PIXEL = ParseInt(iniParsedData["Camera_Align_Mode"]["PAN_SECOND_EXPECTED_PIXEL"], PAN_SECOND_EXPECTED_PIXEL);
-                PAN_SECOND_SCAN_RANGE = iniParsedData["Camera_Align_Mode"]["PAN_SECOND_SCAN_RANGE"];
+                PAN_SECOND_SCAN_RANGE = iniParsedData["Camera_Align_Mode"]["PAN_SECOND_SCAN_RANGE"] ?? PAN_SECOND_SCAN_RANGE;
                 PAN_THIRD_EXPECTED_PIXEL = ParseInt(iniParsedData["Camera_Align_Mode"]["PAN_THIRD_EXPECTED_PIXEL"], PAN_THIRD_EXPECTED_PIXEL);
-                PAN_THIRD_SCAN_RANGE = iniParsedData["Camera_Align_Mode"]["PAN_THIRD_SCAN_RANGE"];
+                PAN_THIRD_SCAN_RANGE = iniParsedData["Camera_Align_Mode"]["PAN_THIRD_SCAN_RANGE"] ?? PAN_THIRD_SCAN_RANGE;
 
                 //save to file if we have to
                 myIniParserManager.WriteFile(fileName, iniParsedData, Encoding.ASCII);
@@ -399,7 +398,7 @@ namespace Torbenia.LineScan.LineView.Core
             }
 
             /// <summary>
-            /// More than three peaks leaves State and IsOK as set by the last call.
+            /// More than three peaks gives Unknown and IsOK false.
             /// </summary>
             public void DetermineState()
             {
@@ -476,6 +475,12 @@ namespace Torbenia.LineScan.LineView.Core
                     {
                         _state = Peaks[1].Pixel > ExpectedPixelValue ? States.High : States.Low;
                     }
+                }
+                else
+                {
+                    _isOK = false;
+                    _state = States.Unknown;
+                    DebugMessage = String.Format("{0} tilt peaks found", PeaksNumber);
                 }
             }
         }
@@ -594,7 +599,7 @@ namespace Torbenia.LineScan.LineView.Core
             }
 
             /// <summary>
-            /// More than three rotation peaks leaves the previous State unchanged.
+            /// More than three rotation peaks gives Unknown and IsOK false.
             /// </summary>
             public void DetermineState()
             {
@@ -702,6 +707,12 @@ namespace Torbenia.LineScan.LineView.Core
                         DebugMessage = String.Format("3 peaks and peak@{0} is out of tolerance", Peaks[1].Pixel);
 
                     }     
+                }
+                else
+                {
+                    _isOK = false;
+                    _state = States.Unknown;
+                    DebugMessage = String.Format("{0} rotation peaks found", PeaksNumber);
                 }
 
             }

@@ -36,6 +36,10 @@ namespace LineView.Tests.Core
             tilt.Peaks = G3LSAlignment.FindPeaks(tilt.ScanRange, Line((940, 120), (980, 120)));
             tilt.DetermineState();
             Assert.True(tilt.IsOK);
+            // Four peaks after that OK scan are no longer OK.
+            tilt.Peaks = G3LSAlignment.FindPeaks(tilt.ScanRange, Line((900, 120), (940, 120), (980, 120), (1020, 120)));
+            tilt.DetermineState();
+            Assert.Equal((false, G3LSAlignment.Tilt.States.Unknown), (tilt.IsOK, tilt.State));
 
             // Rotation: three peaks with the middle one in place; the brighter right rail means CW.
             var rotation = alignment.Cam1.Rotation;
@@ -43,6 +47,9 @@ namespace LineView.Tests.Core
             rotation.DetermineState();
             Assert.Equal(G3LSAlignment.Rotation.States.CW, rotation.State);
             Assert.Equal("Rotate Camera COUNTERCLOCKWISE", rotation.CorrectiveActionText(rotation.State));
+            rotation.Peaks = G3LSAlignment.FindPeaks(rotation.ScanRange, Line((900, 120), (940, 80), (980, 120), (1020, 120)));
+            rotation.DetermineState();
+            Assert.Equal(G3LSAlignment.Rotation.States.Unknown, rotation.State);
 
             // Pan: the three middle markers at 510/620/781 are OK; an extra one before them is outward
             // on the right wall (camera 1) and inward on the left wall (camera 2).
