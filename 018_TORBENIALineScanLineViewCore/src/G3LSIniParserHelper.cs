@@ -1,6 +1,7 @@
 using IniParser;
 using IniParser.Exceptions;
 using IniParser.Model;
+using System.Globalization;
 using System.Windows;
 
 namespace Torbenia.LineScan.LineView.Core
@@ -74,9 +75,9 @@ namespace Torbenia.LineScan.LineView.Core
             }
             else
             {
-                // double.Parse uses the current culture, so "0.60" may fail or misread on systems
-                // with a comma decimal separator.
-                iniParsedDataDouble = double.Parse(iniParsedData);
+                // Values are parsed with the invariant culture, so "0.60" reads the same on every
+                // system regardless of its decimal separator.
+                iniParsedDataDouble = double.Parse(iniParsedData, CultureInfo.InvariantCulture);
             }
 
             return (iniParsedDataDouble);
