@@ -18,9 +18,8 @@ namespace Torbenia.LineScan.LineView.Core
 
         public bool IsEnabled(LogLevel logLevel)
         {
-            // This always reports false, yet Log still records every message it is given, so
-            // callers that check IsEnabled first will never log.
-            return false;
+            // This always reports true, matching Log, which records every message it is given.
+            return true;
         }
 
         public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
