@@ -36,6 +36,7 @@ namespace Torbenia.LineScan.LineView.Core.Services
 
                 // An existing file at this path is overwritten.
                 _writer = new StreamWriter(filePath);
+                _file_path = filePath;
 
                 if(_firstLine != null)
                 {
