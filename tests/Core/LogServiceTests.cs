@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
 using System.Text;
@@ -38,6 +39,18 @@ namespace LineView.Tests.Core
             {
                 Log.Record(Log.LineViewLogLevel.WARNING, Log.LineViewLogCategory.NETWORK, "hub unreachable");
                 Assert.Contains(app.GetEvents(), e => e.Level == Level.Warn && e.RenderedMessage.EndsWith(" - hub unreachable"));
+
+                // As the Log page sets it for level Debug (every level) and category Database.
+                service.LogLevelFilerEnable = service.LogCategoryFilterEnable = true;
+                service.ActiveLogLevelFilter = Log.LineViewLogLevel.DEBUG;
+                service.ActiveLogCategoryFilter = Log.LineViewLogCategory.DATABASE;
+                var shown = new List<string>();
+                using (service.Subscribe(entry => shown.Add(entry.Message)))
+                {
+                    Log.Record(Log.LineViewLogLevel.INFO, Log.LineViewLogCategory.NETWORK, "hub unreachable");
+                    Log.Record(Log.LineViewLogLevel.INFO, Log.LineViewLogCategory.DATABASE, "table opened");
+                }
+                Assert.Equal(new[] { "table opened" }, shown);
 
                 // Syslog from a g3ls host goes to the app log and the trace history, any other host to the system log.
                 service.StartSyslogPipeline();

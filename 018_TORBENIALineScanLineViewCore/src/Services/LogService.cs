@@ -334,7 +334,11 @@ namespace Torbenia.LineScan.LineView.Core.Services
                 }
                 else if (ActiveLogLevelFilter == Core.Log.LineViewLogLevel.DEBUG)
                 {
-                    subject.OnNext(trace);
+                    if (LogCategoryFilterEnable == false
+                        || ActiveLogCategoryFilter == trace.LogCategory)
+                    {
+                        subject.OnNext(trace);
+                    }
                 }
                 else if (LogLevelFilerEnable == false
                     && LogCategoryFilterEnable == true)
