@@ -75,7 +75,7 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                 PropertyInfo nestedPropertyInfo = requestType.GetProperty(item.Key);
                 if (nestedPropertyInfo != null || item.Key == "")
                 {
-                    nestedPropertyInfo.SetValue(_request, item.Value.ToString());
+                    nestedPropertyInfo?.SetValue(_request, item.Value.ToString());
                 }
                 else
                 {
