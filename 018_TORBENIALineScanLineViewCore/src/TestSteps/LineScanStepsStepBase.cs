@@ -345,7 +345,7 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
 
             // Returns true straight away when nobody is subscribed to TaskPrompt, so with no UI
             // the prompt is skipped rather than waited on.
-            if (OnTaskPrompt(new TaskPromptEventArgs(() => { pauseConfirmed?.SetResult(true); }, instructions, "Continue")))
+            if (OnTaskPrompt(new TaskPromptEventArgs(() => { pauseConfirmed?.TrySetResult(true); }, instructions, "Continue")))
             {
                 // Pressing Stop while a prompt is open ends the wait, and the step counts as
                 // failed.
