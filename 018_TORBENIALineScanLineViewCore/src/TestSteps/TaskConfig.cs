@@ -788,9 +788,9 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
             step.NumTries = Elements.GetAttribute<int>(element, "NumTries", 1);
             step.TriesUseNewFolder = Elements.GetAttribute<bool>(element, "TriesUseNewFolder", true);
             step.RetryOnPass = Elements.GetAttribute<bool>(element, "RetryOnPass", false);
-            // This runs after every builder, so the Visible attribute, which defaults to true,
-            // replaces whatever the builder derived from Hidden.
-            step.Visible = Elements.GetAttribute<bool>(element, "Visible", true);
+            // This runs after every builder, so a Visible attribute, when present, replaces
+            // whatever the builder derived from Hidden.
+            step.Visible = Elements.GetAttribute<bool>(element, "Visible", step.Visible);
 
             // Hook steps are returned alongside the parent so that callers can list every step in
             // the tree. Each hook is also wired to the parent through its first entry.
