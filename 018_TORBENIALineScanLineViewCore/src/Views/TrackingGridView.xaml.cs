@@ -107,8 +107,13 @@ namespace Torbenia.LineScan.LineView.Core.Views
 
             if (_viewModel.ResetControlsPosition == null)
             {
-                // The controls are put back in column 0 only while ResetControlsPosition is unset.
+                // The controls start in column 0 and are put back there whenever the view model
+                // calls ResetControlsPosition.
                 Grid.SetColumn(ControlsGrid, 0);
+                _viewModel.ResetControlsPosition = () =>
+                {
+                    ControlsGrid.Dispatcher.Invoke(() => Grid.SetColumn(ControlsGrid, 0));
+                };
             }
         }
 
