@@ -507,7 +507,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 }
             }));
 
-            GetPanData(_cameraSelection);
+            System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => GetPanData(_cameraSelection)));
             UpdateSignalLevel(_cameraSelection);
             RefreshPlot(updateData: true);
         }

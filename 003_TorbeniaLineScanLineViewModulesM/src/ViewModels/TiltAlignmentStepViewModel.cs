@@ -178,11 +178,10 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     }
                 });
 
-            // The published data is not used; the target pixel is recomputed from the data this
-            // step already holds.
+            // The target pixel is recomputed from a working copy of the newly published data.
             _eventAggregator.GetEvent<Core.Events.NewPreCalibrationDataReadyForSteps>().Subscribe(
                 (preCalibrationData) => {
-                    UpdateCenterPixelFromNewPreCalibrationData(this._preCalibrationData);
+                    UpdateCenterPixelFromNewPreCalibrationData(new PreCalibrationData(preCalibrationData));
                 });
 
             //initialize alignment object
@@ -456,7 +455,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
             // Runs after the synchronous Invoke returns, so the peak search sees this frame's
             // samples.
-            GetTiltData(_cameraSelection);
+            System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => GetTiltData(_cameraSelection)));
             RefreshPlot(true);
         }
 
