@@ -1462,7 +1462,7 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
                         try
                         {
                             ProcessRawData(g3lsRawData);
-                            PerformPeakAnalysis();
+                            Application.Current.Dispatcher.Invoke(PerformPeakAnalysis);
                         }
                         catch
                         {

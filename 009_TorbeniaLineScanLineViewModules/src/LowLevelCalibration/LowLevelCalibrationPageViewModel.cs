@@ -160,7 +160,7 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
                         try
                         {
                             ProcessRawData(g3lsRawData);
-                            PerformPeakAnalysis();
+                            Application.Current.Dispatcher.Invoke(new Action(PerformPeakAnalysis));
                         }
                         catch (Exception)
                         {

@@ -870,7 +870,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 						try
 						{
 							ProcessRawData(g3lsRawData);
-							PerformPeakAnalysis();
+							Application.Current.Dispatcher.Invoke(PerformPeakAnalysis);
 						}
 						catch
 						{
