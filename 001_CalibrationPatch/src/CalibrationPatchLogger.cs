@@ -28,12 +28,11 @@ namespace CalibrationPatch
         }
 
         /// <summary>
-        /// Always false, yet Log still writes, so callers that check IsEnabled first will skip
-        /// their messages.
+        /// Always true, matching Log, which writes every message it is given.
         /// </summary>
         public bool IsEnabled(LogLevel logLevel)
         {
-            return false;
+            return true;
         }
 
         public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
