@@ -142,15 +142,14 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
 
         /// <summary>
         /// Returns null when OnTaskPrompt reports the prompt was not shown. Otherwise it waits
-        /// until Yes or No completes the task source. A second click would call SetResult again and
-        /// throw.
+        /// until Yes or No completes the task source. A second click leaves the first answer.
         /// </summary>
         private async Task<bool?> CheckQuestion(string question)
         {
             TaskCompletionSource<bool> pauseConfirmed = new TaskCompletionSource<bool>();
 
-            if (OnTaskPrompt(new TaskPromptEventArgs(() => { pauseConfirmed?.SetResult(true); }, question, "Yes",
-                () => { pauseConfirmed?.SetResult(false); }, "No")))
+            if (OnTaskPrompt(new TaskPromptEventArgs(() => { pauseConfirmed?.TrySetResult(true); }, question, "Yes",
+                () => { pauseConfirmed?.TrySetResult(false); }, "No")))
             {
                 await pauseConfirmed.Task;
                 if (pauseConfirmed.Task.Result)

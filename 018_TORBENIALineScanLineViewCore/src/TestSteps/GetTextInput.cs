@@ -104,7 +104,7 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                         Status = TestStatus.Failed;
                         // The cancel callback marks the step Failed. The check below then cancels
                         // the whole test run.
-                        exitCloseEvent.SetResult(false);
+                        exitCloseEvent.TrySetResult(false);
                     }, true, true, System.Windows.Input.Key.Return));
 
                     await exitCloseEvent.Task;
@@ -140,7 +140,7 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
             Settings.GlobalValues[_key] = value;
             _value = value;
 
-            exitCloseEvent.SetResult(true);
+            exitCloseEvent.TrySetResult(true);
         }
 
         /// <summary>
