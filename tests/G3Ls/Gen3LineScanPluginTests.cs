@@ -17,7 +17,7 @@ namespace LineView.Tests.G3Ls
     /// Runs the plugin against stubs/HubStandIn (under mono, on a free loopback port). The plugin's PC
     /// backup folder is fixed (CommonApplicationData/EltaZa/...): an existing one is moved aside and put back.
     /// </summary>
-    [Collection("Core")] // other tests of the hub (018) write the same folder
+    [Collection("Core")] // other tests of the hub (LineView.Core) write the same folder
     public class Gen3LineScanPluginTests : IDisposable
     {
         private readonly MovedAside _backup = new MovedAside(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "EltaZa", "G3LS", "Calibration", "FullCalBackup"));

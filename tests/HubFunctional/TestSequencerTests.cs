@@ -22,7 +22,7 @@ namespace LineView.Tests.HubFunctional
     /// prompt, and the run ends in Done with the EOL report written and uploaded to the hub and AWS
     /// stand-ins.
     /// </summary>
-    [Collection("Core")] // Settings' globals and the hub port 8085 are shared with the other 018 tests
+    [Collection("Core")] // Settings' globals and the hub port 8085 are shared with the other LineView.Core tests
     public class TestSequencerTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "hubfunctional-" + Guid.NewGuid().ToString("N"));

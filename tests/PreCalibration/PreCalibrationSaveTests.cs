@@ -17,7 +17,7 @@ namespace LineView.Tests.PreCalibration
 {
     /// <summary>
     /// The standard pre-calibration's save (CommandSavePreCalibration) against stubs/HubStandIn, with
-    /// the PreCalibration.ini that 014 ships, which the view model reads from
+    /// the PreCalibration.ini that the PreCalibration module ships, which the view model reads from
     /// CommonApplicationData/Northwind Sim (an existing folder is moved aside and put back). The frame
     /// capture needs WPF's dispatcher, so each camera's peaks are set to the ini's expected pixels, as
     /// a passing run leaves them.

@@ -19,7 +19,7 @@ namespace LineView.Tests.TestSteps
     /// Recipes that the test writes, run as the Hub Functional page runs them: TaskConfig.Load,
     /// G3lsReportService.Reset, Run on the root step, and StopReporting at the end.
     /// </summary>
-    [Collection("Core")] // Settings' globals and the hub port 8085 are shared with the other 018 tests
+    [Collection("Core")] // Settings' globals and the hub port 8085 are shared with the other LineView.Core tests
     public class StepEngineTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "steps-" + Guid.NewGuid().ToString("N"));
