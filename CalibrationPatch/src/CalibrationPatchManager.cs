@@ -150,14 +150,14 @@ namespace CalibrationPatch
             if (!File.Exists(preCalBinFilePath))
             {
                 _logger.Log("PreCalibrationBackup.bin not found - backing up to PC");
-                PreCalibrationData preCalBinFile = _hubInterface.RetrievePreCalibrationData(new RetrievePreCalibrationDataRequest()).PreCalibrationData;
-                _hubInterface.BackupPreCalibrationToPc(preCalBinFile);
+                PreCalibrationData hubPreCalibrationData = _hubInterface.RetrievePreCalibrationData(new RetrievePreCalibrationDataRequest()).PreCalibrationData;
+                _hubInterface.BackupPreCalibrationToPc(hubPreCalibrationData);
             }
             if (!File.Exists(manufacturingInfoBinFilePath))
             {
                 _logger.Log("ManufacturingInfo.bin not found - backing up to PC");
-                ManufacturingInfo manufacturingInfoBinFile = _hubInterface.GetManufacturingInfo(new GetManufacturingInfoRequest()).ManufacturingInfo;
-                _hubInterface.BackupManufacturingInfoToPc(manufacturingInfoBinFile);
+                ManufacturingInfo hubManufacturingInfo = _hubInterface.GetManufacturingInfo(new GetManufacturingInfoRequest()).ManufacturingInfo;
+                _hubInterface.BackupManufacturingInfoToPc(hubManufacturingInfo);
             }
         }
 

@@ -64,7 +64,7 @@ namespace TortaNex.Core.Models
         /// <summary>
         /// Fraction of the input range: 25 gives 0.25 and −100 gives −1.
         /// </summary>
-        public double BallDirectionModifier => BallDirection / 100;
+        public double BallDirectionModifier => BallDirection / MaxInputValue;
 
         public double BallSpeed
         {
@@ -81,7 +81,7 @@ namespace TortaNex.Core.Models
             }
         }
 
-        public double BallSpeedModifier => BallSpeed / 100;
+        public double BallSpeedModifier => BallSpeed / MaxInputValue;
 
         public double LaunchAngle
         {
@@ -98,7 +98,7 @@ namespace TortaNex.Core.Models
             }
         }
 
-        public double LaunchAngleModifier => LaunchAngle / 100;
+        public double LaunchAngleModifier => LaunchAngle / MaxInputValue;
 
         public double SideSpin
         {

@@ -29,13 +29,13 @@ namespace TortaNex.Core.Models
 
                 foreach (var prop in properties)
                 {
-                    var thisPop = this.GetType().GetProperty(prop.Name, BindingFlags.Public | BindingFlags.Instance);
-                    if (thisPop.CanWrite && prop.CanRead)
+                    var targetProperty = this.GetType().GetProperty(prop.Name, BindingFlags.Public | BindingFlags.Instance);
+                    if (targetProperty.CanWrite && prop.CanRead)
                     {
                         var val = prop.GetValue(options);
                         if (val != null)
                         {
-                            thisPop.SetValue(this, val);
+                            targetProperty.SetValue(this, val);
                         }
                     }
                 }

@@ -27,7 +27,7 @@ namespace G3LS_Plugin
         private static string LOCALHOST_IP_ADDRESS_AND_PORT = "127.0.0.1:8085";
         private static string TEST_SERVER_IP_ADDRESS_AND_PORT = "192.168.222.45:8085";
 
-        private static int DEFAULT_BASELINE_THRESHOLD = 20;
+        private static int DEFAULT_BASELINE_OFFSET = 20;
         private static int DEFAULT_MAX_BASEBALL_SIZE = 600;
         private static int DEFAULT_MAX_BASKETBALL_SIZE = 1200;
         private static int DEFAULT_MAX_GOLF_SIZE = 350;
@@ -454,7 +454,7 @@ namespace G3LS_Plugin
         ///
         /// Fills the following fields when they are zero
         /// 
-        /// BaselineOffset                      <- DEFAULT_BASELINE_THRESHOLD
+        /// BaselineOffset                      <- DEFAULT_BASELINE_OFFSET
         /// TriggerThreshold                    <- MinPixelLength
         /// SamePlaneTimeoutMilliseconds        <- PlaneInMilliseconds
         /// FullShotTimeoutMilliseconds         <- EventInMilliseconds
@@ -471,7 +471,7 @@ namespace G3LS_Plugin
             // The nested messages are changed in place, so the caller's object changes even
             // without the ref.
             CameraSettings cameraSettings = hubSystemCalibration.CameraSettings;
-            cameraSettings.BaselineOffset = cameraSettings.BaselineOffset != 0 ? cameraSettings.BaselineOffset : DEFAULT_BASELINE_THRESHOLD;
+            cameraSettings.BaselineOffset = cameraSettings.BaselineOffset != 0 ? cameraSettings.BaselineOffset : DEFAULT_BASELINE_OFFSET;
             // TriggerThreshold falls back to MinPixelLength. If that is also zero, the field stays
             // zero.
             cameraSettings.TriggerThreshold = cameraSettings.TriggerThreshold != 0 ? cameraSettings.TriggerThreshold : cameraSettings.MinPixelLength;
@@ -1255,13 +1255,11 @@ namespace G3LS_Plugin
                 return 0d;
             }
 
-            double ypos;
             double ypos2;
             double rise;
             double run;
 
-            ypos = posY;
-            ypos2 = ypos - FLOORY;
+            ypos2 = posY - FLOORY;
 
 
             // A height below the floor is clamped to 0, so the square root below never sees a
@@ -1483,7 +1481,7 @@ namespace G3LS_Plugin
                 // A modifier of 0 is treated as unset, so it cannot zero the launch angle.
                 if (_options?.LaunchAngleModifier != null && _options?.LaunchAngleModifier != 0)
                 {
-                    launchAngle *= (float)_options.LaunchAngleModifier.Value;
+                    launchAngle *= _options.LaunchAngleModifier.Value;
                 }
 
                 var launchDirection = _options?.TrackingPlaneSpacingInInches != null
@@ -1636,11 +1634,11 @@ namespace G3LS_Plugin
             {
                 while (await _cameraEventStream.ResponseStream.MoveNext())
                 {
-                    var planeEvent = _cameraEventStream.ResponseStream.Current.CameraEvent;
+                    var cameraEvent = _cameraEventStream.ResponseStream.Current.CameraEvent;
 
-                    _logger.LogInformation("Camera Event Received: {@CameraEvent}", planeEvent);
+                    _logger.LogInformation("Camera Event Received: {@CameraEvent}", cameraEvent);
 
-                    CameraEventReceived?.Invoke(this, new CameraEventArgs(planeEvent));
+                    CameraEventReceived?.Invoke(this, new CameraEventArgs(cameraEvent));
                 }
 
                 result = true;

@@ -77,7 +77,7 @@ namespace TortaNex.Core.Api.Client
             await ProcessCommand();
             // The timer yields null, so a null from Amb means no response arrived within
             // CommandTimeoutInSeconds (15 s).
-            var timeout = Observable.Timer(TimeSpan.FromSeconds(CommandTimeoutInSeconds)).Select(eventPattern => (EventPattern<UpdateCommandResponseEventArgs>) null);
+            var timeout = Observable.Timer(TimeSpan.FromSeconds(CommandTimeoutInSeconds)).Select(_ => (EventPattern<UpdateCommandResponseEventArgs>) null);
             // Amb follows whichever source produces first and drops the other. The result is
             // either the response or the null from the timer.
             var awaitedResult = await Observable.Amb(updateCommandResponseReceived, timeout);
@@ -127,7 +127,7 @@ namespace TortaNex.Core.Api.Client
             using var trackingCommandResponseSubscription = trackingCommandResponseReceived.Connect();
             // Sends the request before the response and timeout observables are awaited.
             await ProcessCommand();
-            var timeout = Observable.Timer(TimeSpan.FromSeconds(CommandTimeoutInSeconds)).Select(eventPattern => (EventPattern<TrackingCommandResponseEventArgs>) null);
+            var timeout = Observable.Timer(TimeSpan.FromSeconds(CommandTimeoutInSeconds)).Select(_ => (EventPattern<TrackingCommandResponseEventArgs>) null);
             // Amb returns the first of the response or the 15 s timeout, and null means the
             // timeout won.
             var awaitedResult = await Observable.Amb(trackingCommandResponseReceived, timeout);
@@ -211,7 +211,7 @@ namespace TortaNex.Core.Api.Client
             using var getStatusResponseSubscription = getStatusResponseReceived.Connect();
             await ProcessCommand();
             // Status uses a shorter 3 s window than the other commands.
-            var timeout = Observable.Timer(TimeSpan.FromSeconds(GetServerStatusTimeoutInSeconds)).Select(eventPattern => (EventPattern<GetServerStatusResponseEventArgs>)null);
+            var timeout = Observable.Timer(TimeSpan.FromSeconds(GetServerStatusTimeoutInSeconds)).Select(_ => (EventPattern<GetServerStatusResponseEventArgs>)null);
             var awaitedResult = await Observable.Amb(getStatusResponseReceived, timeout);
             if (awaitedResult == null)
             {
@@ -398,9 +398,9 @@ namespace TortaNex.Core.Api.Client
                 {
                     // Applies only when the handler is an HttpClientHandler. Other handler types
                     // pass through unchanged.
-                    options.HttpMessageHandlerFactory = message =>
+                    options.HttpMessageHandlerFactory = handler =>
                     {
-                        if (message is HttpClientHandler clientHandler)
+                        if (handler is HttpClientHandler clientHandler)
                         {
                             // A certificate is accepted when there are no policy errors, or for
                             // any error when the request targets a loopback address. A null sender
@@ -409,7 +409,7 @@ namespace TortaNex.Core.Api.Client
                                 sslPolicyErrors == SslPolicyErrors.None || (sender?.RequestUri?.IsLoopback ?? false);
                         }
 
-                        return message;
+                        return handler;
                     };
                 })
                 .AddNewtonsoftJsonProtocol()
