@@ -968,7 +968,7 @@ namespace Torbenia.LineScan.LineView.Core
             if (calData.CameraSettings.BaselineOffset == 0)
             {
                 //this value had never been configuirable
-                calData.CameraSettings.BaselineOffset = 20;
+                calData.CameraSettings.BaselineOffset = Constants.DEFAULT_BASELINE_OFFSET;
                 valueUpdated = true;
             }
 
@@ -1001,15 +1001,15 @@ namespace Torbenia.LineScan.LineView.Core
             if (calData.Plane1Settings == null) { calData.Plane1Settings = new Plane1Settings(); }
             // The Y scaling factors are forced to 1.0 on every call, overwriting any stored value,
             // and this does not count as an update.
-            calData.Plane1Settings.P1ScalingFactorY = 1.0;
+            calData.Plane1Settings.P1ScalingFactorY = Constants.DEFAULT_P1_SCALING_FACTORY_Y;
             if (calData.Plane2Settings == null) { calData.Plane2Settings = new Plane2Settings(); }
-            calData.Plane2Settings.P2ScalingFactorY = 1.0;
+            calData.Plane2Settings.P2ScalingFactorY = Constants.DEFAULT_P2_SCALING_FACTORY_Y;
 
             // if tracksSpeedAdjustor is zero in calData, set the default
             // prevents changes in swing speed
             if (calData.BallSpeedSettings.TracksSpeedAdjustor == 0)
             {
-                calData.BallSpeedSettings.TracksSpeedAdjustor = 0.97;
+                calData.BallSpeedSettings.TracksSpeedAdjustor = Constants.DEFAULT_TRACKS_SPEED_ADJUSTOR;
                 valueUpdated = true;
             }
 

@@ -674,7 +674,7 @@ namespace Torbenia.LineScan.LineView.Core
                 {
                     signalSum += peak.Amplitude;
                 }
-                averageSignal = (double)signalSum / peaks.Count;
+                averageSignal = signalSum / peaks.Count;
             }    
             return averageSignal;
         }

@@ -523,7 +523,7 @@ namespace Torbenia.LineScan.LineView.Core
 				HandlerEndpoint = LINESCAN_HUB_IP_AND_PORT
 			};
 
-			this._hubInterface = new G3LS_Plugin.Gen3LineScanPlugin((Microsoft.Extensions.Logging.ILogger<G3LS_Plugin.Gen3LineScanPlugin>)logger, detectorOptions);
+			this._hubInterface = new G3LS_Plugin.Gen3LineScanPlugin(logger, detectorOptions);
 
 			this._mockHubInterface = new MockG3lsHubMethods();
 			this._eventAggregator = ea;
@@ -989,16 +989,16 @@ namespace Torbenia.LineScan.LineView.Core
 			}
 			// If the third part starts with a non-digit, it is cut to an empty string, and
 			// System.Version.Parse then throws on the result.
-			string majorMinorPatch = parsedStrParts[2];
-			for(int i = 0; i < majorMinorPatch.Length; i++)
+			string patch = parsedStrParts[2];
+			for(int i = 0; i < patch.Length; i++)
 			{
-				if(!Char.IsDigit(majorMinorPatch[i]))
+				if(!Char.IsDigit(patch[i]))
 				{
-					majorMinorPatch = majorMinorPatch.Substring(0, i);
+					patch = patch.Substring(0, i);
 					break;
 				}
 			}
-			return $"{parsedStrParts[0]}.{parsedStrParts[1]}.{majorMinorPatch}";
+			return $"{parsedStrParts[0]}.{parsedStrParts[1]}.{patch}";
 		}
 
 		/// <summary>

@@ -52,8 +52,7 @@ namespace Torbenia.LineScan.LineView.Core
 
         public override string ToString()
         {
-            var line = (string)this;
-            return line;
+            return (string)this;
         }
     }
 }

@@ -25,12 +25,12 @@ namespace Torbenia.LineScan.LineView.Core
         }
 
         /// <summary>
-        /// Writes value as indented JSON to the path v, replacing any existing file.
+        /// Writes value as indented JSON to filePath, replacing any existing file.
         /// </summary>
-        internal void WriteJsonFile(string v, object value)
+        internal void WriteJsonFile(string filePath, object value)
         {
             string formattedJson = JsonConvert.SerializeObject(value, Formatting.Indented);
-            System.IO.File.WriteAllText(v, formattedJson);
+            System.IO.File.WriteAllText(filePath, formattedJson);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Torbenia.LineScan.LineView.Core
                     {
                         // Names are case-sensitive; numeric strings also parse, and names that
                         // fail to parse are skipped.
-                        if (Enum.TryParse(parameter as string, out EvaluationState toCompare) && state == toCompare)
+                        if (Enum.TryParse(parameter, out EvaluationState toCompare) && state == toCompare)
                         {
                             return true;
                         }

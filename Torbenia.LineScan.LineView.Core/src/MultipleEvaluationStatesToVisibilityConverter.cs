@@ -25,7 +25,7 @@ namespace Torbenia.LineScan.LineView.Core
                     {
                         // Enum.TryParse matches names with case sensitivity and also accepts
                         // numeric strings; names that fail to parse are ignored.
-                        if ( Enum.TryParse(parameter as string, out EvaluationState toCompare) && state == toCompare)
+                        if ( Enum.TryParse(parameter, out EvaluationState toCompare) && state == toCompare)
                         {
                             return Visibility.Visible;
                         }

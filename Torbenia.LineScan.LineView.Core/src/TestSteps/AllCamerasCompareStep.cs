@@ -150,7 +150,7 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
         /// </summary>
         private Task<bool> CompareAllFourCameras()
         {
-            var firmwareVersionsPass = true;
+            var allCamerasPass = true;
             cameraCompareError = "";
             if (!_g3lsGrpcClients.Connected)
             {
@@ -220,13 +220,13 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                         Log.Record(Log.LineViewLogLevel.DEBUG, Log.LineViewLogCategory.GENERAL, errorString);
 
                         cameraCompareError += errorString + "; ";
-                        firmwareVersionsPass = false;
+                        allCamerasPass = false;
                     }
                     // Print selected camera results to plot
                     PrintCameraToPlot(camSelection);
                 }
 
-                return Task.FromResult(firmwareVersionsPass);
+                return Task.FromResult(allCamerasPass);
 
             }
             catch (Exception e)
@@ -353,28 +353,28 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
             _hubFunctionalPlotModel.LegendBackground = OxyColor.FromAColor(200, OxyColors.White);
             _hubFunctionalPlotModel.LegendBorder = OxyColors.Black;
             // Create pixel axis
-            var hubFunctionalCamYAxis = new LinearAxis();
-            hubFunctionalCamYAxis.Position = AxisPosition.Bottom;
+            var pixelAxis = new LinearAxis();
+            pixelAxis.Position = AxisPosition.Bottom;
             // The pixel axis stops at the same limit used when reading the reference file.
-            hubFunctionalCamYAxis.Maximum = PLOT_PIXEL_MAX;
-            hubFunctionalCamYAxis.Minimum = 0;
-            hubFunctionalCamYAxis.MajorGridlineStyle = LineStyle.Solid;
-            hubFunctionalCamYAxis.MinorGridlineStyle = LineStyle.Dot;
-            hubFunctionalCamYAxis.Title = "Pixel";
-            hubFunctionalCamYAxis.IntervalLength = 100;
-            _hubFunctionalPlotModel.Axes.Add(hubFunctionalCamYAxis);
+            pixelAxis.Maximum = PLOT_PIXEL_MAX;
+            pixelAxis.Minimum = 0;
+            pixelAxis.MajorGridlineStyle = LineStyle.Solid;
+            pixelAxis.MinorGridlineStyle = LineStyle.Dot;
+            pixelAxis.Title = "Pixel";
+            pixelAxis.IntervalLength = 100;
+            _hubFunctionalPlotModel.Axes.Add(pixelAxis);
             // Create signal axis
-            var hubFunctionalCamXAxis = new LinearAxis();
-            hubFunctionalCamXAxis.Position = AxisPosition.Left;
+            var signalAxis = new LinearAxis();
+            signalAxis.Position = AxisPosition.Left;
             // Signal values are bytes (0 to 255). The range from -10 to 300 leaves room above and
             // below them.
-            hubFunctionalCamXAxis.Maximum = 300;
-            hubFunctionalCamXAxis.Minimum = -10;
-            hubFunctionalCamXAxis.MajorGridlineStyle = LineStyle.Solid;
-            hubFunctionalCamXAxis.MinorGridlineStyle = LineStyle.Dot;
-            hubFunctionalCamXAxis.Title = "Signal";
-            hubFunctionalCamXAxis.IntervalLength = 50;
-            _hubFunctionalPlotModel.Axes.Add(hubFunctionalCamXAxis);
+            signalAxis.Maximum = 300;
+            signalAxis.Minimum = -10;
+            signalAxis.MajorGridlineStyle = LineStyle.Solid;
+            signalAxis.MinorGridlineStyle = LineStyle.Dot;
+            signalAxis.Title = "Signal";
+            signalAxis.IntervalLength = 50;
+            _hubFunctionalPlotModel.Axes.Add(signalAxis);
             // add the line series on the plot we want to show
             // Cam 1
             _hubFunctionalCam1Line = new LineSeries();

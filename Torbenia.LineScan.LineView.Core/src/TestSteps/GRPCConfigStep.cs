@@ -61,7 +61,7 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                 throw new NotImplementedException("Must have a call to send new data.");
             }
 
-            Type setReturnType;
+            Type messageType;
 
             MethodInfo getRequestMethodInfo;
             // With a get call, the message type is the return type of a get method taking (Empty,
@@ -73,7 +73,7 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                 {
                     throw new ArgumentException(ClientType.FullName + " has no method \"" + getCall + "\" with correct parameter types");
                 }
-                setReturnType = getRequestMethodInfo.ReturnType;
+                messageType = getRequestMethodInfo.ReturnType;
             }
             else
             {
@@ -86,26 +86,26 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                 {
                     throw new InvalidOperationException("Internal error");
                 }
-                setReturnType = setRequestMethod[0].GetParameters()[0].ParameterType;
+                messageType = setRequestMethod[0].GetParameters()[0].ParameterType;
             }
 
-            MethodInfo setRequestMethodInfo = ClientType.GetMethod(setCall, new Type[] { setReturnType });
+            MethodInfo setRequestMethodInfo = ClientType.GetMethod(setCall, new Type[] { messageType });
             if (setRequestMethodInfo == null)
             {
-                throw new ArgumentException(ClientType.FullName + " has no method \"" + setCall + "\" with parameter " + setReturnType.FullName);
+                throw new ArgumentException(ClientType.FullName + " has no method \"" + setCall + "\" with parameter " + messageType.FullName);
             }
 
             foreach (KeyValuePair<string, GlobalParseString> kvp in values)
             {
                 // An empty key means "replace the whole message with the parsed value". It is
                 // accepted whatever the message type.
-                if (setReturnType.GetProperty(kvp.Key) != null || kvp.Key == "")
+                if (messageType.GetProperty(kvp.Key) != null || kvp.Key == "")
                 {
                     _newProps.Add(kvp.Key, kvp.Value);
                 }
                 else
                 {
-                    throw new ArgumentException(setReturnType.FullName + " has no property " + kvp.Key);
+                    throw new ArgumentException(messageType.FullName + " has no property " + kvp.Key);
                 }
             }
 

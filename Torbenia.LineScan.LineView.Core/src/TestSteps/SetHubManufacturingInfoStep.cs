@@ -40,8 +40,6 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
         /// </summary>
         private Task<bool> SetManufacturingInfo()
         {
-
-            var result = true;
             if (!_g3lsGrpcClients.Connected)
             {
                 Log.Record(Log.LineViewLogLevel.ERROR, Log.LineViewLogCategory.GENERAL, "Does not have gRPC connection, not running SetManufacturingInfo");
@@ -69,7 +67,7 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                 return Task.FromResult(false);
             }
 
-            return Task.FromResult(result);
+            return Task.FromResult(true);
         }
 
         protected override void ResetThis()

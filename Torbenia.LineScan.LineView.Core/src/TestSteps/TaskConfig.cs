@@ -512,43 +512,36 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
 
         private static InternalStep MakeInternalStep(XElement element, IG3lsHubGrpcClients g3lsGrpcClients, G3lsReportService g3lsReportService, AwsService awsService, IEventAggregator eventAggregator)
         {
-            var step = new InternalStep(element, g3lsGrpcClients, g3lsReportService, awsService, eventAggregator);
-            return step;
+            return new InternalStep(element, g3lsGrpcClients, g3lsReportService, awsService, eventAggregator);
         }
 
         private static SetLedsToTestStateStep MakeSetLedsToTestSTateStep(XElement element, IG3lsHubGrpcClients g3lsGrpcClients, G3lsReportService g3lsReportService, AwsService awsService, IEventAggregator eventAggregator)
         {
-            var step = new SetLedsToTestStateStep(element, g3lsGrpcClients, g3lsReportService, awsService, eventAggregator);
-            return step;
+            return new SetLedsToTestStateStep(element, g3lsGrpcClients, g3lsReportService, awsService, eventAggregator);
         }
 
         private static TransferBootLogsStep MakeTransferBootLogsStep(XElement element, IG3lsHubGrpcClients g3lsGrpcClients, G3lsReportService g3lsReportService, AwsService awsService, IEventAggregator eventAggregator)
         {
-            var step = new TransferBootLogsStep(element, g3lsGrpcClients, g3lsReportService, awsService, eventAggregator);
-            return step;
+            return new TransferBootLogsStep(element, g3lsGrpcClients, g3lsReportService, awsService, eventAggregator);
         }
         private static CheckBootFailuresStep MakeCheckBootFailuresStep(XElement element, IG3lsHubGrpcClients g3lsGrpcClients, G3lsReportService g3lsReportService, AwsService awsService, IEventAggregator eventAggregator)
         {
-            var step = new CheckBootFailuresStep(element, g3lsGrpcClients, g3lsReportService, awsService, eventAggregator);
-            return step;
+            return new CheckBootFailuresStep(element, g3lsGrpcClients, g3lsReportService, awsService, eventAggregator);
         }
 
         private static AllCamerasCompareStep MakeAllCamerasCompareStep(XElement element, IG3lsHubGrpcClients g3lsGrpcClients, G3lsReportService g3lsReportService, AwsService awsService, IEventAggregator eventAggregator)
         {
-            var step = new AllCamerasCompareStep(element, g3lsGrpcClients, g3lsReportService, awsService, eventAggregator);
-            return step;
+            return new AllCamerasCompareStep(element, g3lsGrpcClients, g3lsReportService, awsService, eventAggregator);
         }
 
         private static SetHubManufacturingInfoStep MakeSetHubManufacturingInfoStep(XElement element, IG3lsHubGrpcClients g3lsGrpcClients, G3lsReportService g3lsReportService, AwsService awsService, IEventAggregator eventAggregator)
         {
-            var step = new SetHubManufacturingInfoStep(element, g3lsGrpcClients, g3lsReportService, awsService, eventAggregator);
-            return step;
+            return new SetHubManufacturingInfoStep(element, g3lsGrpcClients, g3lsReportService, awsService, eventAggregator);
         }
 
         private static VerifyHubManufacturingInfoStep MakeVerifyHubManufacturingInfoStep(XElement element, IG3lsHubGrpcClients g3lsGrpcClients, G3lsReportService g3lsReportService, AwsService awsService, IEventAggregator eventAggregator)
         {
-            var step = new VerifyHubManufacturingInfoStep(element, g3lsGrpcClients, g3lsReportService, awsService, eventAggregator);
-            return step;
+            return new VerifyHubManufacturingInfoStep(element, g3lsGrpcClients, g3lsReportService, awsService, eventAggregator);
         }
 
         private static void SetGlobal(XElement element)
@@ -703,35 +696,34 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
             
             var pcId = Settings.PcId;
 
-            // Despite its name, this index selects the row whose first cell matches the check
-            // name. Index 0 is the header row, so 0 doubles as "not found".
-            int col = 0;
+            // The row whose first cell matches the check name. Index 0 is the header row, so 0
+            // doubles as "not found".
+            int rowIndex = 0;
             for (int j = 0; j < values.Length; j++)
             {
                 if (values[j][0] == fieldName)
                 {
-                    col = j;
+                    rowIndex = j;
                     break;
                 }
             }
 
-            // Despite its name, this index selects the header column that starts with the value
-            // name and ends with this PC's id. Index 0 is the name column, so 0 doubles as "not
-            // found".
-            int row = 0;
+            // The header column that starts with the value name and ends with this PC's id. Index
+            // 0 is the name column, so 0 doubles as "not found".
+            int columnIndex = 0;
             for (int i = 0; i < values[0].Length; i++)
             {
                 var val = values[0][i];
                 if (val.StartsWith(valueName) && val.EndsWith(pcId))
                 {
-                    row = i;
+                    columnIndex = i;
                     break;
                 }
             }
 
-            if (col > 0 && row > 0)
+            if (rowIndex > 0 && columnIndex > 0)
             {
-                return Convert.ToDouble(values[col][row]);
+                return Convert.ToDouble(values[rowIndex][columnIndex]);
             }
             else
             {

@@ -33,10 +33,10 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
 
             // The verify logic runs through this delegate, so RunStep stays the same shape as in
             // the set step.
-            run_func = SetManufacturingInfo;
+            run_func = VerifyManufacturingInfo;
         }
 
-        private Task<bool> SetManufacturingInfo()
+        private Task<bool> VerifyManufacturingInfo()
         {
             // With no gRPC connection the step fails straight away and never calls the hub.
             if (!_g3lsGrpcClients.Connected)

@@ -1171,7 +1171,7 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
                 // the Y screen position value where ball hit on P3 shall be adjusted using P3OffsetFromFloor value,
                 // if P3OffsetFromFloor > 0 then Y screen position should be subtracted and
                 // if P3OffsetFromFloor < 0 then Y screen position should be added.
-                int P3AdjustedYScreenPosition = Math.Max(0, (int)planeEvent.YLocation - ImageFloorOffsetHundredthInches);
+                int P3AdjustedYScreenPosition = Math.Max(0, planeEvent.YLocation - ImageFloorOffsetHundredthInches);
 
                 Log.Record(Log.LineViewLogLevel.INFO, Log.LineViewLogCategory.GENERAL,
                            $"TrackingGridViewModel: Plane3 height adjustment (ScreenPos.Y): P3-Floor-Offset-Value = {ImageFloorOffsetHundredthInches}"
@@ -1425,9 +1425,8 @@ namespace Torbenia.LineScan.LineView.Core.ViewModels
         int CountStringLines(string fullText)
         {
             int count = 0;
-            string str = fullText;
-            for (int i = 0; i < str.Length; i++)
-                if (str[i] == '\n')
+            for (int i = 0; i < fullText.Length; i++)
+                if (fullText[i] == '\n')
                     count++;
             return count;
         }

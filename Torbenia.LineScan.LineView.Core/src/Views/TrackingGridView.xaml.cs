@@ -123,15 +123,15 @@ namespace Torbenia.LineScan.LineView.Core.Views
         /// </summary>
         public Point TransformScatterPointToGridCoordinates(PlotView plotView, EllipseAnnotation scatterPoint)
         {
-            // Get the coordinates of the scatter plot point in the data space
+            // Get the coordinates of the scatter plot point in the plot view
             var xAxis = plotView.ActualModel.DefaultXAxis;
             var yAxis = plotView.ActualModel.DefaultYAxis;
             // Transform gives plot-view pixel coordinates, which is the input TransformToVisual
             // expects.
-            var pointInDataSpace = xAxis.Transform(scatterPoint.X, scatterPoint.Y, yAxis);
+            var pointInPlotViewSpace = xAxis.Transform(scatterPoint.X, scatterPoint.Y, yAxis);
 
-            // Convert the point from the data space to screen coordinates
-            var pointInScreenSpace = new Point(pointInDataSpace.X, pointInDataSpace.Y);
+            // Convert the point from the plot view to screen coordinates
+            var pointInScreenSpace = new Point(pointInPlotViewSpace.X, pointInPlotViewSpace.Y);
 
             // Convert the screen coordinates to the coordinate system of the target Grid
             var pointInGridSpace = plotView.TransformToVisual(ControlsGrid).Transform(pointInScreenSpace);

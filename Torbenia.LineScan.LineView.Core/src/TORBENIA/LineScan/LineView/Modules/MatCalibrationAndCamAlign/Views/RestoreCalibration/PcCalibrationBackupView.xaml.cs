@@ -402,11 +402,11 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.Views.Res
              
             // The protobuf timestamp is split into whole seconds and nanoseconds; 100 ns is one
             // tick, so 1,500,000,000 nanos adds 15,000,000 ticks, which is 1.5 s.
-            var seconds = DateTimeOffset.FromUnixTimeSeconds(calibrationData.CalibrationDate.Seconds);
-            seconds = seconds.AddTicks(calibrationData.CalibrationDate.Nanos / 100);
+            var calibrationTime = DateTimeOffset.FromUnixTimeSeconds(calibrationData.CalibrationDate.Seconds);
+            calibrationTime = calibrationTime.AddTicks(calibrationData.CalibrationDate.Nanos / 100);
             // The time is converted to local time after being built in UTC, so the shown date
             // follows the machine's time zone.
-            DateTime = seconds.UtcDateTime.ToLocalTime();
+            DateTime = calibrationTime.UtcDateTime.ToLocalTime();
 
             // Example: "March 4, 2023 2:07 PM"; month names and AM/PM follow the current culture.
             Title = DateTime.ToString("MMMM d, yyyy h:mm tt");
