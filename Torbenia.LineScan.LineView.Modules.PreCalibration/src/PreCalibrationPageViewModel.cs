@@ -1814,9 +1814,9 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
 
                 for (int i = 1; i <= NumberOfWallMarkers; i++)
                 {
-                    var floor_marker_label = string.Format("Marker_{0}_Height", i);
-                    var floor_distance = ParseInt(ini_data["Wall_Markers"][floor_marker_label]);
-                    _wall_markers_list.Add(new G3LSCalibration.WallMarker_Int(floor_marker_label, floor_distance));
+                    var wall_marker_label = string.Format("Marker_{0}_Height", i);
+                    var wall_height = ParseInt(ini_data["Wall_Markers"][wall_marker_label]);
+                    _wall_markers_list.Add(new G3LSCalibration.WallMarker_Int(wall_marker_label, wall_height));
                 }
 
                 //Extended plane and land plane are expected every time, so 2*floor + 1 + wall
@@ -2472,13 +2472,12 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
 
                     //Report File
                     StreamWriter sw = new StreamWriter(preCalibrationLocalReportLogFileName, false);
-                    string dateTimeString = beginTimeString;
                     string computerName = Environment.MachineName ?? "";
                     sw.Write("");
                     sw.WriteLine("Pre Calibration Report");
                     sw.WriteLine("Hub Serial Number: " + HubSerial);
                     sw.WriteLine("Operator Name: " + OperatorNameIDTextBoxValue);
-                    sw.WriteLine("Date-Time: " + dateTimeString);
+                    sw.WriteLine("Date-Time: " + beginTimeString);
                     sw.WriteLine("System: " + computerName);
                     foreach (var cameraBoardInfo in setManufacturingInfoRequest.ManufacturingInfo.CameraBoardInfo)
                     {
@@ -2792,13 +2791,12 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
 
                     //Report File
                     StreamWriter sw = new StreamWriter(replacementCamCalLocalReportLogFileName, false);
-                    string dateTimeString = beginTimeString;
                     string computerName = Environment.MachineName ?? "";
                     sw.Write("");
                     sw.WriteLine("Replacement Camera Pre Calibration Report");
                     sw.WriteLine("Hub Serial Number: " + HubSerial);
                     sw.WriteLine("Operator Name: " + OperatorNameIDTextBoxValue);
-                    sw.WriteLine("Date-Time: " + dateTimeString);
+                    sw.WriteLine("Date-Time: " + beginTimeString);
                     sw.WriteLine("System: " + computerName);
                     if (!string.IsNullOrEmpty(UsbDriveFolderString))
                     {
@@ -2964,13 +2962,13 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
             _grpcService.HubInterface.SetManufacturingInfo(setManufacturingInfoRequest);
 
             // Verification
-            ManufacturingInfo handshakeResults = _grpcService.HubInterface.GetManufacturingInfo(new GetManufacturingInfoRequest()).ManufacturingInfo;
+            ManufacturingInfo retrievedManufacturingInfo = _grpcService.HubInterface.GetManufacturingInfo(new GetManufacturingInfoRequest()).ManufacturingInfo;
             // The whole manufacturing message must round-trip equal, including the timestamps set
             // at save time.
-            if (!handshakeResults.Equals(setManufacturingInfoRequest.ManufacturingInfo))
+            if (!retrievedManufacturingInfo.Equals(setManufacturingInfoRequest.ManufacturingInfo))
             {
                 throw new Exception("Failed to save Manufacturing data: Attempted to save " + setManufacturingInfoRequest.ManufacturingInfo.ToString() +
-                   ", but retrieved Pre Cal hub data: " + handshakeResults.ToString());
+                   ", but retrieved Pre Cal hub data: " + retrievedManufacturingInfo.ToString());
             }
 
             return setManufacturingInfoRequest;
@@ -2988,7 +2986,7 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
             foreach (var item in calPoints)
             {
                 CalCurvePoint calCurvePoint = new CalCurvePoint();
-                calCurvePoint.FAngle = Convert.ToDouble(item.Angle);
+                calCurvePoint.FAngle = item.Angle;
                 calCurvePoint.FPixel = Convert.ToUInt32(item.Pixel);
                 camCalData.CameraCurve.Add(calCurvePoint);
             }

@@ -541,19 +541,19 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 				SetProperty<string>(ref _loopPeriod, value, "LoopPeriod");
 				// The period cannot be shorter than the hub's raw data poll rate. 80 ms is used as
 				// that rate while disconnected.
-				int num = ((!_grpcService.Connected) ? 80 : _grpcService.RawDataPollRate);
-				int num2 = int.Parse(_loopPeriod);
-				if (num2 < num)
+				int pollRateMs = ((!_grpcService.Connected) ? G3lsHubGrpcClientService.DEFAULT_RAW_DATA_POLL_RATE : _grpcService.RawDataPollRate);
+				int periodMs = int.Parse(_loopPeriod);
+				if (periodMs < pollRateMs)
 				{
-					num2 = num;
+					periodMs = pollRateMs;
 					// Writing the clamped value back re-enters this setter. That second pass
 					// computes LOOP_COUNT from the clamped value.
-					LoopPeriod = $"{num2}";
+					LoopPeriod = $"{periodMs}";
 				}
 				// Integer division. For example, 500 ms at an 80 ms poll rate gives 6. Because the
 				// handler uses a post-increment test, 6 means one frame processed out of every 7
 				// events.
-				LOOP_COUNT = num2 / num;
+				LOOP_COUNT = periodMs / pollRateMs;
 			}
 		}
 
@@ -665,9 +665,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 		{
 			get
 			{
-				DelegateCommand obj = _get_line_data_cmd ?? new DelegateCommand(GetLineData);
-				_get_line_data_cmd = obj;
-				return obj;
+				return _get_line_data_cmd ??= new DelegateCommand(GetLineData);
 			}
 		}
 
@@ -675,9 +673,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 		{
 			get
 			{
-				DelegateCommand obj = _save_cal ?? new DelegateCommand(SaveFullCalibration);
-				_save_cal = obj;
-				return obj;
+				return _save_cal ??= new DelegateCommand(SaveFullCalibration);
 			}
 		}
 
@@ -685,9 +681,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 		{
 			get
 			{
-				DelegateCommand obj = _populate_defaults ?? new DelegateCommand(PopulateDefaults);
-				_populate_defaults = obj;
-				return obj;
+				return _populate_defaults ??= new DelegateCommand(PopulateDefaults);
 			}
 		}
 
@@ -929,27 +923,27 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 		private void InitializeMarkersLists()
 		{
 			UIWallMarkersList.Clear();
-			G3LSCalibration.WallMarker_Int item = new G3LSCalibration.WallMarker_Int("Highest Marker", 9600);
-			UIWallMarkersList.Add(item);
-			item = new G3LSCalibration.WallMarker_Int("Wall Marker #2", 7200);
-			UIWallMarkersList.Add(item);
-			item = new G3LSCalibration.WallMarker_Int("Wall Marker #3", 4800);
-			UIWallMarkersList.Add(item);
-			item = new G3LSCalibration.WallMarker_Int("Lowest Marker", 2400);
-			UIWallMarkersList.Add(item);
+			G3LSCalibration.WallMarker_Int wallMarker = new G3LSCalibration.WallMarker_Int("Highest Marker", 9600);
+			UIWallMarkersList.Add(wallMarker);
+			wallMarker = new G3LSCalibration.WallMarker_Int("Wall Marker #2", 7200);
+			UIWallMarkersList.Add(wallMarker);
+			wallMarker = new G3LSCalibration.WallMarker_Int("Wall Marker #3", 4800);
+			UIWallMarkersList.Add(wallMarker);
+			wallMarker = new G3LSCalibration.WallMarker_Int("Lowest Marker", 2400);
+			UIWallMarkersList.Add(wallMarker);
 			UIFloorMarkersList.Clear();
-			G3LSCalibration.FloorMarker_Int item2 = new G3LSCalibration.FloorMarker_Int("1st left/right markers from center", 1800);
-			UIFloorMarkersList.Add(item2);
-			item2 = new G3LSCalibration.FloorMarker_Int("2nd left/right markers from center", 3600);
-			UIFloorMarkersList.Add(item2);
-			item2 = new G3LSCalibration.FloorMarker_Int("3rd left/right markers from center", 5400);
-			UIFloorMarkersList.Add(item2);
-			item2 = new G3LSCalibration.FloorMarker_Int("4th left/right markers from center", 7200);
-			UIFloorMarkersList.Add(item2);
-			item2 = new G3LSCalibration.FloorMarker_Int("5th left/right markers from center", 0);
-			UIFloorMarkersList.Add(item2);
-			item2 = new G3LSCalibration.FloorMarker_Int("6th left/right markers from center", 0);
-			UIFloorMarkersList.Add(item2);
+			G3LSCalibration.FloorMarker_Int floorMarker = new G3LSCalibration.FloorMarker_Int("1st left/right markers from center", 1800);
+			UIFloorMarkersList.Add(floorMarker);
+			floorMarker = new G3LSCalibration.FloorMarker_Int("2nd left/right markers from center", 3600);
+			UIFloorMarkersList.Add(floorMarker);
+			floorMarker = new G3LSCalibration.FloorMarker_Int("3rd left/right markers from center", 5400);
+			UIFloorMarkersList.Add(floorMarker);
+			floorMarker = new G3LSCalibration.FloorMarker_Int("4th left/right markers from center", 7200);
+			UIFloorMarkersList.Add(floorMarker);
+			floorMarker = new G3LSCalibration.FloorMarker_Int("5th left/right markers from center", 0);
+			UIFloorMarkersList.Add(floorMarker);
+			floorMarker = new G3LSCalibration.FloorMarker_Int("6th left/right markers from center", 0);
+			UIFloorMarkersList.Add(floorMarker);
 		}
 
 		private void GetLineData()
@@ -976,13 +970,13 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 				{
 					// Only the first PlotRange pixels are plotted and copied into LineData. Longer
 					// lines are cut at that point.
-					int num2 = 0;
-					foreach (byte num3 in newRawData.C1Line)
+					int pixel = 0;
+					foreach (byte sample in newRawData.C1Line)
 					{
-						Cam1Line.Points.Add(new DataPoint(num2, num3));
-						G3lsCal.Cam1.LineData[num2] = num3;
-						num2++;
-						if (num2 == G3LSCalibration.PlotRange)
+						Cam1Line.Points.Add(new DataPoint(pixel, sample));
+						G3lsCal.Cam1.LineData[pixel] = sample;
+						pixel++;
+						if (pixel == G3LSCalibration.PlotRange)
 						{
 							break;
 						}
@@ -994,13 +988,13 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 				Cam2Line.Points.Clear();
 				if (newRawData.C2Line.Length != 0)
 				{
-					int num = 0;
-					foreach (byte num2 in newRawData.C2Line)
+					int pixel = 0;
+					foreach (byte sample in newRawData.C2Line)
 					{
-						Cam2Line.Points.Add(new DataPoint(num, num2));
-						G3lsCal.Cam2.LineData[num] = num2;
-						num++;
-						if (num == G3LSCalibration.PlotRange)
+						Cam2Line.Points.Add(new DataPoint(pixel, sample));
+						G3lsCal.Cam2.LineData[pixel] = sample;
+						pixel++;
+						if (pixel == G3LSCalibration.PlotRange)
 						{
 							break;
 						}
@@ -1012,13 +1006,13 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 				Cam3Line.Points.Clear();
 				if (newRawData.C3Line.Length != 0)
 				{
-					int num = 0;
-					foreach (byte num2 in newRawData.C3Line)
+					int pixel = 0;
+					foreach (byte sample in newRawData.C3Line)
 					{
-						Cam3Line.Points.Add(new DataPoint(num, num2));
-						G3lsCal.Cam3.LineData[num] = num2;
-						num++;
-						if (num == G3LSCalibration.PlotRange)
+						Cam3Line.Points.Add(new DataPoint(pixel, sample));
+						G3lsCal.Cam3.LineData[pixel] = sample;
+						pixel++;
+						if (pixel == G3LSCalibration.PlotRange)
 						{
 							break;
 						}
@@ -1030,13 +1024,13 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 				Cam4Line.Points.Clear();
 				if (newRawData.C4Line.Length != 0)
 				{
-					int num = 0;
-					foreach (byte num2 in newRawData.C4Line)
+					int pixel = 0;
+					foreach (byte sample in newRawData.C4Line)
 					{
-						Cam4Line.Points.Add(new DataPoint(num, num2));
-						G3lsCal.Cam4.LineData[num] = num2;
-						num++;
-						if (num == G3LSCalibration.PlotRange)
+						Cam4Line.Points.Add(new DataPoint(pixel, sample));
+						G3lsCal.Cam4.LineData[pixel] = sample;
+						pixel++;
+						if (pixel == G3LSCalibration.PlotRange)
 						{
 							break;
 						}
@@ -1054,7 +1048,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 		/// </summary>
 		private void PerformPeakAnalysis()
 		{
-			int num = 0;
+			int peakIndex = 0;
 			if (Cam1Selected)
 			{
 				_reviewCount |= 0x10;
@@ -1069,17 +1063,17 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 					{
 						// This walk assumes Peaks is sorted by ascending pixel. It stops once the
 						// last peak has been matched.
-						if (i == G3lsCal.Cam1.Peaks[num].Pixel)
+						if (i == G3lsCal.Cam1.Peaks[peakIndex].Pixel)
 						{
 							Cam1Peaks.Points.Add(new DataPoint(i, Cam1Line.Points[i].Y));
 							// Surplus peaks beyond the number of calibration points are plotted
 							// but not stored.
-							if (num < G3lsCal.Cam1.CalPoints.Count)
+							if (peakIndex < G3lsCal.Cam1.CalPoints.Count)
 							{
-								G3lsCal.Cam1.CalPoints[num].Pixel = i;
+								G3lsCal.Cam1.CalPoints[peakIndex].Pixel = i;
 							}
-							num++;
-							if (num == G3lsCal.Cam1.Peaks.Count)
+							peakIndex++;
+							if (peakIndex == G3lsCal.Cam1.Peaks.Count)
 							{
 								break;
 							}
@@ -1104,15 +1098,15 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 				{
 					for (int j = 0; j < G3lsCal.Cam2.LineData.Length; j++)
 					{
-						if (j == G3lsCal.Cam2.Peaks[num].Pixel)
+						if (j == G3lsCal.Cam2.Peaks[peakIndex].Pixel)
 						{
 							Cam2Peaks.Points.Add(new DataPoint(j, Cam2Line.Points[j].Y));
-							if (num < G3lsCal.Cam2.CalPoints.Count)
+							if (peakIndex < G3lsCal.Cam2.CalPoints.Count)
 							{
-								G3lsCal.Cam2.CalPoints[num].Pixel = j;
+								G3lsCal.Cam2.CalPoints[peakIndex].Pixel = j;
 							}
-							num++;
-							if (num == G3lsCal.Cam2.Peaks.Count)
+							peakIndex++;
+							if (peakIndex == G3lsCal.Cam2.Peaks.Count)
 							{
 								break;
 							}
@@ -1134,15 +1128,15 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 				{
 					for (int k = 0; k < G3lsCal.Cam3.LineData.Length; k++)
 					{
-						if (k == G3lsCal.Cam3.Peaks[num].Pixel)
+						if (k == G3lsCal.Cam3.Peaks[peakIndex].Pixel)
 						{
 							Cam3Peaks.Points.Add(new DataPoint(k, Cam3Line.Points[k].Y));
-							if (num < G3lsCal.Cam3.CalPoints.Count)
+							if (peakIndex < G3lsCal.Cam3.CalPoints.Count)
 							{
-								G3lsCal.Cam3.CalPoints[num].Pixel = k;
+								G3lsCal.Cam3.CalPoints[peakIndex].Pixel = k;
 							}
-							num++;
-							if (num == G3lsCal.Cam3.Peaks.Count)
+							peakIndex++;
+							if (peakIndex == G3lsCal.Cam3.Peaks.Count)
 							{
 								break;
 							}
@@ -1164,15 +1158,15 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 				{
 					for (int l = 0; l < G3lsCal.Cam4.LineData.Length; l++)
 					{
-						if (l == G3lsCal.Cam4.Peaks[num].Pixel)
+						if (l == G3lsCal.Cam4.Peaks[peakIndex].Pixel)
 						{
 							Cam4Peaks.Points.Add(new DataPoint(l, Cam4Line.Points[l].Y));
-							if (num < G3lsCal.Cam4.CalPoints.Count)
+							if (peakIndex < G3lsCal.Cam4.CalPoints.Count)
 							{
-								G3lsCal.Cam4.CalPoints[num].Pixel = l;
+								G3lsCal.Cam4.CalPoints[peakIndex].Pixel = l;
 							}
-							num++;
-							if (num == G3lsCal.Cam4.Peaks.Count)
+							peakIndex++;
+							if (peakIndex == G3lsCal.Cam4.Peaks.Count)
 							{
 								break;
 							}
@@ -1339,23 +1333,23 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 				cameraCalData.NumCameraCurvePoints = (uint)NumberOfAllMarkers;
 				calibrationData.Camera1CalData = cameraCalData;
 				cameraCalData = new CameraCalData();
-				foreach (G3LSCalibration.CalPoint calPoint2 in G3lsCal.Cam2.CalPoints)
+				foreach (G3LSCalibration.CalPoint calPoint in G3lsCal.Cam2.CalPoints)
 				{
-					cameraCalData.CameraCurve.Add(MakeCalCurvePointFromCalPoint(calPoint2.Angle, (uint)calPoint2.Pixel));
+					cameraCalData.CameraCurve.Add(MakeCalCurvePointFromCalPoint(calPoint.Angle, (uint)calPoint.Pixel));
 				}
 				cameraCalData.NumCameraCurvePoints = (uint)NumberOfAllMarkers;
 				calibrationData.Camera2CalData = cameraCalData;
 				cameraCalData = new CameraCalData();
-				foreach (G3LSCalibration.CalPoint calPoint3 in G3lsCal.Cam3.CalPoints)
+				foreach (G3LSCalibration.CalPoint calPoint in G3lsCal.Cam3.CalPoints)
 				{
-					cameraCalData.CameraCurve.Add(MakeCalCurvePointFromCalPoint(calPoint3.Angle, (uint)calPoint3.Pixel));
+					cameraCalData.CameraCurve.Add(MakeCalCurvePointFromCalPoint(calPoint.Angle, (uint)calPoint.Pixel));
 				}
 				cameraCalData.NumCameraCurvePoints = (uint)NumberOfAllMarkers;
 				calibrationData.Camera3CalData = cameraCalData;
 				cameraCalData = new CameraCalData();
-				foreach (G3LSCalibration.CalPoint calPoint4 in G3lsCal.Cam4.CalPoints)
+				foreach (G3LSCalibration.CalPoint calPoint in G3lsCal.Cam4.CalPoints)
 				{
-					cameraCalData.CameraCurve.Add(MakeCalCurvePointFromCalPoint(calPoint4.Angle, (uint)calPoint4.Pixel));
+					cameraCalData.CameraCurve.Add(MakeCalCurvePointFromCalPoint(calPoint.Angle, (uint)calPoint.Pixel));
 				}
 				cameraCalData.NumCameraCurvePoints = (uint)NumberOfAllMarkers;
 				calibrationData.Camera4CalData = cameraCalData;
@@ -1444,9 +1438,9 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 						global::Torbenia.LineScan.LineView.Core.Log.Record(global::Torbenia.LineScan.LineView.Core.Log.LineViewLogLevel.Debug, global::Torbenia.LineScan.LineView.Core.Log.LineViewLogCategory.General, "Full Calibration - Saved files Locally successfully:" + fileBaseName);
 					}
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					global::Torbenia.LineScan.LineView.Core.Log.Record(global::Torbenia.LineScan.LineView.Core.Log.LineViewLogLevel.Critical, global::Torbenia.LineScan.LineView.Core.Log.LineViewLogCategory.General, "Full Calibration - Failed to save to PC: " + ex2.Message);
+					global::Torbenia.LineScan.LineView.Core.Log.Record(global::Torbenia.LineScan.LineView.Core.Log.LineViewLogLevel.Critical, global::Torbenia.LineScan.LineView.Core.Log.LineViewLogCategory.General, "Full Calibration - Failed to save to PC: " + ex.Message);
 					LocalSaveSuccess = false;
 				}
 				try
@@ -1458,9 +1452,9 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 					AwsSaveSuccess = true;
 					global::Torbenia.LineScan.LineView.Core.Log.Record(global::Torbenia.LineScan.LineView.Core.Log.LineViewLogLevel.Debug, global::Torbenia.LineScan.LineView.Core.Log.LineViewLogCategory.Aws, "AWS S3 Full Calibration - Send Completed...");
 				}
-				catch (Exception ex3)
+				catch (Exception ex)
 				{
-					global::Torbenia.LineScan.LineView.Core.Log.Record(global::Torbenia.LineScan.LineView.Core.Log.LineViewLogLevel.Critical, global::Torbenia.LineScan.LineView.Core.Log.LineViewLogCategory.Aws, "AWS S3 Full Calibration - Failed to upload to AWS: " + ex3.Message);
+					global::Torbenia.LineScan.LineView.Core.Log.Record(global::Torbenia.LineScan.LineView.Core.Log.LineViewLogLevel.Critical, global::Torbenia.LineScan.LineView.Core.Log.LineViewLogCategory.Aws, "AWS S3 Full Calibration - Failed to upload to AWS: " + ex.Message);
 				}
 				string results = "Full Calibration process results:\n";
 				results = results + "\tSave data to hub\t - " + (HubSaveSuccess ? "SUCCESS" : "FAILED") + "\n";
@@ -1487,9 +1481,9 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 					_pleaseWait.RunWorkerAsync();
 				}
 			}
-			catch (Exception ex4)
+			catch (Exception ex)
 			{
-				string message = "Full Calibration - SaveCalToFile() failed: " + ex4.Message;
+				string message = "Full Calibration - SaveCalToFile() failed: " + ex.Message;
 				MessageBox.Show(message, "ERROR", MessageBoxButton.OK, MessageBoxImage.Hand);
 				global::Torbenia.LineScan.LineView.Core.Log.Record(global::Torbenia.LineScan.LineView.Core.Log.LineViewLogLevel.Error, global::Torbenia.LineScan.LineView.Core.Log.LineViewLogCategory.General, message);
 				SaveProgress = "Save Calibration";
@@ -1506,7 +1500,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 			CalibrationData hubCalibrationData = _grpcService.HubInterface.GetSystemCalibration(new GetSystemCalibrationRequest()).CalibrationData;
 			if (!hubCalibrationData.Equals(calDataToSaveRequest.CalibrationData))
 			{
-				throw new Exception("Failed to save Calibration data: Attempted to save " + ((object)calDataToSaveRequest)?.ToString() + ", but retrieved Cal hub data: " + ((object)hubCalibrationData)?.ToString());
+				throw new Exception("Failed to save Calibration data: Attempted to save " + calDataToSaveRequest?.ToString() + ", but retrieved Cal hub data: " + hubCalibrationData?.ToString());
 			}
 		}
 
@@ -1537,27 +1531,27 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 				}
 				break;
 			case 2:
-				foreach (G3LSCalibration.CalPoint calPoint2 in G3lsCal.Cam2.CalPoints)
+				foreach (G3LSCalibration.CalPoint calPoint in G3lsCal.Cam2.CalPoints)
 				{
-					if (calPoint2.Pixel == 0)
+					if (calPoint.Pixel == 0)
 					{
 						return false;
 					}
 				}
 				break;
 			case 3:
-				foreach (G3LSCalibration.CalPoint calPoint3 in G3lsCal.Cam3.CalPoints)
+				foreach (G3LSCalibration.CalPoint calPoint in G3lsCal.Cam3.CalPoints)
 				{
-					if (calPoint3.Pixel == 0)
+					if (calPoint.Pixel == 0)
 					{
 						return false;
 					}
 				}
 				break;
 			case 4:
-				foreach (G3LSCalibration.CalPoint calPoint4 in G3lsCal.Cam4.CalPoints)
+				foreach (G3LSCalibration.CalPoint calPoint in G3lsCal.Cam4.CalPoints)
 				{
-					if (calPoint4.Pixel == 0)
+					if (calPoint.Pixel == 0)
 					{
 						return false;
 					}
@@ -1585,27 +1579,27 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 				}
 				break;
 			case 2:
-				foreach (G3LSCalibration.CalPoint calPoint2 in G3lsCal.Cam2.CalPoints)
+				foreach (G3LSCalibration.CalPoint calPoint in G3lsCal.Cam2.CalPoints)
 				{
-					if (calPoint2.Angle <= 0.0)
+					if (calPoint.Angle <= 0.0)
 					{
 						return false;
 					}
 				}
 				break;
 			case 3:
-				foreach (G3LSCalibration.CalPoint calPoint3 in G3lsCal.Cam3.CalPoints)
+				foreach (G3LSCalibration.CalPoint calPoint in G3lsCal.Cam3.CalPoints)
 				{
-					if (calPoint3.Angle <= 0.0)
+					if (calPoint.Angle <= 0.0)
 					{
 						return false;
 					}
 				}
 				break;
 			case 4:
-				foreach (G3LSCalibration.CalPoint calPoint4 in G3lsCal.Cam4.CalPoints)
+				foreach (G3LSCalibration.CalPoint calPoint in G3lsCal.Cam4.CalPoints)
 				{
-					if (calPoint4.Angle <= 0.0)
+					if (calPoint.Angle <= 0.0)
 					{
 						return false;
 					}
@@ -1626,14 +1620,14 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 			{
 				Directory.CreateDirectory(CalUploadBackupFolder);
 				// No extension here, so the .json and .bin copies share one base path.
-				string text = Path.Combine(CalUploadBackupFolder, FileBaseName + "-Existing_PreCalibration");
+				string existingPreCalBackupBasePath = Path.Combine(CalUploadBackupFolder, FileBaseName + "-Existing_PreCalibration");
 				PreCalibrationData preCalibrationData = _grpcService.HubInterface.RetrievePreCalibrationData(new RetrievePreCalibrationDataRequest()).PreCalibrationData;
 				if (preCalibrationData != null)
 				{
-					JsonFileHelper.WriteProtobufToJsonFile(preCalibrationData, text + ".json");
+					JsonFileHelper.WriteProtobufToJsonFile(preCalibrationData, existingPreCalBackupBasePath + ".json");
 					SetSystemCalibrationRequest existingRequest = new SetSystemCalibrationRequest();
 					existingRequest.CalibrationData = preCalibrationData.CalibrationData;
-					using (FileStream fileStream = File.Create(text + ".bin"))
+					using (FileStream fileStream = File.Create(existingPreCalBackupBasePath + ".bin"))
 					{
 						existingRequest.WriteTo(fileStream);
 					}
@@ -1661,16 +1655,16 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 					LocalSaveSuccessEditingPreCal = true;
 					return true;
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					global::Torbenia.LineScan.LineView.Core.Log.Record(global::Torbenia.LineScan.LineView.Core.Log.LineViewLogLevel.Error, global::Torbenia.LineScan.LineView.Core.Log.LineViewLogCategory.Hardware, "Full Calibration - ModifyHubPreCalData() Failure saving to PC: " + ex2.Message);
+					global::Torbenia.LineScan.LineView.Core.Log.Record(global::Torbenia.LineScan.LineView.Core.Log.LineViewLogLevel.Error, global::Torbenia.LineScan.LineView.Core.Log.LineViewLogCategory.Hardware, "Full Calibration - ModifyHubPreCalData() Failure saving to PC: " + ex.Message);
 					LocalSaveSuccessEditingPreCal = false;
 					return true;
 				}
 			}
-			catch (Exception ex3)
+			catch (Exception ex)
 			{
-				global::Torbenia.LineScan.LineView.Core.Log.Record(global::Torbenia.LineScan.LineView.Core.Log.LineViewLogLevel.Error, global::Torbenia.LineScan.LineView.Core.Log.LineViewLogCategory.Hardware, "Full Calibration - ModifyHubPreCalData() error: " + ex3.Message);
+				global::Torbenia.LineScan.LineView.Core.Log.Record(global::Torbenia.LineScan.LineView.Core.Log.LineViewLogLevel.Error, global::Torbenia.LineScan.LineView.Core.Log.LineViewLogCategory.Hardware, "Full Calibration - ModifyHubPreCalData() error: " + ex.Message);
 				return false;
 			}
 		}
@@ -1685,14 +1679,14 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 			try
 			{
 				Directory.CreateDirectory(CalUploadBackupFolder);
-				string text = Path.Combine(CalUploadBackupFolder, FileBaseName + "-Existing_ManufacturingInfo");
+				string existingManufInfoBackupBasePath = Path.Combine(CalUploadBackupFolder, FileBaseName + "-Existing_ManufacturingInfo");
 				ManufacturingInfo manufacturingInfo = _grpcService.HubInterface.GetManufacturingInfo(new GetManufacturingInfoRequest()).ManufacturingInfo;
 				if (manufacturingInfo != null)
 				{
-					JsonFileHelper.WriteProtobufToJsonFile(manufacturingInfo, text + ".json");
+					JsonFileHelper.WriteProtobufToJsonFile(manufacturingInfo, existingManufInfoBackupBasePath + ".json");
 					SetManufacturingInfoRequest existingRequest = new SetManufacturingInfoRequest();
 					existingRequest.ManufacturingInfo = manufacturingInfo.Clone();
-					using (FileStream fileStream = File.Create(text + ".bin"))
+					using (FileStream fileStream = File.Create(existingManufInfoBackupBasePath + ".bin"))
 					{
 						existingRequest.WriteTo(fileStream);
 					}
@@ -1748,16 +1742,16 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 					LocalSaveSuccessEditingManufInfo = true;
 					return true;
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					global::Torbenia.LineScan.LineView.Core.Log.Record(global::Torbenia.LineScan.LineView.Core.Log.LineViewLogLevel.Error, global::Torbenia.LineScan.LineView.Core.Log.LineViewLogCategory.Hardware, "Full Calibration - ModifyHubManufacturingInfoData() Failure saving to PC: " + ex2.Message);
+					global::Torbenia.LineScan.LineView.Core.Log.Record(global::Torbenia.LineScan.LineView.Core.Log.LineViewLogLevel.Error, global::Torbenia.LineScan.LineView.Core.Log.LineViewLogCategory.Hardware, "Full Calibration - ModifyHubManufacturingInfoData() Failure saving to PC: " + ex.Message);
 					LocalSaveSuccessEditingManufInfo = false;
 					return true;
 				}
 			}
-			catch (Exception ex3)
+			catch (Exception ex)
 			{
-				global::Torbenia.LineScan.LineView.Core.Log.Record(global::Torbenia.LineScan.LineView.Core.Log.LineViewLogLevel.Error, global::Torbenia.LineScan.LineView.Core.Log.LineViewLogCategory.Hardware, "Full Calibration - ModifyHubManufacturingInfoData() error: " + ex3.Message);
+				global::Torbenia.LineScan.LineView.Core.Log.Record(global::Torbenia.LineScan.LineView.Core.Log.LineViewLogLevel.Error, global::Torbenia.LineScan.LineView.Core.Log.LineViewLogCategory.Hardware, "Full Calibration - ModifyHubManufacturingInfoData() error: " + ex.Message);
 				return false;
 			}
 		}
@@ -1774,7 +1768,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 			PreCalibrationData preCalibrationData = _grpcService.HubInterface.RetrievePreCalibrationData(new RetrievePreCalibrationDataRequest()).PreCalibrationData;
 			if (!preCalibrationData.CalibrationData.Camera1CalData.Equals(preCalDataToSave.CalibrationData.Camera1CalData) || !preCalibrationData.CalibrationData.Camera2CalData.Equals(preCalDataToSave.CalibrationData.Camera2CalData) || !preCalibrationData.CalibrationData.Camera3CalData.Equals(preCalDataToSave.CalibrationData.Camera3CalData) || !preCalibrationData.CalibrationData.Camera4CalData.Equals(preCalDataToSave.CalibrationData.Camera4CalData))
 			{
-				throw new Exception("Failed to save Pre-Calibration data: Attempted to save " + ((object)preCalDataToSave)?.ToString() + ", but retrieved Pre Cal hub data: " + ((object)preCalibrationData)?.ToString());
+				throw new Exception("Failed to save Pre-Calibration data: Attempted to save " + preCalDataToSave?.ToString() + ", but retrieved Pre Cal hub data: " + preCalibrationData?.ToString());
 			}
 		}
 
@@ -1784,7 +1778,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 			ManufacturingInfo manufacturingInfo = _grpcService.HubInterface.GetManufacturingInfo(new GetManufacturingInfoRequest()).ManufacturingInfo;
 			if (!manufacturingInfo.Equals(setManufacturingInfoRequest.ManufacturingInfo))
 			{
-				throw new Exception("Failed to save Manufacturing data: Attempted to save " + ((object)setManufacturingInfoRequest.ManufacturingInfo)?.ToString() + ", but retrieved Pre Cal hub data: " + ((object)manufacturingInfo)?.ToString());
+				throw new Exception("Failed to save Manufacturing data: Attempted to save " + setManufacturingInfoRequest.ManufacturingInfo?.ToString() + ", but retrieved Pre Cal hub data: " + manufacturingInfo?.ToString());
 			}
 			return setManufacturingInfoRequest;
 		}
@@ -1917,16 +1911,16 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 		/// </summary>
 		public bool ValidateSerialNumber(string serialNumber)
 		{
-			string text = "^\\d{10}$";
-			string text2 = "^[a-zA-Z]{1} \\d{12}$";
-			string text3 = "^\\d{12}$";
+			string tenDigitPattern = "^\\d{10}$";
+			string letterSpaceTwelveDigitPattern = "^[a-zA-Z]{1} \\d{12}$";
+			string twelveDigitPattern = "^\\d{12}$";
 			try
 			{
-				if (!Regex.IsMatch(serialNumber, text, RegexOptions.IgnoreCase))
+				if (!Regex.IsMatch(serialNumber, tenDigitPattern, RegexOptions.IgnoreCase))
 				{
-					if (!Regex.IsMatch(serialNumber, text2, RegexOptions.IgnoreCase))
+					if (!Regex.IsMatch(serialNumber, letterSpaceTwelveDigitPattern, RegexOptions.IgnoreCase))
 					{
-						return Regex.IsMatch(serialNumber, text3, RegexOptions.IgnoreCase);
+						return Regex.IsMatch(serialNumber, twelveDigitPattern, RegexOptions.IgnoreCase);
 					}
 					return true;
 				}
@@ -1952,22 +1946,22 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 			P1P2Distance = "4850";
 			P2P3Distance = "1400";
 			UpdateMarkerValues();
-			int[] array = new int[13]
+			int[] cam1DefaultPeakPixels = new int[13]
 			{
 				157, 230, 301, 368, 465, 499, 539, 585, 643, 707,
 				784, 869, 960
 			};
-			int[] array2 = new int[13]
+			int[] cam2DefaultPeakPixels = new int[13]
 			{
 				142, 214, 286, 353, 453, 487, 527, 577,
 				632, 701, 777, 864, 961
 			};
-			int[] array3 = new int[13]
+			int[] cam3DefaultPeakPixels = new int[13]
 			{
 				158, 230, 300, 367, 464, 498, 537, 584,
 				641, 705, 781, 868, 962
 			};
-			int[] array4 = new int[13]
+			int[] cam4DefaultPeakPixels = new int[13]
 			{
 				152, 226, 296, 363, 462, 496, 538, 585,
 				641, 710, 786, 872, 963
@@ -1978,19 +1972,19 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 				{
 					// Each table has 13 entries indexed by CalPoint.Index - 1. An index outside 1
 					// to 13 throws and is caught below.
-					calPoint.Pixel = array[calPoint.Index - 1];
+					calPoint.Pixel = cam1DefaultPeakPixels[calPoint.Index - 1];
 				}
-				foreach (G3LSCalibration.CalPoint calPoint2 in G3lsCal.Cam2.CalPoints)
+				foreach (G3LSCalibration.CalPoint calPoint in G3lsCal.Cam2.CalPoints)
 				{
-					calPoint2.Pixel = array2[calPoint2.Index - 1];
+					calPoint.Pixel = cam2DefaultPeakPixels[calPoint.Index - 1];
 				}
-				foreach (G3LSCalibration.CalPoint calPoint3 in G3lsCal.Cam3.CalPoints)
+				foreach (G3LSCalibration.CalPoint calPoint in G3lsCal.Cam3.CalPoints)
 				{
-					calPoint3.Pixel = array3[calPoint3.Index - 1];
+					calPoint.Pixel = cam3DefaultPeakPixels[calPoint.Index - 1];
 				}
-				foreach (G3LSCalibration.CalPoint calPoint4 in G3lsCal.Cam4.CalPoints)
+				foreach (G3LSCalibration.CalPoint calPoint in G3lsCal.Cam4.CalPoints)
 				{
-					calPoint4.Pixel = array4[calPoint4.Index - 1];
+					calPoint.Pixel = cam4DefaultPeakPixels[calPoint.Index - 1];
 				}
 			}
 			catch (Exception ex)
@@ -2009,8 +2003,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 			pixelAxis.MinorGridlineStyle = LineStyle.Dot;
 			pixelAxis.Title = "Pixel";
 			pixelAxis.IntervalLength = 100.0;
-			LinearAxis item = pixelAxis;
-			_calPlotModel.Axes.Add(item);
+			_calPlotModel.Axes.Add(pixelAxis);
 			LinearAxis signalAxis = new LinearAxis();
 			signalAxis.Position = AxisPosition.Left;
 			signalAxis.Maximum = 300.0;
@@ -2019,8 +2012,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 			signalAxis.MinorGridlineStyle = LineStyle.Dot;
 			signalAxis.Title = "Signal";
 			signalAxis.IntervalLength = 50.0;
-			LinearAxis item2 = signalAxis;
-			_calPlotModel.Axes.Add(item2);
+			_calPlotModel.Axes.Add(signalAxis);
 			LineSeries cam1Line = new LineSeries();
 			cam1Line.Title = "Cam 1";
 			cam1Line.IsVisible = false;

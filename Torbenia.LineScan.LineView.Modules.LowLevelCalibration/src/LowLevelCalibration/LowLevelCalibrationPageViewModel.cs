@@ -452,7 +452,7 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
                 }
                 else
                 {
-                    hubRate = 80;
+                    hubRate = G3lsHubGrpcClientService.DEFAULT_RAW_DATA_POLL_RATE;
                 }
                 int requestedRate = int.Parse(_loopPeriod);
                 if (requestedRate < hubRate)
@@ -1549,7 +1549,7 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
         /// </summary>
         private bool SaveNewCalibrationToHub(SetSystemCalibrationRequest SystemCalibrationRequest)
         {
-            bool successLocalSave = false;
+            bool hubSaveSuccess = false;
 
             //Save to hub - Try to send and verify the cal
             try
@@ -1559,28 +1559,28 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
                 Log.Record(LineViewLogLevel.Debug, LineViewLogCategory.ApplicationMain, string.Format("Successfully sent camera calibration!(): {0}", SystemCalibrationRequest.CalibrationData));
 
                 //Get success
-                successLocalSave = true;
+                hubSaveSuccess = true;
 
                 //Change here what files to save to en the hub
                 if (EditHubPreCal)
                 {
                     // Overwrite new precal to hub
-                    successLocalSave = ModifyHubPreCalData(SystemCalibrationRequest.CalibrationData, LLCUploadBackupDir, LLCFileNameBase);
+                    hubSaveSuccess = ModifyHubPreCalData(SystemCalibrationRequest.CalibrationData, LLCUploadBackupDir, LLCFileNameBase);
                 }
                 if (EditHubManufacturingInfo)
                 {
                     // Overwrite manufacturing info in hub; a failed pre-cal write above stays a failure
-                    successLocalSave &= ModifyHubManufacturingInfoData(LLCUploadBackupDir, LLCFileNameBase);
+                    hubSaveSuccess &= ModifyHubManufacturingInfoData(LLCUploadBackupDir, LLCFileNameBase);
                 }
             }
             catch (Exception hubException)
             {
                 Log.Record(LineViewLogLevel.Error, LineViewLogCategory.ApplicationMain, "Low Level Calibration - Failed saving to Hub: " + hubException.Message);
 
-                successLocalSave = false;
+                hubSaveSuccess = false;
             }
 
-            return successLocalSave;
+            return hubSaveSuccess;
         }
 
         /// <summary>
@@ -1607,20 +1607,20 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
                 //Even when we do not edit the info ourself, it is still important to have a local backup
                 if (!EditHubPreCal)
                 {
-                    var output = _grpcService.HubInterface.RetrievePreCalibrationData(new RetrievePreCalibrationDataRequest()).PreCalibrationData;
-                    if (output != null)
+                    var existingPreCalibrationData = _grpcService.HubInterface.RetrievePreCalibrationData(new RetrievePreCalibrationDataRequest()).PreCalibrationData;
+                    if (existingPreCalibrationData != null)
                     {
-                        _grpcService.HubInterface.BackupPreCalibrationToPc(output);
+                        _grpcService.HubInterface.BackupPreCalibrationToPc(existingPreCalibrationData);
                     }
                 }
 
                 //Write existing manufacturing info to disk,
                 if (!EditHubManufacturingInfo)
                 {
-                    var output2 = _grpcService.HubInterface.GetManufacturingInfo(new GetManufacturingInfoRequest()).ManufacturingInfo;
-                    if (output2 != null)
+                    var existingManufacturingInfo = _grpcService.HubInterface.GetManufacturingInfo(new GetManufacturingInfoRequest()).ManufacturingInfo;
+                    if (existingManufacturingInfo != null)
                     {
-                        _grpcService.HubInterface.BackupManufacturingInfoToPc(output2);
+                        _grpcService.HubInterface.BackupManufacturingInfoToPc(existingManufacturingInfo);
                     }
                 }
 
@@ -1706,12 +1706,11 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
         /// </summary>
         private CalCurvePoint MakeCalCurvePointFromCalPoint(double Angle, uint Pixel)
         {
-            CalCurvePoint massageCalDataToSave = new CalCurvePoint()
+            return new CalCurvePoint()
             {
                 FAngle = Angle,
                 FPixel = Pixel
             };
-            return massageCalDataToSave;
         }
 
 
@@ -2094,11 +2093,11 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
             _grpcService.HubInterface.SetManufacturingInfo(setManufacturingInfoRequest);
 
             //Now that we saved the manufcturing info, we just retrieve them back to make sure we stored them in the hub
-            ManufacturingInfo preCalDatafromHub = _grpcService.HubInterface.GetManufacturingInfo(new GetManufacturingInfoRequest()).ManufacturingInfo;
-            if (!preCalDatafromHub.Equals(setManufacturingInfoRequest.ManufacturingInfo))
+            ManufacturingInfo manufacturingInfoFromHub = _grpcService.HubInterface.GetManufacturingInfo(new GetManufacturingInfoRequest()).ManufacturingInfo;
+            if (!manufacturingInfoFromHub.Equals(setManufacturingInfoRequest.ManufacturingInfo))
             {
                 //If they do not get back the same cal data we request to save, throw an exception that will guide to the failure message in the gui
-                throw new Exception("Failed to save Manufacturing data: Attempted to save " + setManufacturingInfoRequest.ManufacturingInfo.ToString() + ", but retrieved Pre Cal hub data: " + preCalDatafromHub.ToString());
+                throw new Exception("Failed to save Manufacturing data: Attempted to save " + setManufacturingInfoRequest.ManufacturingInfo.ToString() + ", but retrieved Pre Cal hub data: " + manufacturingInfoFromHub.ToString());
             }
 
             return setManufacturingInfoRequest;

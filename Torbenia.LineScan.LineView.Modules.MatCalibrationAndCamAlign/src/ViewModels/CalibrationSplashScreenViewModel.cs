@@ -73,8 +73,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             // either way.
             if (_grpcService.Connected)
             {
-                // AlgParamCal is set before the stepper opens so the hub is in calibration mode
-                // when steps begin.
+                // TrackingMode.LineOfData is set before the stepper opens so the hub is in
+                // calibration mode when steps begin.
                 SetTrackingModeRequest request = new SetTrackingModeRequest();
                 request.TrackingMode = TrackingMode.LineOfData;
                 _grpcService.SetTrackingMode(request);

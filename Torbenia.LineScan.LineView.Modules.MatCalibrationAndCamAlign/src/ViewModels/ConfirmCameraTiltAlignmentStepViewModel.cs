@@ -357,14 +357,14 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             // before GetTiltData and UpdateIfSinglePeakInScanRange read it below.
             Application.Current.Dispatcher.Invoke(() =>
             {
-                ((DataPointSeries)cameraLineSeries).Points.Clear();
+                cameraLineSeries.Points.Clear();
 
                 if (lineByte.Length != 0)
                 {
                     int pixel = 0;
                     foreach (byte data in lineByte)
                     {
-                        ((DataPointSeries)cameraLineSeries).Points.Add(new DataPoint((double)pixel, (double)data));
+                        cameraLineSeries.Points.Add(new DataPoint((double)pixel, (double)data));
                         lineData[pixel] = data;
                         pixel++;
 
@@ -415,7 +415,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             {
                 G3LSAln.Cam1.Tilt.Peaks.Clear();
                 G3LSAln.Cam1.Tilt.Peaks = G3LSAlignment.FindPeaks(G3LSAln.Cam1.Tilt.ScanRange, G3LSAln.Cam1.LineData);
-                ((DataPointSeries)Cam1Peaks).Points.Clear();
+                Cam1Peaks.Points.Clear();
                 if (G3LSAln.Cam1.Tilt.Peaks.Count > 0)
                 {
                     // This walks the scan range pixel by pixel and matches peaks in list order. It
@@ -429,7 +429,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                         // detected peaks, which marks them on the plot.
                         if (i == G3LSAln.Cam1.Tilt.Peaks[PixelCounter].Pixel)
                         {
-                            ((DataPointSeries)Cam1Peaks).Points.Add(new DataPoint(i, ((DataPointSeries)Cam1Line).Points[i].Y));
+                            Cam1Peaks.Points.Add(new DataPoint(i, Cam1Line.Points[i].Y));
                             G3LSAln.Cam1.Tilt.Peaks[PixelCounter].Pixel = i;
                             PixelCounter++;
                             if (PixelCounter == G3LSAln.Cam1.Tilt.Peaks.Count)
@@ -439,7 +439,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                         }
                         else
                         {
-                            ((DataPointSeries)Cam1Peaks).Points.Add(new DataPoint(i, 1000.0));
+                            Cam1Peaks.Points.Add(new DataPoint(i, 1000.0));
                         }
                     }
                 }
@@ -455,14 +455,14 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             {
                 G3LSAln.Cam2.Tilt.Peaks.Clear();
                 G3LSAln.Cam2.Tilt.Peaks = G3LSAlignment.FindPeaks(G3LSAln.Cam2.Tilt.ScanRange, G3LSAln.Cam2.LineData);
-                ((DataPointSeries)Cam2Peaks).Points.Clear();
+                Cam2Peaks.Points.Clear();
                 if (G3LSAln.Cam2.Tilt.Peaks.Count > 0)
                 {
                     for (int i = G3LSAln.Cam2.Tilt.ScanRange.Start; i <= G3LSAln.Cam2.Tilt.ScanRange.End; i++)
                     {
                         if (i == G3LSAln.Cam2.Tilt.Peaks[PixelCounter].Pixel)
                         {
-                            ((DataPointSeries)Cam2Peaks).Points.Add(new DataPoint(i, ((DataPointSeries)Cam2Line).Points[i].Y));
+                            Cam2Peaks.Points.Add(new DataPoint(i, Cam2Line.Points[i].Y));
                             G3LSAln.Cam2.Tilt.Peaks[PixelCounter].Pixel = i;
                             PixelCounter++;
                             if (PixelCounter == G3LSAln.Cam2.Tilt.Peaks.Count)
@@ -472,7 +472,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                         }
                         else
                         {
-                            ((DataPointSeries)Cam2Peaks).Points.Add(new DataPoint(i, 1000.0));
+                            Cam2Peaks.Points.Add(new DataPoint(i, 1000.0));
                         }
                     }
                 }
@@ -488,14 +488,14 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             {
                 G3LSAln.Cam3.Tilt.Peaks.Clear();
                 G3LSAln.Cam3.Tilt.Peaks = G3LSAlignment.FindPeaks(G3LSAln.Cam3.Tilt.ScanRange, G3LSAln.Cam3.LineData);
-                ((DataPointSeries)Cam3Peaks).Points.Clear();
+                Cam3Peaks.Points.Clear();
                 if (G3LSAln.Cam3.Tilt.Peaks.Count > 0)
                 {
                     for (int i = G3LSAln.Cam3.Tilt.ScanRange.Start; i <= G3LSAln.Cam3.Tilt.ScanRange.End; i++)
                     {
                         if (i == G3LSAln.Cam3.Tilt.Peaks[PixelCounter].Pixel)
                         {
-                            ((DataPointSeries)Cam3Peaks).Points.Add(new DataPoint(i, ((DataPointSeries)Cam3Line).Points[i].Y));
+                            Cam3Peaks.Points.Add(new DataPoint(i, Cam3Line.Points[i].Y));
                             G3LSAln.Cam3.Tilt.Peaks[PixelCounter].Pixel = i;
                             PixelCounter++;
                             if (PixelCounter == G3LSAln.Cam3.Tilt.Peaks.Count)
@@ -505,7 +505,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                         }
                         else
                         {
-                            ((DataPointSeries)Cam3Peaks).Points.Add(new DataPoint(i, 1000.0));
+                            Cam3Peaks.Points.Add(new DataPoint(i, 1000.0));
                         }
                     }
                 }
@@ -521,14 +521,14 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             {
                 G3LSAln.Cam4.Tilt.Peaks.Clear();
                 G3LSAln.Cam4.Tilt.Peaks = G3LSAlignment.FindPeaks(G3LSAln.Cam4.Tilt.ScanRange, G3LSAln.Cam4.LineData);
-                ((DataPointSeries)Cam4Peaks).Points.Clear();
+                Cam4Peaks.Points.Clear();
                 if (G3LSAln.Cam4.Tilt.Peaks.Count > 0)
                 {
                     for (int i = G3LSAln.Cam4.Tilt.ScanRange.Start; i <= G3LSAln.Cam4.Tilt.ScanRange.End; i++)
                     {
                         if (i == G3LSAln.Cam4.Tilt.Peaks[PixelCounter].Pixel)
                         {
-                            ((DataPointSeries)Cam4Peaks).Points.Add(new DataPoint(i, ((DataPointSeries)Cam4Line).Points[i].Y));
+                            Cam4Peaks.Points.Add(new DataPoint(i, Cam4Line.Points[i].Y));
                             G3LSAln.Cam4.Tilt.Peaks[PixelCounter].Pixel = i;
                             PixelCounter++;
                             if (PixelCounter == G3LSAln.Cam4.Tilt.Peaks.Count)
@@ -538,7 +538,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                         }
                         else
                         {
-                            ((DataPointSeries)Cam4Peaks).Points.Add(new DataPoint(i, 1000.0));
+                            Cam4Peaks.Points.Add(new DataPoint(i, 1000.0));
                         }
                     }
                 }
@@ -576,8 +576,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     // VLO and HLO are stored in hundredths. For example, VLO 250 becomes an offset
                     // of 2.5 and HLO -125 becomes a motor angle of -1.25. Missing settings fall
                     // back to 0.
-                    double vloOffset = vlo / 100.0;
-                    double angleXmotor = hlo / 100.0;
+                    double vloInches = vlo / 100.0;
+                    double hloInches = hlo / 100.0;
                     CameraCalData camCalData = new CameraCalData();
                     switch (camSelection)
                     {
@@ -590,8 +590,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     // The predicted pixel depends on booth geometry from the shared state as well
                     // as on this camera's calibration data. A change to either needs this method
                     // rerun to move the target.
-                    int centerPixel = G3LSCalibration.FloorMarkerPeakPredictedPixel(_state.BoothWidth, _state.BoothHeight, _state.GimbalRecessDepth, angleXmotor, vloOffset, 0.0, camCalData);
-                    TargetCenterPixelX = centerPixel;
+                    TargetCenterPixelX = G3LSCalibration.FloorMarkerPeakPredictedPixel(_state.BoothWidth, _state.BoothHeight, _state.GimbalRecessDepth, hloInches, vloInches, 0.0, camCalData);
                 }
             }
             catch (Exception)
@@ -681,14 +680,14 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 throw new Exception(string.Format("Camera 1 found {0} peaks. Expected 1 peak", allPeaks.Count));
             }
 
-            G3LSAlignment.FinalCameraAlignEventMessage finalCamSelection = new G3LSAlignment.FinalCameraAlignEventMessage();
-            finalCamSelection.CamSelection = cameraSelection;
-            finalCamSelection.MiddlePixel = peakPixel;
+            G3LSAlignment.FinalCameraAlignEventMessage finalAlignMessage = new G3LSAlignment.FinalCameraAlignEventMessage();
+            finalAlignMessage.CamSelection = cameraSelection;
+            finalAlignMessage.MiddlePixel = peakPixel;
             // The message carries the same LineData array instance held in G3LSAln, not a
             // snapshot.
-            finalCamSelection.LineData = lineData;
+            finalAlignMessage.LineData = lineData;
 
-            _eventAggregator.GetEvent<FinalAlignmentMiddlePixelEvent>().Publish(finalCamSelection);
+            _eventAggregator.GetEvent<FinalAlignmentMiddlePixelEvent>().Publish(finalAlignMessage);
         }
 
         /// <summary>
@@ -698,11 +697,11 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
         {
             int j = 0;
             double dAngle;
-            int cpcnt = calPoints.Count;
+            int pointCount = calPoints.Count;
             j = 0;
             // j ends at the first point whose pixel lies beyond dPixel, or at the count if there
             // is none.
-            while (j < cpcnt)
+            while (j < pointCount)
             {
                 if (calPoints[j].FPixel > dPixel) break;
                 j++;
@@ -712,9 +711,9 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             {
                 dAngle = calPoints[0].FAngle + (dPixel - calPoints[0].FPixel) * (calPoints[1].FAngle - calPoints[0].FAngle) / (calPoints[1].FPixel - calPoints[0].FPixel);
             }
-            else if (j == cpcnt)
+            else if (j == pointCount)
             {
-                dAngle = calPoints[cpcnt - 2].FAngle + (dPixel - calPoints[cpcnt - 2].FPixel) * (calPoints[cpcnt - 1].FAngle - calPoints[cpcnt - 2].FAngle) / (calPoints[cpcnt - 1].FPixel - calPoints[cpcnt - 2].FPixel);
+                dAngle = calPoints[pointCount - 2].FAngle + (dPixel - calPoints[pointCount - 2].FPixel) * (calPoints[pointCount - 1].FAngle - calPoints[pointCount - 2].FAngle) / (calPoints[pointCount - 1].FPixel - calPoints[pointCount - 2].FPixel);
             }
             else
             {
@@ -746,24 +745,22 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             x_axis_bottom.IntervalLength = 100.0;
             x_axis_bottom.IsPanEnabled = false;
             x_axis_bottom.IsZoomEnabled = false;
-            LinearAxis x_axis_bottom_copy = x_axis_bottom;
-            _plotModel.Axes.Add(x_axis_bottom_copy);
+            _plotModel.Axes.Add(x_axis_bottom);
 
             //Y Axis
-            LinearAxis x_axis_left = new LinearAxis();
-            x_axis_left.Position = AxisPosition.Left;
+            LinearAxis y_axis_left = new LinearAxis();
+            y_axis_left.Position = AxisPosition.Left;
             // The signal axis runs from -10 to 300, so peak-series points at 1000 are drawn off
             // the top.
-            x_axis_left.Maximum = 300.0;
-            x_axis_left.Minimum = -10.0;
-            x_axis_left.MajorGridlineStyle = LineStyle.Solid;
-            x_axis_left.MinorGridlineStyle = LineStyle.Dot;
-            x_axis_left.Title = "Signal";
-            x_axis_left.IntervalLength = 50.0;
-            x_axis_left.IsPanEnabled = false;
-            x_axis_left.IsZoomEnabled = false;
-            LinearAxis x_axis_left_copy = x_axis_left;
-            _plotModel.Axes.Add(x_axis_left_copy);
+            y_axis_left.Maximum = 300.0;
+            y_axis_left.Minimum = -10.0;
+            y_axis_left.MajorGridlineStyle = LineStyle.Solid;
+            y_axis_left.MinorGridlineStyle = LineStyle.Dot;
+            y_axis_left.Title = "Signal";
+            y_axis_left.IntervalLength = 50.0;
+            y_axis_left.IsPanEnabled = false;
+            y_axis_left.IsZoomEnabled = false;
+            _plotModel.Axes.Add(y_axis_left);
 
             //Annotation
             RectangleAnnotation rectangleAnnotation = new RectangleAnnotation();

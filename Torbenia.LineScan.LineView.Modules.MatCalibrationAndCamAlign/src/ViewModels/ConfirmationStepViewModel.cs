@@ -205,10 +205,10 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             try
             {
 
-                CalibrationData _proposedCalibrationData = _requestProposedCalibrationData?.Invoke();
+                CalibrationData proposedCalibrationData = _requestProposedCalibrationData?.Invoke();
                 // Converting the date is done only to throw early: a missing calibration or date
                 // ends up in the outer catch and shows the failure message.
-                _ = _proposedCalibrationData.CalibrationDate.ToDateTime();
+                _ = proposedCalibrationData.CalibrationDate.ToDateTime();
                 // Image Input wrote this calibration to the hub and read it back before this step.
                 HubSaveSuccess = true;
 
@@ -249,9 +249,9 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 string originalManufacturingInfoFileName_Json = Path.Combine(newBackupPath, $"{timeStampPath}-OriginalManufacturingInfoBeforeCamReplacements.json");
                 string updatedManufacturingInfoFileName_Json = Path.Combine(newBackupPath, $"{timeStampPath}-UpdatedManufacturingInfo.json");
 
-                SetSystemCalibrationRequest systemCalFile = new SetSystemCalibrationRequest() { CalibrationData = _proposedCalibrationData };
-                PreCalibrationData pcd = (_grpcService.HubInterface.RetrievePreCalibrationData(new RetrievePreCalibrationDataRequest()).PreCalibrationData);
-                SavePreCalibrationDataRequest preCalFile = new SavePreCalibrationDataRequest() { PreCalibrationData = pcd };
+                SetSystemCalibrationRequest systemCalFile = new SetSystemCalibrationRequest() { CalibrationData = proposedCalibrationData };
+                PreCalibrationData hubPreCalibrationData = (_grpcService.HubInterface.RetrievePreCalibrationData(new RetrievePreCalibrationDataRequest()).PreCalibrationData);
+                SavePreCalibrationDataRequest preCalFile = new SavePreCalibrationDataRequest() { PreCalibrationData = hubPreCalibrationData };
                 SavePreCalibrationDataRequest originalPreCalFileJsonOut = new SavePreCalibrationDataRequest();
                 SetManufacturingInfoRequest originalManInfoJsonOut = new SetManufacturingInfoRequest();
                 SetManufacturingInfoRequest updatedManInfoJsonOut = new SetManufacturingInfoRequest();

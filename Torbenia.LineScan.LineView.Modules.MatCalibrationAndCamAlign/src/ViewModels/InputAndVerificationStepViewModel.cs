@@ -345,7 +345,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
         /// </summary>
         private Boolean ValidateDecimal(string key, string value, out double outputValue)
         {
-            Boolean isValidInteger = false;
+            Boolean isValid = false;
             outputValue = 0;
             // This throws NullReferenceException if value is null. The bound properties start as
             // "" and CleanStep resets them to "".
@@ -367,9 +367,9 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             {
                 _validationErrors.Remove(key);
                 RaiseErrorsChanged(key);
-                isValidInteger = true;
+                isValid = true;
             }
-            return isValidInteger;
+            return isValid;
         }
 
         private readonly Dictionary<string, ICollection<string>> _validationErrors = new Dictionary<string, ICollection<string>>();
@@ -1140,13 +1140,13 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 calibration.Plane1Settings.P1Width = (int)(_state.BoothWidth * 100);
                 calibration.Plane1Settings.P1Height = (int)(_state.BoothHeight * 100);
 
-                int recessCm = (int)(_state.GimbalRecessDepth * 100);
+                int recessHundredths = (int)(_state.GimbalRecessDepth * 100);
                 // The origin is half the booth width minus HLO plus the recess, all in hundredths
                 // of the booth's unit. Example: a width of 3.00 (300), HLO 50 and a recess of 0.20
                 // (20) give 300/2 - 50 + 20 = 120. HLO is used raw here, unlike the divided offset
                 // above.
-                calibration.Plane1Settings.XOrigin = calibration.Plane1Settings.P1Width / 2 - HLO + recessCm;
-                calibration.Plane1Settings.P1GimbalWallRecess = recessCm;
+                calibration.Plane1Settings.XOrigin = calibration.Plane1Settings.P1Width / 2 - HLO + recessHundredths;
+                calibration.Plane1Settings.P1GimbalWallRecess = recessHundredths;
 
                 // Double.Parse throws on a bad entry. The catch below then shows the message and
                 // the save fails, so valid dimensions must be entered before Continue.

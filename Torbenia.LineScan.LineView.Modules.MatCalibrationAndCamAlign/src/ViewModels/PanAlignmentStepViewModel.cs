@@ -747,8 +747,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 return;
             }
             // Convert from G3Ls units to centimeters
-            var zoomCenter = _preCalibrationData.CalibrationData.CameraSettings.HLO / 100.0;
-            var panCenter = _preCalibrationData.CalibrationData.CameraSettings.VLO / 100.0;
+            var hloInches = _preCalibrationData.CalibrationData.CameraSettings.HLO / 100.0;
+            var vloInches = _preCalibrationData.CalibrationData.CameraSettings.VLO / 100.0;
             // The first marker sits 8.25 cm in from the booth edge. For example, a booth width of
             // 200 cm gives -100 + 8.25 = -91.75 cm.
             var floorMarkerDistanceFromCenter = -_state.BoothWidth / 2 + 8.25; // In centimeters
@@ -759,8 +759,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             // Until NewInitialCalibrationDataReadyForSteps arrives for this camera, these are the
             // empty points created in the constructor.
             camCalPoints = this._initialCamCalPoints;
-            var predictedPeakPixel = FloorMarkerPeakPredictedPixel(_state.BoothWidth, _state.BoothHeight, _state.GimbalRecessDepth, zoomCenter, panCenter, floorMarkerDistanceFromCenter, camCalPoints);
-            var predictedPeakPixel2 = FloorMarkerPeakPredictedPixel(_state.BoothWidth, _state.BoothHeight, _state.GimbalRecessDepth, zoomCenter, panCenter, floorMarkerDistanceFromCenter2, camCalPoints);
+            var predictedPeakPixel = FloorMarkerPeakPredictedPixel(_state.BoothWidth, _state.BoothHeight, _state.GimbalRecessDepth, hloInches, vloInches, floorMarkerDistanceFromCenter, camCalPoints);
+            var predictedPeakPixel2 = FloorMarkerPeakPredictedPixel(_state.BoothWidth, _state.BoothHeight, _state.GimbalRecessDepth, hloInches, vloInches, floorMarkerDistanceFromCenter2, camCalPoints);
 
             // The scan window runs from 85 pixels before the first predicted marker peak to 60
             // pixels after the second. For example, predicted pixels 900 and 1100 give 815..1160.

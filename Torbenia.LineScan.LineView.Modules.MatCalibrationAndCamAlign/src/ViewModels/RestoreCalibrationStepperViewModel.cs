@@ -632,11 +632,9 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             BackupCalibrationInfo.CalibrationStatuses status,
             ManufacturingInfo manufacturingInfo = null)
         {
-            BackupCalibrationInfo calibrationInfo = new BackupCalibrationInfo(path,
+            return new BackupCalibrationInfo(path,
                 source, calibrationData, preCalibrationData,
                 isActiveBackup, status, manufacturingInfo);
-
-            return calibrationInfo;
         }
 
 

@@ -698,31 +698,31 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
         /// </summary>
         private void UpdateSignalLevel(CameraSelection cameraSelection)
         {
-            var peakRange = new G3LSProfileCompare.ScanRange(StartScanXPixel, StopScanXPixel);
-            var lineData = new List<G3LSAlignment.Peak>();
+            var scanRange = new G3LSProfileCompare.ScanRange(StartScanXPixel, StopScanXPixel);
+            var peaks = new List<G3LSAlignment.Peak>();
             var lineseries = new LineSeries();
 
             // Get the signal level from the cameras peaks if possible, otherwise just the point
             if (cameraSelection == CameraSelection.Camera1)
             {
                 lineseries = Cam1Line;
-                lineData = G3LSAln.Cam1.Rotation.Peaks;
+                peaks = G3LSAln.Cam1.Rotation.Peaks;
 
             }
             else if (cameraSelection == CameraSelection.Camera2)
             {
                 lineseries = Cam2Line;
-                lineData = G3LSAln.Cam2.Rotation.Peaks;
+                peaks = G3LSAln.Cam2.Rotation.Peaks;
             }   
             else if (cameraSelection == CameraSelection.Camera3)
             {
                 lineseries = Cam3Line;
-                lineData = G3LSAln.Cam3.Rotation.Peaks;
+                peaks = G3LSAln.Cam3.Rotation.Peaks;
             }
             else if (cameraSelection == CameraSelection.Camera4)
             {
                 lineseries = Cam4Line;
-                lineData = G3LSAln.Cam4.Rotation.Peaks;
+                peaks = G3LSAln.Cam4.Rotation.Peaks;
             }
             else
             {
@@ -730,13 +730,13 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             }
 
             // Average the Peak Levels to present to user
-            if (lineData.Count > 0)
+            if (peaks.Count > 0)
             {
-                CurrentAverageSignalLevel = G3LSProfileCompare.AverageSignalFromPeaks(lineData);
+                CurrentAverageSignalLevel = G3LSProfileCompare.AverageSignalFromPeaks(peaks);
             }
             else
             {
-                CurrentAverageSignalLevel = G3LSProfileCompare.AverageSignalLevel(peakRange, lineseries);
+                CurrentAverageSignalLevel = G3LSProfileCompare.AverageSignalLevel(scanRange, lineseries);
             }
             
             // Update the max level
@@ -987,14 +987,14 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             });
 
             // Setup the PlotController (replaces default controller that has some annoying functions for users)
-            var _plotController = new PlotController();
+            var plotController = new PlotController();
 
             // Alt-drag zooms to a rectangle, Shift-drag pans, and a double left click resets the
             // view.
-            _plotController.BindMouseDown(OxyMouseButton.Left, OxyModifierKeys.Alt, PlotCommands.ZoomRectangle);
-            _plotController.BindMouseDown(OxyMouseButton.Left, OxyModifierKeys.Shift, PlotCommands.PanAt);
-            _plotController.BindMouseDown(OxyMouseButton.Left, OxyModifierKeys.None, 2, PlotCommands.ResetAt);
-            this._plotController = _plotController;
+            plotController.BindMouseDown(OxyMouseButton.Left, OxyModifierKeys.Alt, PlotCommands.ZoomRectangle);
+            plotController.BindMouseDown(OxyMouseButton.Left, OxyModifierKeys.Shift, PlotCommands.PanAt);
+            plotController.BindMouseDown(OxyMouseButton.Left, OxyModifierKeys.None, 2, PlotCommands.ResetAt);
+            this._plotController = plotController;
 
             switch (cameraSelection)
             {

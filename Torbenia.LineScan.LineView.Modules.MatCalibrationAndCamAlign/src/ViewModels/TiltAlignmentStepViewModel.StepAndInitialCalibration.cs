@@ -124,10 +124,10 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             // Pixels are kept and angles shifted by a constant, so the curve's slope is unchanged.
             foreach (CalCurvePoint pt in cameraCurvePoints)
             {
-                double pixel = pt.FAngle + xCorrectAngle;
+                double correctedAngle = pt.FAngle + xCorrectAngle;
                 CalCurvePoint pxPoint = new CalCurvePoint();
                 pxPoint.FPixel = pt.FPixel;
-                pxPoint.FAngle = pixel;
+                pxPoint.FAngle = correctedAngle;
                 newPoints.Add(pxPoint);
             }
 
