@@ -107,7 +107,7 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
 
         public bool HubConnectedAndSimSettingsParsed => HubConnected;
 
-        public IG3lsHubGrpcClients GrpcClientService => _grpcService as IG3lsHubGrpcClients;
+        public IG3lsHubGrpcClients GrpcClientService => _grpcService;
 
 
         #region Calibration Comparator Fields
@@ -229,8 +229,8 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
                 {
                     return false;
                 }
-                Regex Input3 = new Regex(@"(^[a-zA-Z]{1} \d{12}$|^[0-9]{10}$|^\d{12}$)");
-                return Input3.IsMatch(_resetHubSerialNumber);
+                Regex serialNumberPattern = new Regex(@"(^[a-zA-Z]{1} \d{12}$|^[0-9]{10}$|^\d{12}$)");
+                return serialNumberPattern.IsMatch(_resetHubSerialNumber);
             }
         }
         public bool LocalSaveFail => !_localSaveSuccess;
@@ -1501,8 +1501,7 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
                 Log.Record(LineViewLogLevel.Error, LineViewLogCategory.AWS, "Calibration Editor - Failed to upload System Calibration to AWS: " + exc.Message);
             }
             #endregion Save to AWS
-            var res = new SaveResult(hubSaveResult, pcSaveResult, awsSaveResult);
-            return res;
+            return new SaveResult(hubSaveResult, pcSaveResult, awsSaveResult);
         }
         /// <summary>
         /// Lets the user pick a .bin system calibration file and shows its contents. The extension
@@ -1510,7 +1509,7 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
         /// </summary>
         private void LoadSystemCalibrationFromFile()
         {
-            var rootDir = "";
+            var calibrationFilePath = "";
             Microsoft.Win32.OpenFileDialog openFileDialog1 = new Microsoft.Win32.OpenFileDialog
             {
                 Title = "Open G3LS System Calibration File",
@@ -1524,26 +1523,26 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
             }
             if ((bool)openFileDialog1.ShowDialog())
             {
-                rootDir = openFileDialog1.FileName;
+                calibrationFilePath = openFileDialog1.FileName;
             }
             else
             {
                 return;
             }
-            var fileExtension = System.IO.Path.GetExtension(rootDir);
+            var fileExtension = System.IO.Path.GetExtension(calibrationFilePath);
 
             try
             {
                 if (fileExtension == ".Bin" || fileExtension == ".bin")
                 {
-                    ParseBinarySystemCalibrationFile(rootDir);
+                    ParseBinarySystemCalibrationFile(calibrationFilePath);
                     // Set after parsing so that the populate step does not leave the tab showing
                     // "EDITED".
                     SystemCalDataState = CalibrationDataState.FromFile;
                 }
                 else
                 {
-                    MessageBox.Show("Error parsing" + Path.GetFileName(rootDir) + " as a System calibration file\n\nMust supply a BIN file", "Incorrect System Calibration Format", MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBox.Show("Error parsing" + Path.GetFileName(calibrationFilePath) + " as a System calibration file\n\nMust supply a BIN file", "Incorrect System Calibration Format", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
                 // Because this is inside the try, an exception from a busy worker is reported by
                 // the parsing-error message box.
@@ -1551,7 +1550,7 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
             }
             catch (Exception e)
             {
-                MessageBox.Show("Error parsing " + Path.GetFileName(rootDir) + " as a System calibration file\n\n" + e.Message, "Incorrect System Calibration Format", MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBox.Show("Error parsing " + Path.GetFileName(calibrationFilePath) + " as a System calibration file\n\n" + e.Message, "Incorrect System Calibration Format", MessageBoxButton.OK, MessageBoxImage.Information);
             }
         }
         /// <summary>
@@ -1600,13 +1599,13 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
             try
             {
 
-                var hubMfgInfo = new SetManufacturingInfoRequest();
-                var tempMfgInfo = new ManufacturingInfo();
+                var setManufacturingInfoRequest = new SetManufacturingInfoRequest();
+                var manufacturingInfo = new ManufacturingInfo();
                 // Setting the serial number happens before the data is wiped, so the
                 // manufacturing-info file that the find command keeps already holds the new value.
-                tempMfgInfo.SystemSerialNumber = ResetHubSerialNumber.ToString();
-                hubMfgInfo.ManufacturingInfo = tempMfgInfo;
-                _grpcService.HubInterface.SetManufacturingInfo(hubMfgInfo);
+                manufacturingInfo.SystemSerialNumber = ResetHubSerialNumber.ToString();
+                setManufacturingInfoRequest.ManufacturingInfo = manufacturingInfo;
+                _grpcService.HubInterface.SetManufacturingInfo(setManufacturingInfoRequest);
 
                 using (var ssh = new SshClient(connInfo))
                 {
@@ -2129,8 +2128,7 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
                 Log.Record(LineViewLogLevel.Error, LineViewLogCategory.AWS, "Calibration Editor - Failed to upload Pre Calibration to AWS: " + exc.Message);
             }
             #endregion Save to AWS
-            var res = new SaveResult(hubSaveResult, pcSaveResult, awsSaveResult);
-            return res;
+            return new SaveResult(hubSaveResult, pcSaveResult, awsSaveResult);
         }
         /// <summary>
         /// Lets the user pick a .bin pre-calibration file and shows its contents. The extension
@@ -2138,7 +2136,7 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
         /// </summary>
         private void LoadPreCalibrationFromFile()
         {
-            var rootDir="";
+            var preCalibrationFilePath="";
             Microsoft.Win32.OpenFileDialog openFileDialog1 = new Microsoft.Win32.OpenFileDialog
             {
                 Title = "Open G3LS Pre Calibration File",
@@ -2152,29 +2150,29 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
             }
             if ((bool)openFileDialog1.ShowDialog())
             {
-                rootDir = openFileDialog1.FileName;
+                preCalibrationFilePath = openFileDialog1.FileName;
             }
             else
             {
                 return;
             }
-            var fileExtension = Path.GetExtension(rootDir);
+            var fileExtension = Path.GetExtension(preCalibrationFilePath);
             try
             {
                 if (fileExtension == ".Bin" || fileExtension == ".bin")
                 {
-                    ParseBinaryPreCalibrationFile(rootDir);
+                    ParseBinaryPreCalibrationFile(preCalibrationFilePath);
                     PreCalDataState = CalibrationDataState.FromFile;
                 }
                 else
                 {
-                    MessageBox.Show("Error parsing" + Path.GetFileName(rootDir) + " as a Pre Calibration file\n\nMust supply a bin file", "Incorrect Pre Calibration Format", MessageBoxButton.OK, MessageBoxImage.Information);
+                    MessageBox.Show("Error parsing" + Path.GetFileName(preCalibrationFilePath) + " as a Pre Calibration file\n\nMust supply a bin file", "Incorrect Pre Calibration Format", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
                 workerUploadFeedback.RunWorkerAsync();
             }
             catch (Exception e)
             {
-                MessageBox.Show("Error parsing " + Path.GetFileName(rootDir) + " as a Pre calibration file\n\n" + e.Message, "File Not Pre Calibration File", MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBox.Show("Error parsing " + Path.GetFileName(preCalibrationFilePath) + " as a Pre calibration file\n\n" + e.Message, "File Not Pre Calibration File", MessageBoxButton.OK, MessageBoxImage.Information);
             }
         }
         #region Make camera replacements
@@ -2501,7 +2499,7 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
                 var pcCalDataText = "";
                 var hubCalDataText = "";
                 string COMPARATOR_SEPERATOR_LINE = " <-------------------------------";
-                var javaScriptSerializer = new JsonFormatter(new JsonFormatter.Settings(true));
+                var protobufJsonFormatter = new JsonFormatter(new JsonFormatter.Settings(true));
 
 
                 // Excluding the timestamps, have the system AND pre cals been successfully gotten from the pc and hub
@@ -2525,8 +2523,8 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
                         var tempDate = PcComparatorSystemCalibrationData.CalibrationDate.ToDateTime();
                         tempDate = tempDate.ToLocalTime();
                         ComparatorPcCalDateString = tempDate.ToString("MMM d yyyy h:mm:ss tt ") + TimeZone.CurrentTimeZone.StandardName;
-                        var sysCalJson = JsonConvert.SerializeObject(JsonConvert.DeserializeObject(javaScriptSerializer.Format(PcComparatorSystemCalibrationData)), Newtonsoft.Json.Formatting.Indented);
-                        var preCalJson = JsonConvert.SerializeObject(JsonConvert.DeserializeObject(javaScriptSerializer.Format(PcComparatorPreCalibrationData)), Newtonsoft.Json.Formatting.Indented);
+                        var sysCalJson = JsonConvert.SerializeObject(JsonConvert.DeserializeObject(protobufJsonFormatter.Format(PcComparatorSystemCalibrationData)), Newtonsoft.Json.Formatting.Indented);
+                        var preCalJson = JsonConvert.SerializeObject(JsonConvert.DeserializeObject(protobufJsonFormatter.Format(PcComparatorPreCalibrationData)), Newtonsoft.Json.Formatting.Indented);
                         pcCalDataText = "System Calibration:\r\n" + sysCalJson + "\n\nPre Calibration Data:\r\n" + preCalJson;
                         pcCalFoundAndValid = true;
                     }
@@ -2549,8 +2547,8 @@ namespace Torbenia.LineScan.LineView.Modules.CalibrationEditor
                         var tempDate = HubComparatorSystemCalibrationData.CalibrationDate.ToDateTime();
                         tempDate = tempDate.ToLocalTime();
                         ComparatorHubCalDateString = tempDate.ToString("MMM d yyyy h:mm:ss tt ") + TimeZone.CurrentTimeZone.StandardName;
-                        var sysCalJson = JsonConvert.SerializeObject(JsonConvert.DeserializeObject(javaScriptSerializer.Format(HubComparatorSystemCalibrationData)), Newtonsoft.Json.Formatting.Indented);
-                        var preCalJson = JsonConvert.SerializeObject(JsonConvert.DeserializeObject(javaScriptSerializer.Format(HubComparatorPreCalibrationData)), Newtonsoft.Json.Formatting.Indented);
+                        var sysCalJson = JsonConvert.SerializeObject(JsonConvert.DeserializeObject(protobufJsonFormatter.Format(HubComparatorSystemCalibrationData)), Newtonsoft.Json.Formatting.Indented);
+                        var preCalJson = JsonConvert.SerializeObject(JsonConvert.DeserializeObject(protobufJsonFormatter.Format(HubComparatorPreCalibrationData)), Newtonsoft.Json.Formatting.Indented);
                         hubCalDataText = "System Calibration:\r\n" + sysCalJson + "\n\nPre Calibration Data:\r\n" + preCalJson;
                         hubCalFoundAndValid = true;
                     }

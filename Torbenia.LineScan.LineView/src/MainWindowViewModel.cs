@@ -46,8 +46,8 @@ namespace Torbenia.LineScan.LineView
         private Visibility _serialControlsVisibility;
 
         // application window width/height
-        private int _mainWindowWidth = 1600;
-        private int _mainWindowHeight = 900;
+        private int _mainWindowWidth = Constants.WIDE_MAIN_WINDOW_WIDTH;
+        private int _mainWindowHeight = Constants.WIDE_MAIN_WINDOW_HEIGHT;
         #endregion
 
         private bool _canShowCalibrationErrors;
@@ -348,8 +348,8 @@ namespace Torbenia.LineScan.LineView
             if (IsResolutionLessThan1080())
             {
                 Log.Record(LineViewLogLevel.DEBUG, LineViewLogCategory.APP, "MainWindow: Setting screen height to small resolution");
-                MainWindowHeight = 900;
-                MainWindowWidth = 1366;
+                MainWindowHeight = Constants.SMALL_MAIN_WINDOW_HEIGHT;
+                MainWindowWidth = Constants.SMALL_MAIN_WINDOW_WIDTH;
                 _startupWindowState = WindowState.Maximized;
                 // On small screens the window is maximized instead of given a fixed size. The
                 // startup state is kept so that exiting full screen returns to it.

@@ -163,13 +163,13 @@ namespace Torbenia.LineScan.LineView
         public TestSequencer(
                     IG3lsHubGrpcClients grpcClients,
                     G3lsReportService g3lsReportService, 
-                    Torbenia.LineScan.LineView.Core.Services.AwsService cognitoService, 
+                    Torbenia.LineScan.LineView.Core.Services.AwsService awsService, 
                     IEventAggregator eventAggregator,
                     Torbenia.LineScan.LineView.Core.Services.LogService logService)
         {
             _grpcClients = grpcClients;
             _g3lsReportService = g3lsReportService;
-            _awsService = cognitoService;
+            _awsService = awsService;
             _eventAggregator = eventAggregator;
             _logService = logService;
 

@@ -17,8 +17,7 @@ namespace Torbenia.LineScan.LineView.Modules.Log
             // The cast must come after InitializeComponent, because AutoWireViewModel sets
             // DataContext while the XAML loads.
             LogPageViewModel vm = (LogPageViewModel)this.DataContext;
-            var logs = vm.Log;
-            logs.CollectionChanged += this.EntryAdded;
+            vm.Log.CollectionChanged += this.EntryAdded;
         }
 
         /// <summary>

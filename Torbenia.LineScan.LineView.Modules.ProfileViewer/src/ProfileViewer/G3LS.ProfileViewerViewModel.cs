@@ -1303,7 +1303,7 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
         /// </summary>
         private static FrameMetaData FromBytes(byte[] bytes)
         {
-            FrameMetaData output = new FrameMetaData()
+            return new FrameMetaData()
             {
                 FrameNumber = BitConverter.ToUInt32(bytes, 2000),
                 TriggerFrame = BitConverter.ToUInt32(bytes, 2004),
@@ -1314,8 +1314,6 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
                 Config = BitConverter.ToUInt32(bytes, 2024),
                 FirstActiveFrame = BitConverter.ToUInt32(bytes, 2028),
             };
-
-            return output;
         }
 
         /// <summary>
@@ -1933,12 +1931,12 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
             TargetSeries.Points.Clear();
 
             double y = 0;
-            double x = 0;
-            double x_val = 0;
-            double store = 0;
+            double previousOutput = 0;
+            double sample = 0;
+            double previousInput = 0;
             for (int i = 0; i < dataPointArray.Length; i++)
             {
-                x_val = dataPointArray[i].Y;
+                sample = dataPointArray[i].Y;
                 switch (AppliedFilterType)
                 {
                     case FilterType.IIR_LP:
@@ -1946,24 +1944,24 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
                         {
                             // The first output is the first sample times the weight, so with 0.5 a
                             // start value of 200 becomes 100 and later points rise from there.
-                            y = x_val * AppliedFilterWeight;
-                            x = y;
+                            y = sample * AppliedFilterWeight;
+                            previousOutput = y;
                             break;
                         }
-                        y = IIR_LP_Filter(x, x_val, AppliedFilterWeight);
-                        x = y;
+                        y = IIR_LP_Filter(previousOutput, sample, AppliedFilterWeight);
+                        previousOutput = y;
                         break;
                     case FilterType.IIR_HP:
                         if (i == 0)
                         {
-                            y = x_val;
-                            store = x_val;
-                            x = y;
+                            y = sample;
+                            previousInput = sample;
+                            previousOutput = y;
                             break;
                         }
-                        y = IIR_HP_Filter(x, x_val, store, AppliedFilterWeight);
-                        store = x_val;
-                        x = y;
+                        y = IIR_HP_Filter(previousOutput, sample, previousInput, AppliedFilterWeight);
+                        previousInput = sample;
+                        previousOutput = y;
                         break;
                     case FilterType.FIR_LP3:
                         // At the first and last index, y keeps its earlier value. That is 0 at
@@ -2287,7 +2285,7 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
                 {
                     CameraSelect = CameraSelection.Camera1,
                     StartPixel = 0,
-                    StopPixel = 2048,
+                    StopPixel = LINE_PIXEL_NUMBER,
                     TriggerThreshold = 15,
                     TruncateEnabled = false,
                     ComparatorEnabled = false,
@@ -2723,28 +2721,28 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
             this.ShowReferences = true;
 
             // This is a frame index, not a pixel position. ShiftList multiplies it by 2048.
-            int startPixel = this.DetermineFirstActiveFrame();
+            int firstActiveFrameIndex = this.DetermineFirstActiveFrame();
 
             
             // Index 0 means either the first frame is already first or no active frame was found,
             // and in both cases no rotation is applied.
-            if (startPixel != 0)
+            if (firstActiveFrameIndex != 0)
             {
                 List<DataPoint> tempList = new List<DataPoint>();
 
-                tempList = ShiftList(this._ringBufferCam1Line, startPixel);
+                tempList = ShiftList(this._ringBufferCam1Line, firstActiveFrameIndex);
                 this._ringBufferCam1Line.Clear();
                 this._ringBufferCam1Line.AddRange(tempList);
                 
-                tempList = ShiftList(this._ringBufferCam2Line, startPixel);
+                tempList = ShiftList(this._ringBufferCam2Line, firstActiveFrameIndex);
                 this._ringBufferCam2Line.Clear();
                 this._ringBufferCam2Line.AddRange(tempList);
 
-                tempList = ShiftList(this._ringBufferCam3Line, startPixel);
+                tempList = ShiftList(this._ringBufferCam3Line, firstActiveFrameIndex);
                 this._ringBufferCam3Line.Clear();
                 this._ringBufferCam3Line.AddRange(tempList);
 
-                tempList = ShiftList(this._ringBufferCam4Line, startPixel);
+                tempList = ShiftList(this._ringBufferCam4Line, firstActiveFrameIndex);
                 this._ringBufferCam4Line.Clear();
                 this._ringBufferCam4Line.AddRange(tempList);
             }
@@ -2764,7 +2762,7 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
             String LVAppDataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Example Vendor", "G3LS", "Detailed Shot Data");
             // Only a file name is suggested. The folder comes from InitialDirectory, which is
             // created first so the dialog can open there.
-            string filePath = Path.Combine(new[] { DateTime.UtcNow.ToLocalTime().ToString(Constants.TEST_TIME_FORMAT_STRING) + "_Detailed_Shot.bin" });
+            string suggestedFileName = Path.Combine(new[] { DateTime.UtcNow.ToLocalTime().ToString(Constants.TEST_TIME_FORMAT_STRING) + "_Detailed_Shot.bin" });
 
             Directory.CreateDirectory(LVAppDataFolder);
             SaveFileDialog dlg = new SaveFileDialog
@@ -2773,7 +2771,7 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
                 DefaultExt = ".bin", // Default file extension
                 Filter = "Detailed Shot Bin (*.bin)|*.bin" + "|All files (*.*)|*.*", // Filter files by extension
                 InitialDirectory = LVAppDataFolder,
-                FileName = filePath,
+                FileName = suggestedFileName,
             };
             String saveFilePath;
             if (dlg.ShowDialog() == true)

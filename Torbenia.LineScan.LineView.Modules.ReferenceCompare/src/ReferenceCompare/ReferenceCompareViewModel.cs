@@ -781,7 +781,7 @@ namespace Torbenia.LineScan.LineView.Modules.ReferenceCompare
 		private bool ValidateOperatorNameId(string opreatorNameId)
 		{
 			// 3) Perform the required validation with Regex and generate errors as needed
-			string sn_reg_ex = "[a-zA-Z]"; // anything with at least one character
+			string nameLetterPattern = "[a-zA-Z]"; // anything with at least one character
 			bool isValid;
 
 			try
@@ -789,7 +789,7 @@ namespace Torbenia.LineScan.LineView.Modules.ReferenceCompare
 				// Valid names contain at least one letter and are at least 5 characters long. For
 				// example, "Ann" fails the length check and "12345" fails the letter check. A null
 				// name throws and counts as invalid.
-				isValid = Regex.IsMatch(opreatorNameId, sn_reg_ex, RegexOptions.IgnoreCase);
+				isValid = Regex.IsMatch(opreatorNameId, nameLetterPattern, RegexOptions.IgnoreCase);
 				if (opreatorNameId.Length <= 4)
 					isValid = false;
 			}
@@ -945,10 +945,10 @@ namespace Torbenia.LineScan.LineView.Modules.ReferenceCompare
                 switch (ReferenceCompareRuntimeMode)
                 {
                     case ReferenceCompareRuntimeType.LENS_ALIGNMENT:
-                        USR_MODULE_SUBFOLDER = "Lens Alignment";
+                        USR_MODULE_SUBFOLDER = LENS_ALIGNMENT_FOLDER_NAME;
                         break;
                     case ReferenceCompareRuntimeType.CAMERA_ASSEMBLY:
-                        USR_MODULE_SUBFOLDER = "Camera Assembly";
+                        USR_MODULE_SUBFOLDER = CAMERA_ASSEMBLY_FOLDER_NAME;
                         break;
                     default:
                         throw new Exception("Reference Compare in UNKNOWN state");
@@ -1086,7 +1086,6 @@ namespace Torbenia.LineScan.LineView.Modules.ReferenceCompare
 		private async void SubmitSuccess()
         {
             /*
-                AT-2299, User Story 1
                 Depending on Opertator Mode, submit the results to AWS DynamoDB
                 Report results to VEXOS to be used for SN tracking
              */
@@ -1103,7 +1102,6 @@ namespace Torbenia.LineScan.LineView.Modules.ReferenceCompare
         private async void SubmitFailure()
         {
             /*
-                AT-2299, User Story 2
                 Depending on Opertator Mode, submit the results to AWS DynamoDB
                 Report results to VEXOS to be used for SN tracking
              */

@@ -20,15 +20,15 @@ namespace Torbenia.LineScan.LineView.Modules
     {
         G3lsReportService _g3lsReportService;
         private Core.IG3lsHubGrpcClients _grpcClients;
-        AwsService _cognitoService;
+        AwsService _awsService;
         IEventAggregator _eventAggregator;
         private LogService _logService;
 
-        public HubFunctionalModule(AwsService cognitoService, Core.G3lsReportService g3lsReportService, IEventAggregator eventAggregator, IG3lsHubGrpcClients grpcClients, Core.Services.LogService logService)
+        public HubFunctionalModule(AwsService awsService, Core.G3lsReportService g3lsReportService, IEventAggregator eventAggregator, IG3lsHubGrpcClients grpcClients, Core.Services.LogService logService)
         {
             _grpcClients = grpcClients;            
             _g3lsReportService = g3lsReportService;
-            _cognitoService = cognitoService;
+            _awsService = awsService;
             _eventAggregator = eventAggregator;
             _logService = logService;
         }

@@ -116,16 +116,16 @@ namespace Torbenia.LineScan.LineView.Modules.Info.ViewModels
             // banner stays collapsed and the message stays empty.
             if (File.Exists($@"C:\TORBENIA\Tools\FS Core\g3ls-managed.dll"))
             {
-                var linesVersion = FileVersionInfo.GetVersionInfo(Assembly.GetAssembly(typeof(g3ls.CameraEventArgs)).Location);
+                var lineViewPluginVersion = FileVersionInfo.GetVersionInfo(Assembly.GetAssembly(typeof(g3ls.CameraEventArgs)).Location);
                 var core_version = FileVersionInfo.GetVersionInfo(@"C:\TORBENIA\Tools\FS Core\g3ls-managed.dll");
-                if (linesVersion.FileVersion != core_version.FileVersion)
+                if (lineViewPluginVersion.FileVersion != core_version.FileVersion)
                 {
                     G3lsManagedDllVersionMismatchVisibility = Visibility.Visible;
                     // The banner and the dialog shown by ShowMismatchWarningDialog both use this
                     // text, so it must be set before the banner is made visible.
                     G3lsManagedDllVersionMismathString =
                         "Detected differing versions of the g3ls plugin (g3ls-managed.dll) from LineView and FS Core.\n\nCurrent LineView plugin version: " +
-                        linesVersion.FileVersion + "\nFS Core plugin version: " +
+                        lineViewPluginVersion.FileVersion + "\nFS Core plugin version: " +
                         core_version.FileVersion;
                 }
             }
@@ -778,8 +778,8 @@ namespace Torbenia.LineScan.LineView.Modules.Info.ViewModels
                             break;
                     }
 
-                    // RbcOff has no message, so it is applied without a prompt. Choosing Cancel
-                    // returns before any request is sent.
+                    // RingBufferCaptureLevel.Off has no message, so it is applied without a prompt.
+                    // Choosing Cancel returns before any request is sent.
                     if (warningMessage != null)
                     {
                         if (MessageBox.Show(warningMessage,
