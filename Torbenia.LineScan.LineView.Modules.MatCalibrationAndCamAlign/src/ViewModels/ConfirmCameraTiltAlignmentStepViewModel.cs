@@ -573,9 +573,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                     if (_preCalibrationData.CalibrationData == null) throw new Exception("No precalibration data found");
                     int vlo = _preCalibrationData.CalibrationData?.CameraSettings?.VLO ?? 0;
                     int hlo = _preCalibrationData.CalibrationData?.CameraSettings?.HLO ?? 0;
-                    // VLO and HLO are stored in hundredths. For example, VLO 250 becomes an offset
-                    // of 2.5 and HLO -125 becomes a motor angle of -1.25. Missing settings fall
-                    // back to 0.
+                    // VLO and HLO are stored in hundredths of an inch. For example, VLO 250 becomes
+                    // 2.5 in and HLO -125 becomes -1.25 in. Missing settings fall back to 0.
                     double vloInches = vlo / 100.0;
                     double hloInches = hlo / 100.0;
                     CameraCalData camCalData = new CameraCalData();
