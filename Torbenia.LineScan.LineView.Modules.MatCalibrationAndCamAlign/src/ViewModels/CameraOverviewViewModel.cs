@@ -222,11 +222,9 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                         newReplacementCameraData = ParseIniReplacementPreCalibrationFile(filePath);
                         break;
                     case ".json":
-                    case ".JSON":
                         newReplacementCameraData = ParseJsonReplacementPreCalibrationFile(filePath);
                         break;
                     case ".bin":
-                    case ".BIN":
                         newReplacementCameraData = ParseBinaryReplacementPreCalibrationFile(filePath);
                         break;
                     default:
