@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Input;
 using log4net;
 using Prism.Events;
@@ -56,12 +57,28 @@ namespace LineView.Tests.LogPage
                 ((ICommand)Get(page, "CommaandSetLogLevelDebug")).Execute(null);
                 Assert.Equal("Debug", Get(page, "HubSysLogLevel"));
                 Assert.Equal(SysLogLevel.Debug, plugin.GetHubLogLevel(new GetHubLogLevelRequest()).SyslogLevel);
+
+                // A hub that no longer answers leaves the label as it was, and the command returns.
+                hub.Dispose();
+                ((ICommand)Get(page, "CommaandSetLogLevelInformation")).Execute(null);
+                Assert.Equal("Debug", Get(page, "HubSysLogLevel"));
             }
             finally
             {
                 plugin.Shutdown();
                 hub.Dispose();
             }
+        }
+
+        [Fact]
+        public void TurningLiveViewOnShowsTheHistoryOnce()
+        {
+            _service.TraceHistory.Add(new Log(Log.LineViewLogLevel.ERROR, Log.LineViewLogCategory.SYSLOG, DateTime.Now, "camd: camera 2 lost"));
+            var page = NewPage(new HubClients(null) { Connected = false });
+
+            PageViewModel.GetProperty("LiveViewChecked").SetValue(page, true);
+
+            Assert.Equal("camd: camera 2 lost", Assert.Single((IEnumerable<Log>)Get(page, "Log")).Message);
         }
     }
 }

@@ -46,7 +46,7 @@ namespace Torbenia.LineScan.LineView.Modules.Log
 
         private bool _liveViewChecked = false;
         /// <summary>
-        /// Turning live view on first appends the service's history, so entries logged while it was
+        /// Turning live view on first reloads the service's history, so entries logged while it was
         /// off still appear. NewEntry reads the backing field directly.
         /// </summary>
         public bool LiveViewChecked {
@@ -181,11 +181,11 @@ namespace Torbenia.LineScan.LineView.Modules.Log
         }
 
         /// <summary>
-        /// Appends every entry in TraceHistory on each call, without checking what is already
-        /// shown.
+        /// Replaces what is shown with every entry in TraceHistory, so no entry is shown twice.
         /// </summary>
         private void RefreshLog()
         {
+            _log.Clear();
             foreach (var t in _logService.TraceHistory)
                 _log.Add(t);
         }
@@ -355,7 +355,14 @@ namespace Torbenia.LineScan.LineView.Modules.Log
             // Set the log level
             var set_log_level_req = new Torbenia.G3Ls.SetHubLogLevelRequest { };
             set_log_level_req.SyslogLevel = Torbenia.G3Ls.SysLogLevel.Information;
-            var r = _grpcService.HubInterface.SetHubLogLevel(set_log_level_req);
+            try
+            {
+                var r = _grpcService.HubInterface.SetHubLogLevel(set_log_level_req);
+            }
+            catch (Exception)
+            {
+                Core.Log.Record(Core.Log.LineViewLogLevel.Info, Core.Log.LineViewLogCategory.Lifetime, "Failed to set hub log level");
+            }
             UpdateLogLevel();
         }
 
@@ -364,7 +371,14 @@ namespace Torbenia.LineScan.LineView.Modules.Log
             // Set the log level
             var set_log_level_req = new Torbenia.G3Ls.SetHubLogLevelRequest { };
             set_log_level_req.SyslogLevel = Torbenia.G3Ls.SysLogLevel.Debug;
-            var r = _grpcService.HubInterface.SetHubLogLevel(set_log_level_req);
+            try
+            {
+                var r = _grpcService.HubInterface.SetHubLogLevel(set_log_level_req);
+            }
+            catch (Exception)
+            {
+                Core.Log.Record(Core.Log.LineViewLogLevel.Info, Core.Log.LineViewLogCategory.Lifetime, "Failed to set hub log level");
+            }
             UpdateLogLevel();
         }
 
