@@ -103,6 +103,19 @@ namespace LineView.Tests.TestSteps
         }
 
         [Fact]
+        public async Task AProgramThatCannotStartFailsItsStep()
+        {
+            IStep root = Load($$"""
+                <ExecutableStep NameSpace="Missing" Id="1">
+                  <Command>{{_dir}}/missing.sh</Command>
+                </ExecutableStep>
+                """);
+
+            Assert.False(await root.Run());
+            Assert.Equal("Missing-", Results());
+        }
+
+        [Fact]
         public async Task StopEndsARunningSequenceAsFailed()
         {
             IStep root = Load("""

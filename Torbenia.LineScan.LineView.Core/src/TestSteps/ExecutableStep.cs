@@ -179,7 +179,7 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
             // it is printed rather than when the program exits.
             processinfo.EnvironmentVariables["PYTHONUNBUFFERED"] = "PYTHONUNBUFFERED";
 
-            // Stays -1 when the process fails to start or when waiting throws.
+            // Null is returned when the process fails to start or when waiting throws.
             int retVal = -1;
             using (var executableStepProcess = new Process())
             {
@@ -204,8 +204,10 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                         if (executableStepProcess.HasExited == false && AttachConsole((uint)executableStepProcess.Id))
                         {
                             // Without this handler, the Ctrl+C sent to the shared console would
-                            // also stop this process.
-                            SetConsoleCtrlHandler(CtrlHandler, true);
+                            // also stop this process. One delegate serves both calls, so the
+                            // removal matches the installed handler and it stays alive until then.
+                            ConsoleCtrlDelegate ctrlHandler = CtrlHandler;
+                            SetConsoleCtrlHandler(ctrlHandler, true);
                             try
                             {
                                 // If the signal cannot be sent, the Win32 error is recorded and
@@ -230,7 +232,7 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                             {
                                 // Runs on every path, so this process never stays attached to the
                                 // child's console or keeps the handler installed.
-                                SetConsoleCtrlHandler(CtrlHandler, false);
+                                SetConsoleCtrlHandler(ctrlHandler, false);
                                 FreeConsole();
                             }
                             retVal = 0;
@@ -270,6 +272,7 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                 catch (System.Exception ex)
                 {
                     Log.Record(Log.LineViewLogLevel.ERROR, Log.LineViewLogCategory.GENERAL, ex.Message);
+                    return null;
                 }
             }
             return retVal;
@@ -301,6 +304,11 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                     pass = false;
                     _retval = (int)return_val;
                 }
+            }
+            else
+            {
+                // The program never ran, so the step fails whatever IgnoreReturn says.
+                pass = false;
             }
 
             // Any check left failing fails the whole step. A check whose name never appeared in
