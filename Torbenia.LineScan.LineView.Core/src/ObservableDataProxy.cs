@@ -129,8 +129,8 @@ namespace Torbenia.LineScan.LineView.Core
             //Must retrieve the value in case a client has already written the value: this will trigger a push up to any observers!
             if (!suppressRemoteInit)
             {
-                // Pulls the provider's current value and publishes it; a provider failure goes to
-                // OnError instead of throwing.
+                // Pulls the provider's current value and publishes it; a provider failure is
+                // logged instead of thrown.
                 GetValue();
             }
         }
@@ -173,7 +173,7 @@ namespace Torbenia.LineScan.LineView.Core
                 }
                 catch (Exception e)
                 {
-                    OnError(e);
+                    Log.Record(Log.LineViewLogLevel.ERROR, Log.LineViewLogCategory.GENERAL, $"Data proxy {Name}: {e.Message}");
                 }
                 Publish();
             }
@@ -198,7 +198,9 @@ namespace Torbenia.LineScan.LineView.Core
                 }
                 catch (Exception e)
                 {
-                    OnError(e);
+                    // OnError would end the subject for every observer, so a failed provider call is
+                    // logged and the cached value is published instead.
+                    Log.Record(Log.LineViewLogLevel.ERROR, Log.LineViewLogCategory.GENERAL, $"Data proxy {Name}: {e.Message}");
                 }
                 Publish();
             }
@@ -216,7 +218,7 @@ namespace Torbenia.LineScan.LineView.Core
                     }
                     catch (Exception e)
                     {
-                        OnError(e);
+                        Log.Record(Log.LineViewLogLevel.ERROR, Log.LineViewLogCategory.GENERAL, $"Data proxy {Name}: {e.Message}");
                     }
                     Publish();
                 }
