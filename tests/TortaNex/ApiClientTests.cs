@@ -99,6 +99,19 @@ namespace LineView.Tests.TortaNex
         }
 
         [Fact]
+        public async Task DisconnectEndsTheConnectRetries()
+        {
+            var options = _standIn.Options(ClientType.Game);
+            options.Url = $"http://127.0.0.1:{StandInProcess.FreePort()}/core";
+            using var client = new ApiBaseClient(NullLogger<ApiBaseClient>.Instance, options);
+            Task connecting = client.ConnectAsync();
+            await Task.Delay(500);
+
+            await client.DisconnectAsync();
+            Assert.Same(connecting, await Task.WhenAny(connecting, Task.Delay(5000)));
+        }
+
+        [Fact]
         public async Task AnswerArrivingBeforeTheInvokeReturnsIsKept()
         {
             using var client = new ApiBaseClient(NullLogger<ApiBaseClient>.Instance, _standIn.Options(ClientType.Game), new AnsweringConnection());

@@ -531,10 +531,10 @@ namespace TortaNex.Core.Api.Client
                 // ConnectionClosed reuse the token from the first caller and a cancelled source
                 // keeps later reconnects from running.
                 _connectionCts ??= CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
-                // Retries never stop for HttpRequestException or TaskCanceledException; any other
-                // exception ends the loop and is logged below. The wait is 2^attempt seconds
-                // capped at ConnectTimeoutInSeconds, so attempts 1 to 5 wait 2, 4, 8, 16 and 30
-                // seconds, and every later attempt waits 30.
+                // Retries go on for HttpRequestException or TaskCanceledException until the linked
+                // source is cancelled; any other exception ends the loop and is logged below. The
+                // wait is 2^attempt seconds capped at ConnectTimeoutInSeconds, so attempts 1 to 5
+                // wait 2, 4, 8, 16 and 30 seconds, and every later attempt waits 30.
                 await Policy
                     .Handle<HttpRequestException>()
                     .Or<TaskCanceledException>()
@@ -548,7 +548,7 @@ namespace TortaNex.Core.Api.Client
                             return Task.CompletedTask;
                         }
                     )
-                    .ExecuteAsync(async () => await _connection.StartAsync(cancellationToken).ConfigureAwait(false))
+                    .ExecuteAsync(async token => await _connection.StartAsync(token).ConfigureAwait(false), _connectionCts.Token)
                     .ContinueWith(_ => { _groups.ForEach(async group => await JoinGroup(group).ConfigureAwait(false)); }, TaskContinuationOptions.OnlyOnRanToCompletion)
                     .ConfigureAwait(false);
 
