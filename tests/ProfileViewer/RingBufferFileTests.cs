@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using OxyPlot;
+using OxyPlot.Series;
 using Torbenia.LineScan.LineView.Modules.ProfileViewer;
 using Xunit;
 
@@ -18,6 +21,26 @@ namespace LineView.Tests.ProfileViewer
             Binder = (SerializationBinder)Activator.CreateInstance(Type.GetType(
                 "Torbenia.LineScan.LineView.Modules.ProfileViewer.ProfileViewerViewModel+RingBufferDataBinder, Torbenia.LineScan.LineView.Modules.ProfileViewer", true), true)
         };
+
+        [Fact]
+        public void FivePointFiltersWeighBothNeighboursOfEachSideAlike()
+        {
+            var viewModel = FormatterServices.GetUninitializedObject(typeof(ProfileViewerViewModel));
+            var applyFilters = typeof(ProfileViewerViewModel).GetMethod("ApplyFilters", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (var filter in new[] { ProfileViewerViewModel.FilterType.FIR_LP5, ProfileViewerViewModel.FilterType.FIR_HP5 })
+            {
+                var series = new LineSeries();
+                for (int i = 0; i < 9; i++)
+                {
+                    series.Points.Add(new DataPoint(i, i == 4 ? 16 : 0));
+                }
+                applyFilters.Invoke(viewModel, new object[] { series, filter, 0.5 });
+
+                Assert.Equal(series.Points[2].Y, series.Points[6].Y);
+                Assert.Equal(series.Points[3].Y, series.Points[5].Y);
+                Assert.NotEqual(0, series.Points[6].Y);
+            }
+        }
 
         [Fact]
         public void ZrbFileRoundTrips()

@@ -1902,7 +1902,7 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
             Double coef1 = 0.0625;
             Double coef2 = 0.25;
             Double coef4 = 0.375;
-            return coef1 * y_2 + coef2 * y_2 + coef4 * x + coef2 * y_plus1 + coef1 * y_plus2;
+            return coef1 * y_1 + coef2 * y_2 + coef4 * x + coef2 * y_plus1 + coef1 * y_plus2;
         }
 
         private double FIR_HP3_Filter(double y_1, double x, double y_plus1)
@@ -1917,7 +1917,7 @@ namespace Torbenia.LineScan.LineView.Modules.ProfileViewer
             double coef1 = -0.03125;
             double coef2 = -0.0625;
             double coef4 = 0.375;
-            return coef1 * y_2 + coef2 * y_2 + coef4 * x + coef2 * y_plus1 + coef1 * y_plus2;
+            return coef1 * y_1 + coef2 * y_2 + coef4 * x + coef2 * y_plus1 + coef1 * y_plus2;
         }
 
         /// <summary>
