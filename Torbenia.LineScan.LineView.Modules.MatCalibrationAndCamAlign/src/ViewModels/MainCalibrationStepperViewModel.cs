@@ -235,9 +235,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
                 {
                     var request = new RetrievePreCalibrationDataRequest();
                     var reply = _grpcService.HubInterface.RetrievePreCalibrationData(request);
-					// This local hides the field. Only the steps receive fresh data through the
-					// event, while the field keeps the value read at construction.
-					var preCalData = reply.PreCalibrationData;
+					// The field is refreshed too, so CheckForPreCalibration tests the hub's current data.
+					preCalData = reply.PreCalibrationData;
                     _eventAggregator.GetEvent<NewPreCalibrationDataReadyForSteps>().Publish(preCalData);
                 }
                 else
@@ -408,8 +407,8 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
 
         public void CheckForPreCalibration()
         {
-            // Null here means the hub reply carried no pre-calibration data. When disconnected at
-            // construction the field keeps the empty default, so this test does not fire.
+            // Null here means the hub reply carried no pre-calibration data. Until a hub has
+            // connected the field keeps the empty default, so this test does not fire.
             if ((preCalData is null))
             {
                 MessageBox.Show($"No pre-calibration was found on hub. Please assure a pre-calibration is " +
