@@ -3111,6 +3111,7 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
             {
                 //Calibration Info & Plots
                 Cam1Line.Points.Clear();
+                Array.Clear(G3lsCal.Cam1.LineData, 0, G3lsCal.Cam1.LineData.Length);
                 if (newRawData.C1Line.Length > 0)
                 {
                     int i = 0;
@@ -3119,7 +3120,7 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
                         Cam1Line.Points.Add(new DataPoint(i, item));
                         G3lsCal.Cam1.LineData[i] = item;
                         // Stops at PlotRange points. LineData entries beyond the received length
-                        // keep their old values.
+                        // stay cleared.
                         if (++i == G3LSCalibration.PlotRange)
                         {
                             break;
@@ -3131,6 +3132,7 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
             {
                 //Calibration Info & Plots
                 Cam2Line.Points.Clear();
+                Array.Clear(G3lsCal.Cam2.LineData, 0, G3lsCal.Cam2.LineData.Length);
                 if (newRawData.C2Line.Length > 0)
                 {
                     int i = 0;
@@ -3149,6 +3151,7 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
             {
                 //Calibration Info & Plots
                 Cam3Line.Points.Clear();
+                Array.Clear(G3lsCal.Cam3.LineData, 0, G3lsCal.Cam3.LineData.Length);
                 if (newRawData.C3Line.Length > 0)
                 {
                     int i = 0;
@@ -3167,6 +3170,7 @@ namespace Torbenia.LineScan.LineView.Modules.PreCalibration
             {
                 //Calibration Info & Plots
                 Cam4Line.Points.Clear();
+                Array.Clear(G3lsCal.Cam4.LineData, 0, G3lsCal.Cam4.LineData.Length);
                 if (newRawData.C4Line.Length > 0)
                 {
                     int i = 0;

@@ -966,6 +966,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 			Application.Current.Dispatcher.Invoke(delegate
 			{
 				Cam1Line.Points.Clear();
+				Array.Clear(G3lsCal.Cam1.LineData, 0, G3lsCal.Cam1.LineData.Length);
 				if (newRawData.C1Line.Length != 0)
 				{
 					// Only the first PlotRange pixels are plotted and copied into LineData. Longer
@@ -986,6 +987,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 			Application.Current.Dispatcher.Invoke(delegate
 			{
 				Cam2Line.Points.Clear();
+				Array.Clear(G3lsCal.Cam2.LineData, 0, G3lsCal.Cam2.LineData.Length);
 				if (newRawData.C2Line.Length != 0)
 				{
 					int pixel = 0;
@@ -1004,6 +1006,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 			Application.Current.Dispatcher.Invoke(delegate
 			{
 				Cam3Line.Points.Clear();
+				Array.Clear(G3lsCal.Cam3.LineData, 0, G3lsCal.Cam3.LineData.Length);
 				if (newRawData.C3Line.Length != 0)
 				{
 					int pixel = 0;
@@ -1022,6 +1025,7 @@ namespace Torbenia.LineScan.LineView.Modules.FullCalibration
 			Application.Current.Dispatcher.Invoke(delegate
 			{
 				Cam4Line.Points.Clear();
+				Array.Clear(G3lsCal.Cam4.LineData, 0, G3lsCal.Cam4.LineData.Length);
 				if (newRawData.C4Line.Length != 0)
 				{
 					int pixel = 0;

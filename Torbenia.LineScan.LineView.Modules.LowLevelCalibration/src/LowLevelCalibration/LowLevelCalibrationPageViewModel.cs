@@ -867,6 +867,7 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
                 Cam1Line.Points.Clear();
+                Array.Clear(G3lsCal.Cam1.LineData, 0, G3lsCal.Cam1.LineData.Length);
                 if (newRawData.C1Line?.Length > 0)
                 {
                     int i = 0;
@@ -887,6 +888,7 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
                 Cam2Line.Points.Clear();
+                Array.Clear(G3lsCal.Cam2.LineData, 0, G3lsCal.Cam2.LineData.Length);
                 if (newRawData.C2Line?.Length > 0)
                 {
                     int i = 0;
@@ -906,6 +908,7 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
                 Cam3Line.Points.Clear();
+                Array.Clear(G3lsCal.Cam3.LineData, 0, G3lsCal.Cam3.LineData.Length);
                 if (newRawData.C3Line?.Length > 0)
                 {
                     int i = 0;
@@ -926,6 +929,7 @@ namespace Torbenia.LineScan.LineView.Modules.LowLevelCalibration
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
                 Cam4Line.Points.Clear();
+                Array.Clear(G3lsCal.Cam4.LineData, 0, G3lsCal.Cam4.LineData.Length);
                 if (newRawData.C4Line?.Length > 0)
                 {
                     int i = 0;

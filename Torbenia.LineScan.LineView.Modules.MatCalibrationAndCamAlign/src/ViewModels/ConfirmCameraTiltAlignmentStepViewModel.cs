@@ -358,6 +358,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             Application.Current.Dispatcher.Invoke(() =>
             {
                 cameraLineSeries.Points.Clear();
+                Array.Clear(lineData, 0, lineData.Length);
 
                 if (lineByte.Length != 0)
                 {

@@ -657,6 +657,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             System.Windows.Application.Current.Dispatcher.Invoke(() =>
             {
                 lineSeriesToUpdate.Points.Clear();
+                Array.Clear(cameraToUpdate.LineData, 0, cameraToUpdate.LineData.Length);
                 if (finalCamAlignMessage.LineData.Length != 0)
                 {
                     int index = 0;

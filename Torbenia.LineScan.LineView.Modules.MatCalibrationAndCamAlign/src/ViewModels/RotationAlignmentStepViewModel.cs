@@ -501,6 +501,7 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             {
                 // Clear previous Data
                 cameraLineSeries.Points.Clear();
+                Array.Clear(lineData, 0, lineData.Length);
 
                 // Set up the new Camera Line Data
                 if (lineByte.Length > 0)

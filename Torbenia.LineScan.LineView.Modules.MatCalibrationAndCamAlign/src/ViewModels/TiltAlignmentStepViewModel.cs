@@ -433,9 +433,10 @@ namespace Torbenia.LineScan.LineView.Modules.MatCalibrationAndCamAlign.ViewModel
             System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
             {
                 cameraLineSeries.Points.Clear();
+                Array.Clear(lineData, 0, lineData.Length);
 
                 // Copying stops at PlotRange samples, so a longer line is truncated and a shorter
-                // one leaves old values in the tail of lineData.
+                // one leaves the tail of lineData cleared.
                 if (lineByte.Length > 0)
                 {
                     int i = 0;
