@@ -179,7 +179,6 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
             // it is printed rather than when the program exits.
             processinfo.EnvironmentVariables["PYTHONUNBUFFERED"] = "PYTHONUNBUFFERED";
 
-            // Null is returned when the process fails to start or when waiting throws.
             int retVal = -1;
             using (var executableStepProcess = new Process())
             {
@@ -272,6 +271,7 @@ namespace Torbenia.LineScan.LineView.Core.TestSteps
                 catch (System.Exception ex)
                 {
                     Log.Record(Log.LineViewLogLevel.ERROR, Log.LineViewLogCategory.GENERAL, ex.Message);
+                    // Null tells RunStep that the process failed to start or that waiting threw.
                     return null;
                 }
             }
